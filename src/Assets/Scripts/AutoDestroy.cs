@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AutoDestroy : MonoBehaviour
+{
+    public float delayTime;
+
+    void Start()
+    {
+        Destroy(gameObject, delayTime);
+    }
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// FadeIn------> FadeWaiting------> FadeOut
+/// </summary>
+public enum FadeStatus
+{
+	FadeIn,
+	FadeWaiting,
+	FadeOut,
+	None,
+}

@@ -1,0 +1,19 @@
+using CodeTitans.JSon;
+
+public class ModifyNamePktReq : HttpPacketBase
+{
+    public string id;   
+    public string name;
+    public int image_id;
+
+    public ModifyNamePktReq()
+    : base()
+    {
+        action_ = "modifyname?";
+    }
+
+    public override string GetRequire()
+    {
+        return "id=" + id + "&name=" + name + "&image_id=" + image_id;
+    }
+}

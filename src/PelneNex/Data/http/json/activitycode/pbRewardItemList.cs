@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+public class pbRewardItemList
+{
+	public pbRewardItemList ()
+	{}
+	
+	
+	public List<pbRewardItem> reward_list = new List<pbRewardItem>();
+}

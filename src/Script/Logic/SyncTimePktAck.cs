@@ -1,0 +1,11 @@
+using CodeTitans.JSon;
+
+public class SyncTimePktAck : HttpPacketBase
+{
+    public int timestamp;
+    
+    public SyncTimePktAck()
+    {
+        action_ = "currentTime";
+    }
+}

@@ -1,0 +1,6 @@
+public class ConfigMultilingualData : ConfigBase
+{
+    public int id;
+    public string key;
+    public string value;
+}

@@ -1,0 +1,6 @@
+public class ConfigTerrainData : ConfigBase
+{
+	public int		id;
+	public string	name;
+	public int[]	scenes;
+}
