@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Utils;
+using static Utils;
 
 public class MessageBox : SingletonWindow<MessageBox> {
 	public enum Mode

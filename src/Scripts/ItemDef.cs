@@ -40,6 +40,8 @@ public class ItemDef
 		Role7,
 		Gift1,
 		Gift2,
+		Gif1,
+		Gif4 = Gif1 + 3,
 		Speedup = 0x1,
 		BossPortal,
 		RewardPortal,

@@ -34,7 +34,7 @@ public class PluginRequest : MonoBehaviour
         Logger.Debug("haha OnDestory");
     }
     //购买道具
-    public void Purchase(ConfigPurchaseData m_cpd, string orderId)
+    public void Purchase(ConfigPurchaseData m_cpd, string orderId = "")
     {
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{

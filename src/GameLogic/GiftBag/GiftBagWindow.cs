@@ -28,6 +28,7 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow> {
 		GiftBagType_SY_JueSe = 17,
 		GiftBagType_SY_SuperJueSe = 18,
 		GiftBagType_SY_MaxLvFast = 23,
+		GiftBagType_SY_MaxPlayer = 23,
 		GiftBagType_SY_MaxStrengthenFast = 24,
 
 	}

@@ -33,7 +33,7 @@ public class GuideStep : MonoBehaviour
             {
                 _triggered = true;
 
-                Module<KupaoModeMgr>.Instance.KupaoMode.Pause(true, pauseBgm: true);
+                Module<KupaoModeMgr>.Instance.KupaoMode.Pause(true, pauseCamera: true);
 
                 SingletonWindow<GuideWindow>.Instance.CurrentNewbieGuideId = stepId;
                 SingletonWindow<GuideWindow>.Instance.DoFlyingGuide(_config);

@@ -5,6 +5,8 @@ using UnityEngine;
 
 public class GameData {
 
+	public static class ItemIdType { public const int Diamond = 1; }
+
 	public static ResultData resultData;
 	public static SignData signData;
 	public static DungeonData dungeonData;

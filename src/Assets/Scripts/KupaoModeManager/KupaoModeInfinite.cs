@@ -108,7 +108,7 @@ public class KupaoModeInfinite : IKupaoMode {
             CameraController.Instance.SetPause(false);
         }
     }
-    public override void Pause(bool pausePlayer, bool pauseCamera) {
+    public override void Pause(bool pausePlayer = true, bool pauseCamera = true) {
         base.Pause(pausePlayer, pauseCamera);
         if (pausePlayer && Player.Instance != null) {
             Player.Instance.SetPause(true);

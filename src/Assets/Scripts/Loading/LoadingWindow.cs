@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utils = Hugula.Utils;
 
 public class LoadingWindow : MonoBehaviour
 {

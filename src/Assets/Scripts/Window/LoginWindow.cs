@@ -1,5 +1,3 @@
-using Hugula.Framework;
-using Hugula;
 using UnityEngine;
 
 public class LoginWindow : SingletonWindow<LoginWindow>

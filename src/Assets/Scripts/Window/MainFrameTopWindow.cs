@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Hugula.Framework;
 
 public class MainFrameTopWindow : SingletonWindow<MainFrameTopWindow>
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Config;
 using DG.Tweening;
 
 public class HUDWindow : SingletonWindow<HUDWindow>
@@ -1449,7 +1448,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
                     Utils.CreateHUDTextNGUI(
                         new Vector3(pos.x, pos.y + 0.2f, pos.z),
                         score,
-                        Color.white
+                        Color.white, 0.0f
                     );
                     m_panel.SetActive(false);
                 });

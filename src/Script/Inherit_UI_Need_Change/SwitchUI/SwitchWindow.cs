@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using DarkTonic.MasterAudio;
-using Global;
 using UnityEngine;
 
 public class SwitchWindow : SingletonWindow<SwitchWindow>

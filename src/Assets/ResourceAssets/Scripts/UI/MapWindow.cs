@@ -198,9 +198,9 @@ public class MapWindow : SingletonWindow<MapWindow>
     public void RefleshLife()
     {
         ConfigDungeonData dungeonData = ConfigDungeonDataMgr.Get(curDungeonId);
-        int lv = GameData.GetPlayerLevel(GameData.globalData.m_curPlayerId);
-        lv = Mathf.Clamp(lv, 1, ConfigPlayerLvDataMgr.GetMaxLv(GameData.globalData.m_curPlayerId) + 1);
-        ConfigPlayerLvData playerData = ConfigPlayerLvDataMgr.GetData(GameData.globalData.m_curPlayerId, lv);
+        int lv = GameData.GetPlayerLevel(GameData.globalData.curPlayerId);
+        lv = Mathf.Clamp(lv, 1, ConfigPlayerLvDataMgr.GetMaxLv(GameData.globalData.curPlayerId) + 1);
+        ConfigPlayerLvData playerData = ConfigPlayerLvDataMgr.GetData(GameData.globalData.curPlayerId, lv);
         int playerBlessLife = 0;
         if (GameData.globalData.bless_task == 0)
         {
@@ -431,9 +431,9 @@ public class MapWindow : SingletonWindow<MapWindow>
 
         SoundManager.PlayBtnClickSnd();
         ConfigDungeonData dungeonData = ConfigDungeonDataMgr.Get(curDungeonId);
-        int lv = GameData.GetPlayerLevel(GameData.globalData.m_curPlayerId);
-        lv = Mathf.Clamp(lv, 1, ConfigPlayerLvDataMgr.GetMaxLv(GameData.globalData.m_curPlayerId) + 1);
-        ConfigPlayerLvData playerData = ConfigPlayerLvDataMgr.GetData(GameData.globalData.m_curPlayerId, lv);
+        int lv = GameData.GetPlayerLevel(GameData.globalData.curPlayerId);
+        lv = Mathf.Clamp(lv, 1, ConfigPlayerLvDataMgr.GetMaxLv(GameData.globalData.curPlayerId) + 1);
+        ConfigPlayerLvData playerData = ConfigPlayerLvDataMgr.GetData(GameData.globalData.curPlayerId, lv);
         int playerBlessLife = 0;
         if (GameData.globalData.bless_task == 0)
         {
@@ -673,9 +673,9 @@ public class MapWindow : SingletonWindow<MapWindow>
             starTr.Find("num").gameObject.GetComponent<UILabel>().text = "" + dungeonData.GetTargetNum(Mathf.Clamp(i, 0, 3));
         }
 
-        int lv = GameData.GetPlayerLevel(GameData.globalData.m_curPlayerId);
-        lv = Mathf.Clamp(lv, 1, ConfigPlayerLvDataMgr.GetMaxLv(GameData.globalData.m_curPlayerId) + 1);
-        ConfigPlayerLvData playerData = ConfigPlayerLvDataMgr.GetData(GameData.globalData.m_curPlayerId, lv);
+        int lv = GameData.GetPlayerLevel(GameData.globalData.curPlayerId);
+        lv = Mathf.Clamp(lv, 1, ConfigPlayerLvDataMgr.GetMaxLv(GameData.globalData.curPlayerId) + 1);
+        ConfigPlayerLvData playerData = ConfigPlayerLvDataMgr.GetData(GameData.globalData.curPlayerId, lv);
 
         // 关卡购物界面
         ItemShopDataMgr.InitTaskStartUsingItemDict(curDungeonId);
@@ -944,7 +944,7 @@ public class MapWindow : SingletonWindow<MapWindow>
                     ConfigTipsData tipsData = ConfigTipsDataMgr.Get(10008);
                     MessageBox.Open(tipsData.caption,
                                    tipsData.content,
-                                    MessageBox.Mode.Multilingual,
+                                    MessageBox.Mode.OkMultilingual,
                                     (o) =>
                                     {
                                         if (SingletonWindow<ShopWindow>.Instance != null

@@ -155,7 +155,7 @@ public class TengWindow :  SingletonWindow<TengWindow> {
 		
 	}
 
-	public void Show(List<int> _playerIds){
+	public void Show(List<int> _playerIds = null){
 		playerIds = _playerIds;
 		Open();
 	}

@@ -25,6 +25,9 @@ public class RewardWindow : SingletonWindow<RewardWindow>
 
     private bool isShowReward = true;
 
+    public static class RewardType { public const int Msg = 3; }  // 购买礼包
+    public static class SkipBtn { public const int Visable = 6; } // 奖励列表
+
     public RewardWindow()
         : base(WindowDef.LayerType.Panel5)
     {
@@ -49,7 +52,7 @@ public class RewardWindow : SingletonWindow<RewardWindow>
         Register(btn_ok).onClick = OnClickBg;
     }
 
-    public void Open(int type, pbRewardItemList rewardList, string tip = "")
+    public void Open(int type, pbRewardItemList rewardList = null, string tip = "")
     {
         if (IsOpened)
         {

@@ -159,6 +159,8 @@ public class ConfigGiftDefaultDataMgr{
 		}
 	}
 	
+	public static ConfigGiftDefaultData Get(GiftBagWindow.GiftBagType type) { return Get((int)type); }
+
 	public static ConfigGiftDefaultData Get(int id)
 	{
 		if(_giftDefaultData==null)
@@ -550,6 +552,7 @@ public class ConfigGiftDefaultData:ConfigBase
     public string anniu_time;
 
 	public int times;
+	public enum SDKIntercept { NoIntercept = 0, Singal = 1, SDK = 2 }
     //返回是否在配置的销售时间类别里
     public bool IsShowBuy()
     {

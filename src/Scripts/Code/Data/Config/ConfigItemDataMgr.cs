@@ -31,6 +31,7 @@ public class ConfigItemData : ConfigBase
 
 public static class ConfigItemDataMgr
 {
+    public enum ItemType { Player = 1 }   //签到奖励类型: 1=角色
     private static Dictionary<int, ConfigItemData> _itemDataDict;   //key是道具基础ID
 	private static int[] treasureIds = new int[2];
 	private static int[] letterIds = new int[2];

@@ -232,6 +232,8 @@ public class ConfigPurchaseDataMgr
         return datas;
     }
 
+    public enum PriceType { Money = 1, Diamond = 2 }
+
     public enum PurchaseType
     {
         Gold = 1,

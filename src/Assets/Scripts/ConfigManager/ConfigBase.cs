@@ -1,0 +1,6 @@
+/// <summary>
+/// 配置表记录基类
+/// </summary>
+public class ConfigBase
+{
+}

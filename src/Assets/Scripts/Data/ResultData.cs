@@ -1,0 +1,9 @@
+/// <summary>
+/// 最高分 (存档)
+/// </summary>
+public class ResultData
+{
+    public int LastKuapoHighScore;
+    public int KuapoHighScoreTimestamp;
+    public int LastLevelHighScore;
+}

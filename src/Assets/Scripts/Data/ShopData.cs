@@ -1,0 +1,6 @@
+/// <summary>
+/// 商店 (存档)
+/// </summary>
+public class ShopData
+{
+}

@@ -1,0 +1,113 @@
+// Stand-in for UnityEngine (Unity 4 engine API): Resources (blank placeholder assets) and WWW over local files.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
+
+        public static Object Load(string path) { return Load(path, typeof(GameObject)); }
+
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+
+        // 没有真实资源: 返回以路径末段命名的空白占位资源 (每个路径一个)
+        public static Object Load(string path, Type type)
+        {
+            bool component = typeof(Component).IsAssignableFrom(type);
+            bool wantGo = component || type == typeof(GameObject) || type == typeof(Object);
+            string key = (wantGo ? "GameObject" : type.FullName) + ":" + path;
+            Object asset;
+            if (!s_cache.TryGetValue(key, out asset) || asset == null)
+            {
+                string name = path.Substring(path.LastIndexOf('/') + 1);
+                if (wantGo)
+                {
+                    GameObject go = new GameObject(name, false);
+                    go.m_asset = true;
+                    go.m_placeholder = true;
+                    asset = go;
+                }
+                else
+                {
+                    asset = (Object)Activator.CreateInstance(type, true);
+                    asset.name = name;
+                }
+                s_cache[key] = asset;
+            }
+            if (component) return ((GameObject)asset).GetComponent(type);
+            return asset;
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            AsyncOperation op = new AsyncOperation();
+            op.m_isDone = true;
+            return op;
+        }
+
+        public static void UnloadAsset(Object assetToUnload) { }
+    }
+
+    public sealed class WWW : IDisposable
+    {
+        readonly string m_url;
+        byte[] m_bytes;
+        string m_error;
+        Texture2D m_texture;
+
+        // 只支持本机文件 (file:// 或普通路径), 立即读完
+        public WWW(string url)
+        {
+            m_url = url;
+            string path = url;
+            if (path.StartsWith("file://")) path = path.Substring("file://".Length);
+            try
+            {
+                if (path.Contains("://")) m_error = "unsupported URL: " + url;
+                else m_bytes = File.ReadAllBytes(path);
+            }
+            catch (Exception e)
+            {
+                m_error = "Couldn't open file " + path + ": " + e.Message;
+            }
+        }
+
+        public string url { get { return m_url; } }
+        public bool isDone { get { return true; } }
+        public float progress { get { return 1f; } }
+        public string error { get { return m_error; } }
+        public byte[] bytes { get { return m_bytes ?? new byte[0]; } }
+
+        public string text
+        {
+            get
+            {
+                if (m_bytes == null) return "";
+                string s = Encoding.UTF8.GetString(m_bytes);
+                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
+            }
+        }
+
+        public Texture2D texture
+        {
+            get
+            {
+                if (m_texture == null)
+                {
+                    m_texture = new Texture2D();
+                    m_texture.name = Path.GetFileNameWithoutExtension(m_url);
+                }
+                return m_texture;
+            }
+        }
+
+        public void Dispose()
+        {
+            m_bytes = null;
+        }
+    }
+}
