@@ -192,7 +192,11 @@ namespace UnityEngine
                 }
                 if (i < 0 && (!anchored || t == null)) return go;
             }
-            return null;
+            // 场景内容没有写出来: 已加载场景里按路径找不到的对象作为空白占位生成
+            if (Application.s_loadedLevelName == "") return null;
+            GameObject root = new GameObject(parts[0]);
+            root.m_placeholder = true;
+            return parts.Length == 1 ? root : root.transform.Find(string.Join("/", parts, 1, parts.Length - 1)).gameObject;
         }
     }
 }

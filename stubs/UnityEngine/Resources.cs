@@ -2,7 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -29,6 +31,8 @@ namespace UnityEngine
                     GameObject go = new GameObject(name, false);
                     go.m_asset = true;
                     go.m_placeholder = true;
+                    string view = Path.Combine(Application.dataPath, "Resources", path + ".json");
+                    if (File.Exists(view)) Dress(go, view);
                     asset = go;
                 }
                 else
@@ -40,6 +44,44 @@ namespace UnityEngine
             }
             if (component) return ((GameObject)asset).GetComponent(type);
             return asset;
+        }
+
+        // 预制体的最简描述 (Resources/<path>.json): 子节点路径 -> 它带的组件, 类型名或 {"type": 类型名, 字段: 值}
+        static void Dress(GameObject go, string file)
+        {
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
+            {
+                foreach (JsonProperty node in doc.RootElement.EnumerateObject())
+                {
+                    GameObject target = node.Name == "" ? go : go.transform.Find(node.Name).gameObject;
+                    foreach (JsonElement c in node.Value.EnumerateArray())
+                    {
+                        bool plain = c.ValueKind == JsonValueKind.String;
+                        Component component = target.AddComponent(FindType(plain ? c.GetString() : c.GetProperty("type").GetString()));
+                        if (plain) continue;
+                        foreach (JsonProperty f in c.EnumerateObject())
+                        {
+                            if (f.Name == "type") continue;
+                            FieldInfo field = component.GetType().GetField(f.Name);
+                            PropertyInfo property = field == null ? component.GetType().GetProperty(f.Name) : null;
+                            Type t = field != null ? field.FieldType : property.PropertyType;
+                            object value = t == typeof(string) ? f.Value.GetString() : Convert.ChangeType(f.Value.ToString(), t, System.Globalization.CultureInfo.InvariantCulture);
+                            if (field != null) field.SetValue(component, value);
+                            else property.SetValue(component, value);
+                        }
+                    }
+                }
+            }
+        }
+
+        static Type FindType(string name)
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type t = assembly.GetType(name);
+                if (t != null) return t;
+            }
+            throw new ArgumentException("unknown component type " + name);
         }
 
         public static AsyncOperation UnloadUnusedAssets()

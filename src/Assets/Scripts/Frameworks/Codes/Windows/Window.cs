@@ -8,6 +8,7 @@ public abstract class Window : WindowDef
 {
     protected GameObject m_wnd;
     private LayerType m_layer;
+    private bool m_activating;
 
     protected Window(LayerType layer)
     {
@@ -27,8 +28,11 @@ public abstract class Window : WindowDef
     // 界面已加载并且 OnStart 已执行
     public bool Done { get; private set; }
 
+    // 已打开时再次 Open 重新执行 OnActive(true) 作为刷新，但 OnActive 里面再调用 Open 不会重入
     public virtual void Open()
     {
+        if (m_activating)
+            return;
         if (!Done)
         {
             Singleton<AssetMgr>.Instance.LoadUI(Bundle, prefab =>
@@ -41,7 +45,15 @@ public abstract class Window : WindowDef
         }
         m_wnd.SetActive(true);
         IsOpened = true;
-        OnActive(true);
+        m_activating = true;
+        try
+        {
+            OnActive(true);
+        }
+        finally
+        {
+            m_activating = false;
+        }
     }
 
     public virtual void Close()
