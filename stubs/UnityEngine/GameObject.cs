@@ -11,6 +11,7 @@ namespace UnityEngine
         internal bool m_dontDestroy;
         internal bool m_asset;          // 资源 (不在场景中, 不会被驱动)
         internal bool m_placeholder;    // 占位资源: 缺失的子节点和组件按需生成
+        internal bool m_complete;       // 预制体写明了全部子节点: 不再按名字生成缺失的子节点
         Transform m_transform;
 
         public GameObject() : this("New Game Object") { }

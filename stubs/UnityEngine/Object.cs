@@ -120,6 +120,7 @@ namespace UnityEngine
             GameObject go = new GameObject(src.name, false);
             go.m_activeSelf = src.m_activeSelf;
             go.m_placeholder = src.m_placeholder;
+            go.m_complete = src.m_complete;
             map[src] = go;
             map[src.transform] = go.transform;
             Transform t = go.transform, s = src.transform;

@@ -46,13 +46,15 @@ namespace UnityEngine
             return asset;
         }
 
-        // 预制体的最简描述 (Resources/<path>.json): 子节点路径 -> 它带的组件, 类型名或 {"type": 类型名, 字段: 值}
+        // 预制体的最简描述 (Resources/<path>.json): 子节点路径 -> 它带的组件, 类型名或 {"type": 类型名, 字段: 值};
+        // "#complete": 子节点已全部写明的节点路径 (其下找不到的名字返回 null)
         static void Dress(GameObject go, string file)
         {
             using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
             {
                 foreach (JsonProperty node in doc.RootElement.EnumerateObject())
                 {
+                    if (node.Name == "#complete") continue;
                     GameObject target = node.Name == "" ? go : go.transform.Find(node.Name).gameObject;
                     foreach (JsonElement c in node.Value.EnumerateArray())
                     {
@@ -71,6 +73,10 @@ namespace UnityEngine
                         }
                     }
                 }
+                JsonElement complete;
+                if (doc.RootElement.TryGetProperty("#complete", out complete))
+                    foreach (JsonElement path in complete.EnumerateArray())
+                        go.transform.Find(path.GetString()).gameObject.m_complete = true;
             }
         }
 

@@ -185,7 +185,7 @@ namespace UnityEngine
                 }
                 if (next == null)
                 {
-                    if (!placeholder) return null;
+                    if (!placeholder || t.gameObject.m_complete) return null;
                     // 占位物体: 缺失的节点按需生成
                     next = t.NewPlaceholderChild(part);
                 }
