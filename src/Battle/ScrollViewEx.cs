@@ -134,6 +134,7 @@ public class ScrollViewEx : MonoBehaviour
             {
                 item.index = index;
                 item.data = m_datas[index];
+                item.widget.name = template.name + index;   // 按数据下标命名
                 item.widget.transform.localPosition = new Vector3(m_x, m_top - m_itemHeight * (index + 0.5f), 0f);
                 m_onInitItem(item, item.data);
             }

@@ -32,6 +32,7 @@ public class Framework : MonoBehaviour
         ConfigGiftDefaultDataMgr.ClassifySystemConfig();
         ConfigNameFilterDataMgr.Load();
         GameData.Init();
+        GiftBagWindow.Init();
         Singleton<HttpSession>.Instance.BaseUrl = Environment.GetEnvironmentVariable("KUPAO_SERVER") ?? "http://127.0.0.1:8800/";
         Singleton<GameStateMgr>.Instance.ChangeState("GameState_Login");
     }

@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Xunit;
+
+namespace Kupao.Tests
+{
+    public class ShopTests
+    {
+        const string Login = "frames 30; click LoginWindow/AnchorBottom/BTN-Login; frames 10; ";
+        const string Row = "StrengthenWindow/AnchorCenter/SCV_Items/Item/StrengthenItem";
+        const string AdRow = "PurchaseWindow/AnchorCenter/SCV_Items/PurchaseAdItem";
+        const string ShopRow = "ShopWindow/AnchorCenter/SCV_Items/Item/ShopItem/btn_buy";
+        const string GiftBag = "GiftBagWindow/AnchorCenter/Panel/";
+
+        // A player past the newbie guide, with the given diamonds and gold, owning the first character or none.
+        static void WriteSave(HostSession game, int diamonds, int gold, bool ownsFirst)
+        {
+            var strings = new Dictionary<string, string>
+            {
+                ["Player_GuideDataFlag"] = "{\"guide_id\":1300}",
+                ["Player_ItemDatasFlag"] = JsonSerializer.Serialize(new[] { new { id = 1, num = diamonds }, new { id = 2, num = gold } }),
+            };
+            if (ownsFirst)
+                strings["Player_PlayerDatasFlag"] = "[{\"id\":10001,\"level\":1}]";
+            Directory.CreateDirectory(game.SaveFolder);
+            File.WriteAllText(Path.Combine(game.SaveFolder, "playerprefs.json"), JsonSerializer.Serialize(new { strings }));
+        }
+
+        static JsonNode Saved(HostSession game, string key)
+        {
+            JsonNode prefs = JsonNode.Parse(File.ReadAllText(Path.Combine(game.SaveFolder, "playerprefs.json")));
+            string value = (string)prefs["strings"][key];
+            return value == null ? null : JsonNode.Parse(value);
+        }
+
+        static int Find(JsonNode list, string idKey, int id, string valueKey)
+        {
+            foreach (JsonNode item in list.AsArray())
+                if ((int)item[idKey] == id)
+                    return (int)item[valueKey];
+            return 0;
+        }
+
+        [Fact]
+        public void StrengthenUpgradesAPropWithGoldAndRefusesLockedAndUnaffordableRows()
+        {
+            using HostSession game = new HostSession();
+            WriteSave(game, 0, 600, true);
+            var (output, log) = game.Run(Login +
+                "click MainWindow/AnchorTR/down/BTN-Skill; frames 3; click " + GiftBag + "btn_close; frames 3; " +
+                "click " + Row + "1/btn_buy; frames 3; show StrengthenWindow; show MainFrameTopWindow; frames 65; " +
+                "click " + Row + "2/btn_buy; frames 3; show MessageBox; click MessageBox/btn_close; frames 3; " +
+                "click " + Row + "1/btn_buy; frames 3; show TipsWindow");
+
+            Assert.Contains("old_desc \"磁铁：持续6秒\"", output);
+            Assert.Contains("num \"100\"", output);
+            Assert.Contains("lab_title \"金币不足\"", output);
+            Assert.Contains("lb_tip \"角色等级超过1级后开放\"", output);
+            Assert.Equal(1, Find(Saved(game, "Player_PropStrengthenDatasFlag"), "prop_id", 21006, "prop_lv"));
+            Assert.Equal(100, Find(Saved(game, "Player_ItemDatasFlag"), "id", 2, "num"));
+            Assert.DoesNotContain("not on screen", output);
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
+        public void ShopsBuyWithDiamondsAndRealMoneyComesBackUnpaid()
+        {
+            using HostSession game = new HostSession();
+            WriteSave(game, 100, 0, true);
+            var (output, log) = game.Run(Login +
+                // PurchaseWindow: a real-money gift pack on the gold tab, then energy drinks for diamonds on the prop tab
+                "click MainWindow/AnchorTR/up/BTN-Shop; frames 3; click " + AdRow + "0/btn_buy; frames 3; show MessageBox; " +
+                "click MessageBox/btn_sure2; click PurchaseWindow/AnchorBottom/btn_prop; frames 2; click " + AdRow + "1/btn_buy; frames 2; " +
+                "show RewardWindow; click RewardWindow/AnchorC/Center/Panel/BtnOk; click PurchaseWindow/AnchorCenter/BG/btn_back; frames 2; " +
+                // ShopWindow: a bag of gold for diamonds, a real-money diamond pack, then infinite stamina short of diamonds
+                "click MainFrameTopWindow/AnchorTL/gold/BTN-Add; frames 2; click " + ShopRow + "; frames 2; " +
+                "click RewardWindow/AnchorC/Center/Panel/BtnOk; frames 2; show MainFrameTopWindow; " +
+                "click MainFrameTopWindow/AnchorTL/fuhuo/BTN-Add; frames 2; click " + ShopRow + "; frames 3; show MessageBox; click MessageBox/btn_sure2; " +
+                "click MainFrameTopWindow/AnchorTL/tili/BTN-Add; frames 2; click " + GiftBag + "btn_close; frames 2; click " + ShopRow + "; frames 2; show MessageBox");
+
+            Assert.Contains("lab_text \"购买失败，请稍后再试\"", output);
+            Assert.Contains("name \"能量药水\"", output);
+            Assert.Contains("num \"10000\"", output);
+            Assert.Contains("num \"88\"", output);
+            Assert.Contains("lab_title \"钻石不足\"", output);
+            Assert.Contains("onPurchase(7, 1000, 五娃礼包", log);
+            Assert.Contains("onPurchase(3, 600, 一袋钻石", log);
+            JsonNode items = Saved(game, "Player_ItemDatasFlag");
+            Assert.Equal(88, Find(items, "id", 1, "num"));
+            Assert.Equal(10000, Find(items, "id", 2, "num"));
+            Assert.Equal(5, Find(items, "id", 21005, "num"));
+            Assert.Equal(0, Find(Saved(game, "Player_PlayerDatasFlag"), "id", 10005, "level"));
+            Assert.DoesNotContain("not on screen", output);
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
+        public void GiftBagsGrantTheNewPlayerGiftSellForMoneyUnpaidAndRunOnCloseWhenClosed()
+        {
+            using HostSession game = new HostSession();
+            WriteSave(game, 0, 0, false);
+            var (output, log) = game.Run(Login +
+                "show GiftBagWindow; click " + GiftBag + "BtnOk; frames 70; click BornWindow/AnchorCenter/Panel/mask; frames 3; " +
+                "click MainWindow/AnchorTR/up/BTN-SuperGift; frames 2; show GiftBagWindow; click " + GiftBag + "BtnOk; frames 3; " +
+                "show MessageBox; click MessageBox/btn_sure2; click " + GiftBag + "btn_close; frames 2; " +
+                "click MainFrameTopWindow/AnchorTL/tili/BTN-Add; frames 2; click " + GiftBag + "btn_close; frames 2; show ShopWindow");
+
+            Assert.Contains("lab_title \"新手礼包\"", output);
+            Assert.Contains("lab_title \"无限体力\"", output);
+            Assert.Contains("lab_text \"购买失败，请稍后再试\"", output);
+            Assert.Contains("title \"体力商城\"", output);
+            Assert.Contains("onPurchase(16, 600, 无限体力", log);
+            Assert.Equal(1, Find(Saved(game, "Player_PlayerDatasFlag"), "id", 10001, "level"));
+            Assert.Equal(2000, Find(Saved(game, "Player_ItemDatasFlag"), "id", 2, "num"));
+            Assert.Equal(0, (int)Saved(game, "Player_MainDataFlag")["tili_infinite"]);
+            Assert.DoesNotContain("not on screen", output);
+            Assert.DoesNotContain("Exception", log);
+        }
+    }
+}
