@@ -61,6 +61,8 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public float speed = 1f;
+        // 片段末尾的动画事件 (预制体带来): "状态:方法,状态:方法"
+        public string events;
         internal string m_state;
         internal float m_normalizedTime;
 
@@ -96,7 +98,19 @@ namespace UnityEngine
 
         public void Update(float deltaTime)
         {
-            if (m_state != null) m_normalizedTime += deltaTime * speed;
+            if (m_state == null) return;
+            float before = m_normalizedTime;
+            m_normalizedTime += deltaTime * speed;
+            if (events == null || before >= 1f || m_normalizedTime < 1f) return;
+            // 片段播完: 调用本物体各脚本上的事件方法
+            string state = m_state;
+            foreach (string pair in events.Split(','))
+            {
+                string[] parts = pair.Split(':');
+                if (parts[0].Trim() != state) continue;
+                foreach (Component c in m_gameObject.m_components.ToArray())
+                    if (c is MonoBehaviour && !c.m_destroyed) Engine.SendMessage((MonoBehaviour)c, parts[1].Trim());
+            }
         }
     }
 
