@@ -65,7 +65,7 @@ namespace UnityEngine
                             FieldInfo field = component.GetType().GetField(f.Name);
                             PropertyInfo property = field == null ? component.GetType().GetProperty(f.Name) : null;
                             Type t = field != null ? field.FieldType : property.PropertyType;
-                            object value = t == typeof(string) ? f.Value.GetString() : Convert.ChangeType(f.Value.ToString(), t, System.Globalization.CultureInfo.InvariantCulture);
+                            object value = Value(f.Value, t, target);
                             if (field != null) field.SetValue(component, value);
                             else property.SetValue(component, value);
                         }
@@ -82,6 +82,23 @@ namespace UnityEngine
                 if (t != null) return t;
             }
             throw new ArgumentException("unknown component type " + name);
+        }
+
+        // 字段值; 引用 (GameObject 或组件) 写成从组件所在节点起的子节点路径 ("" 为自身), 数组写成 JSON 数组
+        static object Value(JsonElement v, Type t, GameObject owner)
+        {
+            if (t.IsArray)
+            {
+                Array a = Array.CreateInstance(t.GetElementType(), v.GetArrayLength());
+                for (int i = 0; i < a.Length; i++) a.SetValue(Value(v[i], t.GetElementType(), owner), i);
+                return a;
+            }
+            if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+            {
+                GameObject go = v.GetString() == "" ? owner : owner.transform.Find(v.GetString()).gameObject;
+                return t == typeof(GameObject) ? go : (object)go.GetComponent(t);
+            }
+            return t == typeof(string) ? v.GetString() : Convert.ChangeType(v.ToString(), t, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public static AsyncOperation UnloadUnusedAssets()

@@ -1,0 +1,145 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Kupao.Tests
+{
+    // The game's server exchanges (getrank, sendrank, modifyname) against the server stand-in.
+    public class ServerTests : IDisposable
+    {
+        const string Enter = "frames 30; click LoginWindow/AnchorBottom/BTN-Login; frames 10; ";
+        const string Rank = "click MainWindow/AnchorTR/up/BTN-Rank; frames 60; ";
+
+        readonly GameServer server = new GameServer();
+        readonly string url;
+        readonly HttpClient http = new HttpClient();
+
+        public ServerTests()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            server.Start(port);
+            url = "http://127.0.0.1:" + port + "/";
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+            http.Dispose();
+        }
+
+        // Other players' scores, sent straight to the server.
+        async Task SendScores(params (string id, string name, int score)[] rows)
+        {
+            foreach (var r in rows)
+                await http.GetStringAsync(url + "sendrank?id=" + r.id + "&score=" + r.score + "&name=" + Uri.EscapeDataString(r.name) + "&image_id=1");
+        }
+
+        static readonly (string, string, int)[] Others =
+        {
+            ("a", "一号", 500), ("b", "二号", 100), ("c", "三号", 400), ("d", "四号", 200), ("e", "五号", 300),
+        };
+
+        static string[] Names(string output)
+        {
+            return Regex.Matches(output, "player_name \"(.*)\"").Select(m => m.Groups[1].Value).ToArray();
+        }
+
+        static string SavedString(HostSession game, string key)
+        {
+            using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.SaveFolder, "playerprefs.json")));
+            return doc.RootElement.GetProperty("strings").GetProperty(key).GetString();
+        }
+
+        [Fact]
+        public async Task RankWithoutBestScoreFetchesRanking()
+        {
+            await SendScores(Others);
+            using HostSession game = new HostSession { Server = url };
+            var (output, log) = game.Run(Enter + Rank + "show RankWindow");
+            Assert.Equal(new[] { "一号", "三号", "五号", "四号", "二号" }, Names(output));
+            Assert.Contains("rank_icon [ico-paim001]", output);
+            Assert.Contains("rank_label \"5\"", output);
+            Assert.Contains("LastRank \"未上榜\"", output);
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
+        public async Task RankWithBestScoreSendsItAndShowsOwnPlace()
+        {
+            await SendScores(Others);
+            using HostSession game = new HostSession { Server = url };
+            game.Run(Enter);
+            string prefs = Path.Combine(game.SaveFolder, "playerprefs.json");
+            File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\\\"LastKuapoHighScore\\\":0", "\\\"LastKuapoHighScore\\\":350"));
+
+            var (output, log) = game.Run(Enter + Rank + "show RankWindow");
+            Assert.Equal(new[] { "一号", "三号", "葫芦小侠", "五号", "四号", "二号" }, Names(output));
+            Assert.Contains("background [bg_pmdk003]", output);
+            Assert.Contains("LastRank \"3\"", output);
+            string ranking = await http.GetStringAsync(url + "getrank?id=a");
+            Assert.Contains("\"score\":350", ranking);
+            Assert.Contains("\\u846B\\u82A6\\u5C0F\\u4FA0", ranking); // 葫芦小侠, as the game sent it
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
+        public async Task RenameRefusesBadNamesThenRenamesThroughServer()
+        {
+            await SendScores(Others);
+            await SendScores((UnityEngine.SystemInfo.deviceUniqueIdentifier, "旧名", 50));
+            using HostSession game = new HostSession { Server = url };
+            var (output, log) = game.Run(Enter + Rank +
+                "click RankWindow/AnchorCenter/BTN-ChangeName; frames 3; " +
+                "type SetNameWindow/AnchorCenter/Input 大蛇精; click SetNameWindow/AnchorCenter/BtnOk; frames 3; show MessageBox; click MessageBox/btn_sure2; frames 2; " +
+                "type SetNameWindow/AnchorCenter/Input 一二三四五六七八九; click SetNameWindow/AnchorCenter/BtnOk; frames 3; show MessageBox; click MessageBox/btn_sure2; frames 2; " +
+                "click SetNameWindow/AnchorCenter/BtnRandomName; frames 2; show SetNameWindow; " +
+                "type SetNameWindow/AnchorCenter/Input 小明; click SetNameWindow/AnchorCenter/BtnOk; frames 60; show MessageBox; " +
+                "click MessageBox/btn_sure2; frames 3; show MainFrameTopWindow");
+            int banned = output.IndexOf("昵称包含敏感词汇");
+            int tooLong = output.IndexOf("昵称字数过多");
+            Assert.True(banned >= 0 && tooLong > banned);
+            string random = Regex.Match(output.Substring(tooLong), "SetNameWindow\\n(?:.*\\n)*?      Label \"(.*)\"").Groups[1].Value;
+            Assert.NotEqual("", random);
+            Assert.NotEqual("一二三四五六七八九", random);
+            Assert.Contains("修改昵称成功", output);
+            Assert.Contains("Name \"小明\"", output.Substring(output.LastIndexOf("MainFrameTopWindow")));
+            Assert.Contains("\"name\":\"\\u5C0F\\u660E\"", SavedString(game, "Player_MainDataFlag"));
+            Assert.Contains("\\u5C0F\\u660E", await http.GetStringAsync(url + "getrank?id=a")); // the server stored it
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
+        public void RenameWhileUnrankedStaysLocal()
+        {
+            using HostSession game = new HostSession { Server = url };
+            var (output, log) = game.Run(Enter + Rank +
+                "click RankWindow/AnchorCenter/BTN-ChangeName; frames 3; " +
+                "type SetNameWindow/AnchorCenter/Input 小明; click SetNameWindow/AnchorCenter/BtnOk; frames 3; show MessageBox");
+            Assert.Contains("修改昵称成功", output);
+            Assert.Contains("\"name\":\"\\u5C0F\\u660E\"", SavedString(game, "Player_MainDataFlag"));
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
+        public void NoServerClosesBusyOverlayAndGoesOn()
+        {
+            using HostSession game = new HostSession(); // nothing listens on its address
+            var (output, log) = game.Run(Enter + Rank + "show BusyWindow; " + Rank + "show");
+            Assert.Equal(2, Regex.Matches(log, "http .*getrank.* failed").Count);
+            Assert.DoesNotContain("BusyWindow", output);
+            Assert.DoesNotContain("RankWindow", output);
+            Assert.Contains("MainWindow", output);
+            Assert.DoesNotContain("Exception", log);
+        }
+    }
+}
