@@ -100,12 +100,13 @@ namespace Kupao.Tests
         public void GiftBagsGrantTheNewPlayerGiftSellForMoneyUnpaidAndRunOnCloseWhenClosed()
         {
             using HostSession game = new HostSession();
-            WriteSave(game, 0, 0, false);
+            WriteSave(game, 10, 0, false);
             var (output, log) = game.Run(Login +
                 "show GiftBagWindow; click " + GiftBag + "BtnOk; frames 70; click BornWindow/AnchorCenter/Panel/mask; frames 3; " +
                 "click MainWindow/AnchorTR/up/BTN-SuperGift; frames 2; show GiftBagWindow; click " + GiftBag + "BtnOk; frames 3; " +
                 "show MessageBox; click MessageBox/btn_sure2; click " + GiftBag + "btn_close; frames 2; " +
-                "click MainFrameTopWindow/AnchorTL/tili/BTN-Add; frames 2; click " + GiftBag + "btn_close; frames 2; show ShopWindow");
+                "click MainFrameTopWindow/AnchorTL/tili/BTN-Add; frames 2; click " + GiftBag + "btn_close; frames 2; show ShopWindow; " +
+                "click ShopWindow/AnchorCenter/BG/btn_close; frames 2; click MainWindow/AnchorTR/up/BTN-CharacterGift; frames 2; click " + GiftBag + "BtnOk; frames 3");
 
             Assert.Contains("lab_title \"新手礼包\"", output);
             Assert.Contains("lab_title \"无限体力\"", output);
@@ -115,6 +116,8 @@ namespace Kupao.Tests
             Assert.Equal(1, Find(Saved(game, "Player_PlayerDatasFlag"), "id", 10001, "level"));
             Assert.Equal(2000, Find(Saved(game, "Player_ItemDatasFlag"), "id", 2, "num"));
             Assert.Equal(0, (int)Saved(game, "Player_MainDataFlag")["tili_infinite"]);
+            Assert.Equal(1, Find(Saved(game, "Player_PlayerDatasFlag"), "id", 10005, "level"));   // 五娃礼包 for 10 diamonds
+            Assert.Equal(0, Find(Saved(game, "Player_ItemDatasFlag"), "id", 1, "num"));
             Assert.DoesNotContain("not on screen", output);
             Assert.DoesNotContain("Exception", log);
         }
