@@ -1179,7 +1179,7 @@ public class MainWindow : SingletonWindow<MainWindow>
         }
     }
 
-    private void OnClickLevelStart()
+    public void OnClickLevelStart()
     {
         OnClickLevelStart(null);
     }

@@ -392,7 +392,7 @@ public class MapWindow : SingletonWindow<MapWindow>
         RefleshDetail();
     }
 
-    void OnClickDungeon1001001()
+    public void OnClickDungeon1001001()
     {
         OnClickDungeon(dungeon.transform.GetChild(0).GetChild(0).gameObject);
     }
@@ -419,7 +419,7 @@ public class MapWindow : SingletonWindow<MapWindow>
         LevelDetail.SetActive(false);
     }
 
-    void OnClickGuidePlay()
+    public void OnClickGuidePlay()
     {
         OnClickPlay(null);
     }
