@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -69,6 +71,51 @@ namespace Kupao.Tests
         }
 
         [Fact]
+        public void RewardsQueuedAreShownOneAfterAnotherAndSurplusFragmentsAreExchanged()
+        {
+            using HostSession game = new HostSession();
+            // a player past the guide owning 大娃 and 五娃, with 100 diamonds and 24 stars, three star tiers claimed
+            var subs = new List<object>();
+            foreach (int id in new[] { 1001001, 1001002, 1001003, 1001004, 1001005, 1001006, 1002001, 1002002 })
+                subs.Add(new { dung_id = id, dung_st = 3 });
+            var strings = new Dictionary<string, string>
+            {
+                ["Player_GuideDataFlag"] = "{\"guide_id\":1300}",
+                ["Player_PlayerDatasFlag"] = "[{\"id\":10001,\"level\":1},{\"id\":10005,\"level\":1}]",
+                ["Player_ItemDatasFlag"] = "[{\"id\":1,\"num\":100}]",
+                ["Player_DungeonDataFlag"] = "{\"cur\":1002003,\"Cur_StarReward_Lv\":3}",
+                ["Player_DungeonSubDatasFlag"] = JsonSerializer.Serialize(subs),
+            };
+            Directory.CreateDirectory(game.SaveFolder);
+            File.WriteAllText(Path.Combine(game.SaveFolder, "playerprefs.json"), JsonSerializer.Serialize(new { strings }));
+            const string Buy = "click PurchaseWindow/AnchorCenter/SCV_Items/PurchaseAdItem1/btn_buy; frames 2";
+            const string Ok = "click RewardWindow/AnchorC/Center/Panel/BtnOk; frames 2; show RewardWindow";
+
+            var (output, log) = game.Run("frames 30; click LoginWindow/AnchorBottom/BTN-Login; frames 10"
+                // energy drinks bought twice: the second reward waits for the first to close
+                + "; click MainWindow/AnchorTR/up/BTN-Shop; frames 3; click PurchaseWindow/AnchorBottom/btn_prop; frames 2"
+                + "; " + Buy + "; " + Buy + "; show RewardWindow; " + Ok + "; " + Ok
+                + "; click PurchaseWindow/AnchorCenter/BG/btn_back; frames 2");
+            Assert.Equal(2, Count(output, "name \"能量药水\"\n          num \"5\""));
+            Assert.Contains("\"id\\\":21005,\\\"num\\\":10", Prefs(game));
+            Assert.DoesNotContain("Exception", log);
+
+            // the fourth star tier gives 五娃's fragments, owned already: they turn into gold
+            (output, log) = game.Run("frames 30; click LoginWindow/AnchorBottom/BTN-Login; frames 10"
+                + "; click MainWindow/AnchorBR/BTN-LevelStart; frames 10; click MapWindow/AnchorBR/panel/btn_star; frames 3"
+                + "; click StarRewardWindow/AnchorCenter/Btn_sure; frames 3; show RewardWindow; show FragmentExchangeWindow"
+                + "; click RewardWindow/AnchorC/Center/Panel/BtnOk; click FragmentExchangeWindow/AnchorC/Center/BtnOk; frames 2"
+                + "; show FragmentExchangeWindow; show MainFrameTopWindow");
+            Assert.Contains("name \"五娃碎片\"\n          num \"10\"", output);
+            Assert.Contains("tip \"碎片已集齐，多余的碎片已转换成金币\"", output);
+            Assert.Contains("Item\n        num \"1000\"", output);
+            Assert.Equal(1, Count(output, "FragmentExchangeWindow"));
+            Assert.Contains("num \"1000\"", output.Substring(output.IndexOf("MainFrameTopWindow")));
+            Assert.Contains("\"id\\\":22105,\\\"num\\\":0", Prefs(game));
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
         public void GuideStepsInvokeTheirTargetsOnTheirWindows()
         {
             using HostSession game = new HostSession();
@@ -82,8 +129,9 @@ namespace Kupao.Tests
             // the cursor's target opened the map, whose own step follows
             Assert.Contains("MapWindow\n", output);
             Assert.Contains("点击第一关，看看关卡目标。", output);
-            Assert.Contains("点击「开始」，进入关卡吧！", output);
+            // the last step's target showed the first level's detail and the guide is over
             Assert.Contains("levelname \"葫芦山第1关\"", output);
+            Assert.Equal(3, Count(output, "GuideWindow\n"));
             Assert.Contains("guide_id\\\":1300", Prefs(game));
             Assert.DoesNotContain("Exception", log);
         }

@@ -419,7 +419,7 @@ public class MapWindow : SingletonWindow<MapWindow>
         LevelDetail.SetActive(false);
     }
 
-    public void OnClickGuidePlay()
+    void OnClickGuidePlay()
     {
         OnClickPlay(null);
     }
