@@ -1,0 +1,248 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Kupao.Tests
+{
+    // The game booted once in this process on the engine stand-in, with the server stand-in on a loopback port.
+    // Engine and game statics live for the whole process: every in-process test is in this one collection.
+    public sealed class InProcessGame : IDisposable
+    {
+        public const float Step = 1f / 30f;
+
+        public readonly StringWriter Log = new StringWriter();
+        public readonly GameServer Server = new GameServer();
+        public readonly string ServerUrl;
+        readonly string m_save = Path.Combine(Path.GetTempPath(), "kupao-run-" + Guid.NewGuid().ToString("N"));
+
+        public InProcessGame()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Server.Start(port);
+            ServerUrl = "http://127.0.0.1:" + port + "/";
+            Environment.SetEnvironmentVariable("KUPAO_SERVER", ServerUrl);
+
+            Console.SetError(TextWriter.Synchronized(Log));
+            Application.dataPath = Path.Combine(AppContext.BaseDirectory, "Assets");
+            Application.persistentDataPath = m_save;
+            Directory.CreateDirectory(m_save);
+
+            // The run scenes' objects exist once their scene is loaded, before the game hears of it.
+            Singleton<SceneMgr>.Instance.on_scene_loaded_event += scene =>
+            {
+                if (scene == "kupao" || scene == "task")
+                    RunScene.Build();
+            };
+            new GameObject("Framework").AddComponent<Framework>();
+            Until(() => Find("LoginWindow/AnchorBottom/BTN-Login") != null, "login screen");
+            RunScene.DressPrefabs();
+            Click("LoginWindow/AnchorBottom/BTN-Login");
+            Until(() => SingletonWindow<MainWindow>.Instance != null && SingletonWindow<MainWindow>.Instance.IsOpened, "main screen");
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                Engine.Frame(Step);
+        }
+
+        // Runs frames until the condition holds (server replies come on other threads: a wall-clock limit).
+        public void Until(Func<bool> condition, string what, double seconds = 60)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.Elapsed.TotalSeconds > seconds)
+                    throw new TimeoutException("waited for " + what + "\n" + Tail());
+                Engine.Frame(Step);
+            }
+        }
+
+        public string Tail()
+        {
+            string log = Log.ToString();
+            return log.Length > 6000 ? log.Substring(log.Length - 6000) : log;
+        }
+
+        // A window's object by bundle name and path, when it is on screen.
+        public static GameObject Find(string path)
+        {
+            string[] parts = path.Split('/', 2);
+            GameObject gui = GameObject.Find("GUI");
+            foreach (Transform layer in Children(gui.transform))
+                foreach (Transform window in Children(layer))
+                {
+                    if (window.name != parts[0] || !window.gameObject.activeInHierarchy)
+                        continue;
+                    Transform target = parts.Length > 1 ? window.Find(parts[1]) : window;
+                    if (target != null && target.gameObject.activeInHierarchy)
+                        return target.gameObject;
+                }
+            return null;
+        }
+
+        static System.Collections.Generic.IEnumerable<Transform> Children(Transform t)
+        {
+            for (int i = 0; i < t.childCount; i++)
+                yield return t.GetChild(i);
+        }
+
+        public void Click(string path)
+        {
+            GameObject go = Find(path);
+            Assert.True(go != null, "not on screen: " + path + "\n" + Tail());
+            UICamera.Notify(go, "OnClick", null);
+        }
+
+        public string Label(string path)
+        {
+            GameObject go = Find(path);
+            Assert.True(go != null, "not on screen: " + path);
+            return go.GetComponent<UILabel>().text;
+        }
+
+        public void Dispose()
+        {
+            Server.Stop();
+            try { Directory.Delete(m_save, true); } catch (IOException) { }
+        }
+    }
+
+    [CollectionDefinition("InProcess")]
+    public class InProcessCollection : ICollectionFixture<InProcessGame> { }
+
+    [Collection("InProcess")]
+    public class RunTests
+    {
+        readonly InProcessGame game;
+        readonly ITestOutputHelper output;
+
+        public RunTests(InProcessGame game, ITestOutputHelper output)
+        {
+            this.game = game;
+            this.output = output;
+        }
+
+        [Fact]
+        public async Task EndlessRun()
+        {
+            int logStart = game.Log.ToString().Length;
+            int gold = GameData.gold;
+            // BTN-WuJingStart opens the endless run's shop once the levels are far enough
+            SingletonWindow<KupaoShopWindow>.Instance.Open();
+            game.Click("KupaoShopWindow/AnchorBottom/btn_start");
+
+            // the intro plays, then the HUD opens and the player runs under the God buff
+            game.Until(() => UnityEngine.Object.FindObjectOfType<AppearTitles>() != null, "intro");
+            game.Until(() => InProcessGame.Find("HUDWindow") != null, "HUD after the intro");
+            Player player = Player.Instance;
+            Assert.True(player.HasBuffs(Buff.Types.God));
+            game.Until(() => UnityEngine.Object.FindObjectOfType<AppearTitles>() == null, "intro gone");
+
+            // swipes: left changes lane, up jumps, down rolls
+            Engine.PressKey(KeyCode.LeftArrow);
+            game.Frames(20);
+            Assert.Equal(-4f, player.cachedTr.position.x, 1);
+            Engine.PressKey(KeyCode.UpArrow);
+            game.Frames(10);
+            Assert.True(player.isJump && player.cachedTr.position.y > 2f, "jumping");
+            game.Until(() => !player.isJump, "landing");
+            Engine.PressKey(KeyCode.DownArrow);
+            game.Frames(2);
+            Assert.True(player.isRoll, "rolling");
+            game.Until(() => !player.isRoll, "roll end");
+            Assert.Equal(1, Singleton<KupaoData>.Instance.numJumps);
+            Assert.Equal(1, Singleton<KupaoData>.Instance.numRolls);
+
+            // the God buff shows on the HUD, then expires
+            game.Until(() => !player.HasBuffs(Buff.Types.God), "God buff expiry", 10);
+
+            // the left lane's coins are picked up as the player runs into them
+            game.Until(() => Singleton<KupaoData>.Instance.GetTotalCoins() > 0, "coins");
+            game.Frames(1);
+            Assert.Equal(Singleton<KupaoData>.Instance.GetTotalCoins().ToString(), game.Label("HUDWindow/Panel_TopRight/lab_gold"));
+
+            // pause stops the run, resume counts down and goes on
+            game.Click("HUDWindow/Panel_BottomLeft/btn_pause");
+            game.Frames(1);
+            Assert.Equal(0f, Time.timeScale);
+            float z = player.cachedTr.position.z;
+            game.Frames(30);
+            Assert.Equal(z, player.cachedTr.position.z);
+            game.Click("HUDWindow/Panel_Center/PauseDialog/btn_resume");
+            Assert.NotNull(InProcessGame.Find("HUDWindow/Panel_Center/ReadyDialog"));
+            game.Until(() => Time.timeScale == 1f, "resume", 10);
+            game.Frames(5);
+            Assert.True(player.cachedTr.position.z > z);
+
+            // the fences of the left lane wear the life down: death offers a revive, paid here
+            game.Until(() => InProcessGame.Find("HUDWindow/Panel_Center/ReviveDialog") != null, "revive offer");
+            Assert.True(player.isDead);
+            AndroidJavaObject.AnswerPaid = true;
+            try
+            {
+                game.Click("HUDWindow/Panel_Center/ReviveDialog/btn_tehui");
+                game.Until(() => InProcessGame.Find("HUDWindow/Panel_Center/ReviveDialog") == null, "revive");
+            }
+            finally
+            {
+                AndroidJavaObject.AnswerPaid = false;
+            }
+            game.Until(() => Player.Instance != null && Player.Instance != player, "revived player");
+            player = Player.Instance;
+            Assert.False(player.isDead);
+
+            // dying again, the offer runs out and the exit leads to the result
+            game.Until(() => InProcessGame.Find("HUDWindow/Panel_Center/ReviveDialog/btn_exit") != null, "revive exit");
+            int score = Singleton<KupaoData>.Instance.GetTotalScore();
+            int coins = Singleton<KupaoData>.Instance.GetTotalCoins();
+            game.Click("HUDWindow/Panel_Center/ReviveDialog/btn_exit");
+            game.Until(() => InProcessGame.Find("KupaoResultWindow") != null, "result window");
+            Assert.Equal(gold + coins, GameData.gold);
+
+            // the first chest opens free; its prize comes after the score
+            string chest = "KupaoResultWindow/AnchorCenter/RewardPanel/ItemList/box_item_1/box_close";
+            game.Until(() => InProcessGame.Find(chest) != null && InProcessGame.Find(chest).GetComponent<BoxCollider>().enabled, "chests");
+            int diamonds = GameData.diamond;
+            game.Click(chest);
+            Assert.Equal(1, SingletonWindow<KupaoResultWindow>.Instance.ClickTime);
+            Assert.Equal(diamonds - ConfigConstantDataMgr.GetInt("box_cost_1"), GameData.diamond);
+
+            // the summary shows the score and the coins; the new best is kept and sent to the server
+            game.Until(() => InProcessGame.Find("KupaoResultWindow/AnchorCenter/RewardPanel/Panel/btn_left") != null, "chest opened");
+            game.Click("KupaoResultWindow/AnchorCenter/RewardPanel/Panel/btn_left");
+            game.Until(() => InProcessGame.Find("RewardWindow") != null, "chest prize");
+            string summary = "KupaoResultWindow/AnchorTop/Background/SCV_Items/ResultPanel/";
+            Assert.Equal(score.ToString(), game.Label(summary + "Panel/LB_Score"));
+            Assert.Equal(coins.ToString(), game.Label(summary + "LB_GoldNum"));
+            Assert.Equal(score, GameData.resultData.LastKuapoHighScore);
+            game.Click("RewardWindow/AnchorC/Center/Panel/BtnOk");
+            game.Until(() => GameData.globalData.lastRank > 0, "rank from the server");
+            string saved = File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerprefs.json"));
+            Assert.Contains("\"LastKuapoHighScore\":" + score, saved.Replace("\\\"", "\""));
+            using (HttpClient http = new HttpClient())
+            {
+                string rank = await http.GetStringAsync(game.ServerUrl + "getrank?id=" + SystemInfo.deviceUniqueIdentifier);
+                Assert.Contains("\"rank\":1", rank);
+            }
+
+            // Back returns to the main screen
+            game.Until(() => InProcessGame.Find("KupaoResultWindow/AnchorTop/Background/SCV_Items/BTN_Back") != null, "Back");
+            game.Click("KupaoResultWindow/AnchorTop/Background/SCV_Items/BTN_Back");
+            game.Frames(2);
+            Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
+            Assert.Equal("main", Singleton<SceneMgr>.Instance.CurrentSceneName);
+            output.WriteLine(game.Tail());
+        }
+    }
+}
