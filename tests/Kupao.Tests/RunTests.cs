@@ -48,6 +48,10 @@ namespace Kupao.Tests
             RunScene.DressPrefabs();
             Click("LoginWindow/AnchorBottom/BTN-Login");
             Until(() => SingletonWindow<MainWindow>.Instance != null && SingletonWindow<MainWindow>.Instance.IsOpened, "main screen");
+            // the new player's gift bag gives the first character
+            Until(() => Find("GiftBagWindow/AnchorCenter/Panel/BtnOk") != null, "new player's gift");
+            Click("GiftBagWindow/AnchorCenter/Panel/BtnOk");
+            Until(() => { if (Find("BornWindow") != null) Click("BornWindow/AnchorCenter/Panel/mask"); return Find("BornWindow") == null && Find("MainWindow") != null; }, "new character shown");
         }
 
         public void Frames(int count)
@@ -66,6 +70,13 @@ namespace Kupao.Tests
                     throw new TimeoutException("waited for " + what + "\n" + Tail());
                 Engine.Frame(Step);
             }
+        }
+
+        // The log since a mark holds no exception.
+        public void AssertNoException(int mark)
+        {
+            string log = Log.ToString().Substring(mark);
+            Assert.False(log.Contains("Exception"), log);
         }
 
         public string Tail()
@@ -134,9 +145,84 @@ namespace Kupao.Tests
         }
 
         [Fact]
+        public void LevelRun()
+        {
+            int gold = GameData.gold;
+            // the map opens on the first level's detail, as it does coming back from a result
+            MapWindow.curDungeonId = 1001001;
+            MapWindow.openWithDetail = true;
+            game.Click("MainWindow/AnchorBR/BTN-LevelStart");
+            int mark = game.Log.ToString().Length;
+            game.Click("MapWindow/AnchorCenter/LevelDetail/Bg/BTN-Play");
+            game.Until(() => InProcessGame.Find("HUDWindow") != null, "HUD after the intro");
+            KupaoModeTask mode = Module<KupaoModeMgr>.Instance.To<KupaoModeTask>();
+            Assert.Equal(1001001, mode.dungeonData.id);
+            Assert.Equal(mode.dungeonData.BaseSpeed, Player.Instance.speed);
+
+            // the centre lane's fruit and the distance reach the first star before the life runs out
+            game.Until(() => mode.numStars == 1, "first star", 120);
+            game.Until(() => InProcessGame.Find("HUDWindow/Panel_Center/ReviveDialog/btn_exit") != null, "death", 120);
+            int score = Singleton<KupaoData>.Instance.GetTotalScore();
+            int coins = Singleton<KupaoData>.Instance.GetTotalCoins();
+            game.Click("HUDWindow/Panel_Center/ReviveDialog/btn_exit");
+
+            // the level result: one star, the chests' countdown runs out, the summary shows the score and coins
+            game.Until(() => InProcessGame.Find("LevelResultWindow") != null, "level result");
+            Assert.Equal(1, SingletonWindow<LevelResultWindow>.Instance.CurDungeonStar);
+            Assert.Equal(gold + coins, GameData.gold);
+            game.Until(() => InProcessGame.Find("LevelResultWindow/AnchorTop/ResultPanel") != null, "summary", 30);
+            game.Until(() => InProcessGame.Find("RewardWindow") != null, "first pass reward", 30);
+            Assert.Equal(score.ToString(), game.Label("LevelResultWindow/AnchorTop/ResultPanel/LB_Score"));
+            Assert.Equal(coins.ToString(), game.Label("LevelResultWindow/AnchorTop/ResultPanel/LB_GoldNum"));
+            GameObject stars = InProcessGame.Find("LevelResultWindow/AnchorTop/Background/pass_star");
+            Assert.Equal("ICO-star001", stars.transform.Find("star_1").GetComponent<UISprite>().spriteName);
+            Assert.Equal("ICO-star002", stars.transform.Find("star_2").GetComponent<UISprite>().spriteName);
+
+            // the star is kept, with the first pass reward
+            Assert.Equal(1, GameData.GetDungeonStar(1001001));
+            string saved = File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerprefs.json")).Replace("\\\"", "\"");
+            Assert.Contains("{\"dung_id\":1001001,\"dung_st\":1}", saved);
+            Assert.Equal(gold + coins + 200, GameData.gold);
+            game.Click("RewardWindow/AnchorC/Center/Panel/BtnOk");
+
+            // Back returns to the main screen
+            game.Until(() => InProcessGame.Find("LevelResultWindow/AnchorTop/Background/BTN_Back") != null, "Back");
+            game.Click("LevelResultWindow/AnchorTop/Background/BTN_Back");
+            game.Frames(2);
+            Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
+            Assert.Equal("main", Singleton<SceneMgr>.Instance.CurrentSceneName);
+            game.AssertNoException(mark);
+        }
+
+        [Fact]
+        public void RunQuitFromPause()
+        {
+            int mark = game.Log.ToString().Length;
+            int gold = GameData.gold;
+            int best = GameData.resultData.LastKuapoHighScore;
+            SingletonWindow<KupaoShopWindow>.Instance.Open();
+            game.Click("KupaoShopWindow/AnchorBottom/btn_start");
+            game.Until(() => InProcessGame.Find("HUDWindow") != null, "HUD after the intro");
+
+            // quitting asks first; its cancel side leaves the run for the main screen, nothing counted
+            game.Click("HUDWindow/Panel_BottomLeft/btn_pause");
+            game.Click("HUDWindow/Panel_Center/PauseDialog/btn_quit");
+            game.Click("MessageBox/btn_cancel");
+            game.Frames(2);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
+            Assert.Equal("main", Singleton<SceneMgr>.Instance.CurrentSceneName);
+            game.AssertNoException(mark);
+            Assert.Null(SingletonWindow<HUDWindow>.Instance);
+            Assert.Equal(gold, GameData.gold);
+            Assert.Equal(best, GameData.resultData.LastKuapoHighScore);
+            game.AssertNoException(mark);
+        }
+
+        [Fact]
         public async Task EndlessRun()
         {
-            int logStart = game.Log.ToString().Length;
+            int mark = game.Log.ToString().Length;
             int gold = GameData.gold;
             // BTN-WuJingStart opens the endless run's shop once the levels are far enough
             SingletonWindow<KupaoShopWindow>.Instance.Open();
@@ -242,7 +328,7 @@ namespace Kupao.Tests
             game.Frames(2);
             Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
             Assert.Equal("main", Singleton<SceneMgr>.Instance.CurrentSceneName);
-            output.WriteLine(game.Tail());
+            game.AssertNoException(mark);
         }
     }
 }
