@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text.Json;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
@@ -228,11 +229,13 @@ namespace Kupao.Tests
             SingletonWindow<KupaoShopWindow>.Instance.Open();
             game.Click("KupaoShopWindow/AnchorBottom/btn_start");
 
-            // the intro plays, then the HUD opens and the player runs under the God buff
+            // the intro plays, then the HUD opens and the player runs under the God buff, shown on the HUD
             game.Until(() => UnityEngine.Object.FindObjectOfType<AppearTitles>() != null, "intro");
             game.Until(() => InProcessGame.Find("HUDWindow") != null, "HUD after the intro");
             Player player = Player.Instance;
+            string buff = "HUDWindow/Panel_TopLeft/BuffStatus/buff1";
             Assert.True(player.HasBuffs(Buff.Types.God));
+            Assert.Equal("buff_god", InProcessGame.Find(buff + "/spr_icon").GetComponent<UISprite>().spriteName);
             game.Until(() => UnityEngine.Object.FindObjectOfType<AppearTitles>() == null, "intro gone");
 
             // swipes: left changes lane, up jumps, down rolls
@@ -250,8 +253,9 @@ namespace Kupao.Tests
             Assert.Equal(1, Singleton<KupaoData>.Instance.numJumps);
             Assert.Equal(1, Singleton<KupaoData>.Instance.numRolls);
 
-            // the God buff shows on the HUD, then expires
+            // the God buff expires and leaves the HUD
             game.Until(() => !player.HasBuffs(Buff.Types.God), "God buff expiry", 10);
+            Assert.Null(InProcessGame.Find(buff));
 
             // the left lane's coins are picked up as the player runs into them
             game.Until(() => Singleton<KupaoData>.Instance.GetTotalCoins() > 0, "coins");
@@ -329,6 +333,30 @@ namespace Kupao.Tests
             Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
             Assert.Equal("main", Singleton<SceneMgr>.Instance.CurrentSceneName);
             game.AssertNoException(mark);
+        }
+    }
+
+    // The host has no run scenes: entering a run logs the missing scene objects and the player goes on running.
+    public class RunHostTests
+    {
+        [Fact]
+        public void HostEnteringARunLogsTheMissingSceneObjectsAndGoesOn()
+        {
+            using HostSession game = new HostSession();
+            // a player with the first character, past the third level, so the endless run is open
+            var strings = new System.Collections.Generic.Dictionary<string, string>
+            {
+                ["Player_PlayerDatasFlag"] = JsonSerializer.Serialize(new[] { new { id = 10001, level = 1 } }),
+                ["Player_MainDataFlag"] = JsonSerializer.Serialize(new { tili = 30, curPlayerId = 10001 }),
+                ["Player_DungeonDataFlag"] = JsonSerializer.Serialize(new { cur = 1001004 }),
+                ["Player_DungeonSubDatasFlag"] = JsonSerializer.Serialize(new[] { new { dung_id = 1001001, dung_st = 3 }, new { dung_id = 1001002, dung_st = 3 }, new { dung_id = 1001003, dung_st = 1 } }),
+            };
+            Directory.CreateDirectory(game.SaveFolder);
+            File.WriteAllText(Path.Combine(game.SaveFolder, "playerprefs.json"), JsonSerializer.Serialize(new { ints = new { }, floats = new { }, strings }));
+            var (output, log) = game.Run("frames 30; click LoginWindow/AnchorBottom/BTN-Login; frames 10; " +
+                "click MainWindow/AnchorBL/BTN-WuJingStart; frames 3; click KupaoShopWindow/AnchorBottom/btn_start; frames 90; show LoadingWindow");
+            Assert.True(log.Contains("Error: Scene kupao is missing its objects"), output + log);
+            Assert.Contains("LoadingWindow", output);
         }
     }
 }
