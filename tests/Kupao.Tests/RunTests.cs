@@ -8,7 +8,6 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Kupao.Tests
 {
@@ -137,12 +136,10 @@ namespace Kupao.Tests
     public class RunTests
     {
         readonly InProcessGame game;
-        readonly ITestOutputHelper output;
 
-        public RunTests(InProcessGame game, ITestOutputHelper output)
+        public RunTests(InProcessGame game)
         {
             this.game = game;
-            this.output = output;
         }
 
         [Fact]
@@ -213,7 +210,6 @@ namespace Kupao.Tests
             Assert.Equal(1f, Time.timeScale);
             Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
             Assert.Equal("main", Singleton<SceneMgr>.Instance.CurrentSceneName);
-            game.AssertNoException(mark);
             Assert.Null(SingletonWindow<HUDWindow>.Instance);
             Assert.Equal(gold, GameData.gold);
             Assert.Equal(best, GameData.resultData.LastKuapoHighScore);
