@@ -351,7 +351,8 @@ namespace Kupao.Tests
             File.WriteAllText(Path.Combine(game.SaveFolder, "playerprefs.json"), JsonSerializer.Serialize(new { ints = new { }, floats = new { }, strings }));
             var (output, log) = game.Run("frames 30; click LoginWindow/AnchorBottom/BTN-Login; frames 10; " +
                 "click MainWindow/AnchorBL/BTN-WuJingStart; frames 3; click KupaoShopWindow/AnchorBottom/btn_start; frames 90; show LoadingWindow");
-            Assert.True(log.Contains("Error: Scene kupao is missing its objects"), output + log);
+            // the first scene object the run asks for (the CameraController) is missing: the exception is logged
+            Assert.True(log.Contains("NullReferenceException: Object reference not set to an instance of an object. (at KupaoModeInfinite.OnAppearTitles()"), output + log);
             Assert.Contains("LoadingWindow", output);
         }
     }

@@ -58,10 +58,6 @@ public class GameState_Kupao : GameState
         if (scene_name.Equals(sceneName))
         {
             Singleton<SceneMgr>.Instance.on_scene_loaded_event -= OnSceneLoaded;
-            if (LayerDefine.Instance == null || CameraController.Instance == null || TerrainController.Instance == null)
-            {
-                Logger.Error("Scene {0} is missing its objects (LayerDefine, CameraController, TerrainController...)", scene_name);
-            }
             InputController.Instance.EnableTouchInput(true);
             Module<KupaoModeMgr>.Instance.KupaoMode.Start();
             if (Module<KupaoModeMgr>.Instance.infiniteMode)
