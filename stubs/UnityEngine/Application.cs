@@ -30,7 +30,6 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
 
         internal static string s_loadedLevelName = "";
-        public static string loadedLevelName { get { return s_loadedLevelName; } }
 
         // 当前帧结束时切换场景
         public static void LoadLevel(string name) { Engine.RequestLoad(name, null); }

@@ -18,26 +18,13 @@ namespace UnityEngine
         static readonly List<KeyValuePair<string, AsyncOperation>> s_asyncLoads = new List<KeyValuePair<string, AsyncOperation>>();
         static readonly List<string> s_loads = new List<string>();
         static readonly HashSet<KeyCode> s_pressed = new HashSet<KeyCode>();
-        static bool s_mouseDown;
         static readonly Dictionary<(Type, string), MethodInfo> s_messages = new Dictionary<(Type, string), MethodInfo>();
 
         // Application.Quit() 被调用过
         public static bool QuitRequested { get; set; }
 
-        // 场景的根物体 (含常驻的, 不含资源), 按创建顺序
-        public static GameObject[] Roots()
-        {
-            return s_roots.FindAll(g => !g.m_destroyed).ToArray();
-        }
-
         // 按键在下一帧按下, 再下一帧松开
         public static void PressKey(KeyCode key) { s_pressed.Add(key); }
-
-        public static void SetMouse(Vector3 position, bool buttonDown)
-        {
-            Input.s_mousePosition = position;
-            s_mouseDown = buttonDown;
-        }
 
         // 按 Unity 的顺序运行一帧
         public static void Frame(float deltaTime)
@@ -50,7 +37,6 @@ namespace UnityEngine
 
             Input.s_prevHeld = Input.s_held;
             Input.s_held = new HashSet<KeyCode>(s_pressed);
-            if (s_mouseDown) Input.s_held.Add(KeyCode.Mouse0);
             s_pressed.Clear();
 
             Action[] messages = s_javaMessages.ToArray();

@@ -25,28 +25,16 @@ namespace UnityEngine
     {
         internal static HashSet<KeyCode> s_held = new HashSet<KeyCode>();
         internal static HashSet<KeyCode> s_prevHeld = new HashSet<KeyCode>();
-        internal static Vector3 s_mousePosition;
 
-        public static Vector3 mousePosition { get { return s_mousePosition; } }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
         // 手机平放时的重力方向
         public static Vector3 acceleration { get { return new Vector3(0f, 0f, -1f); } }
         public static bool multiTouchEnabled { get; set; }
         public static bool anyKey { get { return s_held.Count > 0; } }
-        public static bool anyKeyDown
-        {
-            get
-            {
-                foreach (KeyCode k in s_held) if (!s_prevHeld.Contains(k)) return true;
-                return false;
-            }
-        }
 
         public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_held.Contains(key) && !s_prevHeld.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !s_held.Contains(key) && s_prevHeld.Contains(key); }
 
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
     }
 }

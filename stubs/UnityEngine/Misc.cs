@@ -196,7 +196,6 @@ namespace UnityEngine
         public Collider collider { get { return m_collider; } }
         public Transform transform { get { return m_collider == null ? null : m_collider.transform; } }
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
     }
 
@@ -219,7 +218,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public float volume = 1f;
-        public bool mute;
         bool m_playing;
 
         public bool isPlaying { get { return m_playing; } }

@@ -20,8 +20,6 @@ namespace UnityEngine
             set { m_name = value; }
         }
 
-        public int GetInstanceID() { return m_instanceId; }
-
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         // 被销毁的对象与 null 相等 (Unity 的假 null)

@@ -65,12 +65,6 @@ namespace UnityEngine
             return Data.ints.TryGetValue(key, out v) ? v : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            float v;
-            return Data.floats.TryGetValue(key, out v) ? v : defaultValue;
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             string v;
@@ -95,20 +89,6 @@ namespace UnityEngine
         {
             Remove(key);
             Data.strings[key] = value;
-            Write();
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Remove(key);
-            Write();
-        }
-
-        public static void DeleteAll()
-        {
-            Data.ints.Clear();
-            Data.floats.Clear();
-            Data.strings.Clear();
             Write();
         }
 

@@ -69,8 +69,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, m_localScale.x), Div(v.y, m_localScale.y), Div(v.z, m_localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
         public void Rotate(float xAngle, float yAngle, float zAngle)
@@ -196,11 +194,5 @@ namespace UnityEngine
 
         public Transform FindChild(string name) { return Find(name); }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.m_parent)
-                if (t == parent) return true;
-            return false;
-        }
     }
 }
