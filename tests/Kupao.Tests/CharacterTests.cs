@@ -25,7 +25,7 @@ namespace Kupao.Tests
             Assert.DoesNotContain("Exception", log);
 
             // 有了角色, 体力低于上限: 存档里 650 秒前回复过, 每 300 秒回 1 点
-            JsonObject main = Saved(game, "Player_MainDataFlag").AsObject();
+            JsonObject main = game.Saved("Player_MainDataFlag").AsObject();
             main["tili"] = 20;
             main["lastAddTiliTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 650;
             Save(game, "Player_MainDataFlag", main);
@@ -34,7 +34,7 @@ namespace Kupao.Tests
             List<string> countdown = Labels(output, "MainFrameTopWindow/AnchorTL/tili/countdown");
             Assert.Equal(2, countdown.Count);
             Assert.True(string.CompareOrdinal(countdown[1], countdown[0]) < 0, string.Join(" ", countdown));
-            Assert.Equal(22, (int)Saved(game, "Player_MainDataFlag")["tili"]);
+            Assert.Equal(22, (int)game.Saved("Player_MainDataFlag")["tili"]);
             Assert.DoesNotContain("Exception", log);
         }
 
@@ -49,7 +49,7 @@ namespace Kupao.Tests
             Assert.Equal(new[] { "二娃", "五娃" }, Labels(output, "MainWindow/AnchorR/Name"));
             Assert.Equal(new[] { "[bg-fy001]", "[bg-fy002]" }, Nodes(output, "SwitchWindow/AnchorC/grid/1"));
             Assert.Equal(new[] { "[bg-fy002]", "[bg-fy001]" }, Nodes(output, "SwitchWindow/AnchorC/grid/4"));
-            Assert.Equal(10005, (int)Saved(game, "Player_MainDataFlag")["curPlayerId"]);
+            Assert.Equal(10005, (int)game.Saved("Player_MainDataFlag")["curPlayerId"]);
             Assert.DoesNotContain("Exception", log);
         }
 
@@ -60,7 +60,7 @@ namespace Kupao.Tests
             var (output, log) = game.Run(Enter + "; click GiftBagWindow/AnchorCenter/Panel/btn_close; frames 5"
                 + "; click MainWindow/AnchorR/BTN-Create; frames 5; show MessageBox");
             Assert.Equal("金币不足", Label(output, "MessageBox/lab_title"));
-            Assert.Null(Saved(game, "Player_PlayerDatasFlag"));
+            Assert.Null(game.Saved("Player_PlayerDatasFlag"));
             Assert.DoesNotContain("Exception", log);
 
             // 攒下 6000 金币, 通过了第 1 关
@@ -75,8 +75,8 @@ namespace Kupao.Tests
             Assert.Equal("Lv.2", Label(output, "MainWindow/AnchorR/Name/LV"));
             Assert.Equal("0", Label(output, "MainFrameTopWindow/AnchorTL/gold/num"));
             Assert.Equal("一键满级", Label(output, "GiftBagWindow/AnchorCenter/Panel/Sprite/lab_title"));
-            Assert.Equal(2, (int)Saved(game, "Player_PlayerDatasFlag")[0]["level"]);
-            Assert.Equal(0, (int)Saved(game, "Player_ItemDatasFlag")[0]["num"]);
+            Assert.Equal(2, (int)game.Saved("Player_PlayerDatasFlag")[0]["level"]);
+            Assert.Equal(0, (int)game.Saved("Player_ItemDatasFlag")[0]["num"]);
             Assert.DoesNotContain("Exception", log);
         }
 
@@ -111,7 +111,7 @@ namespace Kupao.Tests
             Assert.Equal("葫芦小侠", Label(output, "MainFrameTopWindow/AnchorTL/Name"));
             Assert.Equal("大娃", Label(output, "MainWindow/AnchorR/Name"));
             Assert.NotNull(Node(output, "MainWindow/AnchorR/BTN-Create"));
-            Assert.Null(Saved(fresh, "Player_PlayerDatasFlag"));
+            Assert.Null(fresh.Saved("Player_PlayerDatasFlag"));
         }
 
         // `show` prints one object a line, two spaces a level, then "label text" and/or [sprite]
@@ -155,14 +155,6 @@ namespace Kupao.Tests
         {
             List<string> all = Labels(output, path);
             return all.Count == 0 ? null : all[all.Count - 1];
-        }
-
-        // 存档: playerprefs.json 里每个键存一段 JSON 文本
-        static JsonNode Saved(HostSession game, string key)
-        {
-            JsonNode prefs = JsonNode.Parse(File.ReadAllText(Path.Combine(game.SaveFolder, "playerprefs.json")));
-            JsonNode text = prefs["strings"][key];
-            return text == null ? null : JsonNode.Parse((string)text);
         }
 
         static void Save(HostSession game, string key, JsonNode value)

@@ -19,7 +19,7 @@ namespace Kupao.Tests
         public void SignInSyncsClockClaimsTodayOnceAndIsLockedForNewPlayers()
         {
             GameServer server = new GameServer();
-            int port = FreePort();
+            int port = HostSession.FreePort();
             server.Start(port);
             try
             {
@@ -38,7 +38,7 @@ namespace Kupao.Tests
                 Assert.Contains("恭喜获得", output);
                 Assert.Contains("num \"1000\"", output.Substring(output.IndexOf("MainFrameTopWindow")));
                 Assert.DoesNotContain("Exception", log);
-                JsonNode sign = ReadPref(game, "Player_SignDayFlag");
+                JsonNode sign = game.Saved("Player_SignDayFlag");
                 Assert.Equal(1, (int)sign["Login_Reward_Day"]);
                 Assert.Equal(2, (int)sign["Day_Reward_Flags"]);
                 Assert.InRange((long)sign["Login_Reward_TimeStamp"], DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 120, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
@@ -50,7 +50,7 @@ namespace Kupao.Tests
                 Assert.DoesNotContain("RewardWindow", output);
                 Assert.Contains("num \"1000\"", output.Substring(output.IndexOf("MainFrameTopWindow")));
                 Assert.DoesNotContain("Exception", log);
-                Assert.Equal(sign.ToJsonString(), ReadPref(game, "Player_SignDayFlag").ToJsonString());
+                Assert.Equal(sign.ToJsonString(), game.Saved("Player_SignDayFlag").ToJsonString());
             }
             finally
             {
@@ -62,7 +62,7 @@ namespace Kupao.Tests
         public void TasksShowProgressAndClaimChestAndMultiplierWhenDone()
         {
             GameServer server = new GameServer();
-            int port = FreePort();
+            int port = HostSession.FreePort();
             server.Start(port);
             try
             {
@@ -84,10 +84,10 @@ namespace Kupao.Tests
                 Assert.Contains("name \"金币\"", rewards[1]);
                 Assert.Contains("name \"得分加倍\"", rewards[2]);
                 Assert.DoesNotContain("Exception", log);
-                JsonNode tasks = ReadPref(game, "Player_TaskSubDatasFlag");
+                JsonNode tasks = game.Saved("Player_TaskSubDatasFlag");
                 Assert.Equal(new[] { 1, 1, 0 }, new[] { (int)tasks[0]["getTask"], (int)tasks[1]["getTask"], (int)tasks[2]["getTask"] });
-                Assert.Equal(1, (int)ReadPref(game, "Player_TaskDataFlag")["HaveAddScoringMultiple"]);
-                Assert.Equal("[{\"id\":2,\"num\":1000}]", ReadPref(game, "Player_ItemDatasFlag").ToJsonString());
+                Assert.Equal(1, (int)game.Saved("Player_TaskDataFlag")["HaveAddScoringMultiple"]);
+                Assert.Equal("[{\"id\":2,\"num\":1000}]", game.Saved("Player_ItemDatasFlag").ToJsonString());
             }
             finally
             {
@@ -115,33 +115,16 @@ namespace Kupao.Tests
             Assert.Contains("8 [hulu_10008]\n        effect", after);
             Assert.Contains("葫芦小金刚已经解锁", after);
             Assert.DoesNotContain("Exception", log);
-            Assert.Contains("{\"id\":10008,\"level\":1}", ReadPref(game, "Player_PlayerDatasFlag").ToJsonString());
-        }
-
-        static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
+            Assert.Contains("{\"id\":10008,\"level\":1}", game.Saved("Player_PlayerDatasFlag").ToJsonString());
         }
 
         // Saved data as the game keeps it: each key's JSON text in the PlayerPrefs file.
         static void WritePrefs(HostSession game, string keys)
         {
-            JsonObject strings = new JsonObject();
+            Dictionary<string, string> strings = new Dictionary<string, string>();
             foreach (KeyValuePair<string, JsonNode> key in JsonNode.Parse(keys).AsObject())
                 strings[key.Key] = key.Value.ToJsonString();
-            Directory.CreateDirectory(game.SaveFolder);
-            File.WriteAllText(Path.Combine(game.SaveFolder, "playerprefs.json"),
-                new JsonObject { ["ints"] = new JsonObject(), ["floats"] = new JsonObject(), ["strings"] = strings }.ToJsonString());
-        }
-
-        static JsonNode ReadPref(HostSession game, string key)
-        {
-            JsonNode prefs = JsonNode.Parse(File.ReadAllText(Path.Combine(game.SaveFolder, "playerprefs.json")));
-            return JsonNode.Parse((string)prefs["strings"][key]);
+            game.WriteSave(strings);
         }
     }
 }

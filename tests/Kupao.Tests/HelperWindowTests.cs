@@ -86,8 +86,7 @@ namespace Kupao.Tests
                 ["Player_DungeonDataFlag"] = "{\"cur\":1002003,\"Cur_StarReward_Lv\":3}",
                 ["Player_DungeonSubDatasFlag"] = JsonSerializer.Serialize(subs),
             };
-            Directory.CreateDirectory(game.SaveFolder);
-            File.WriteAllText(Path.Combine(game.SaveFolder, "playerprefs.json"), JsonSerializer.Serialize(new { strings }));
+            game.WriteSave(strings);
             const string Buy = "click PurchaseWindow/AnchorCenter/SCV_Items/PurchaseAdItem1/btn_buy; frames 2";
             const string Ok = "click RewardWindow/AnchorC/Center/Panel/BtnOk; frames 2; show RewardWindow";
 

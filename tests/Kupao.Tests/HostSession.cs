@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 
 namespace Kupao.Tests
 {
@@ -27,6 +32,31 @@ namespace Kupao.Tests
             string output = host.StandardOutput.ReadToEnd();
             host.WaitForExit();
             return (output, log.Result);
+        }
+
+        string Prefs => Path.Combine(SaveFolder, "playerprefs.json");
+
+        // Saved data as the game keeps it: each key's JSON text in the PlayerPrefs file of the save folder.
+        public JsonNode Saved(string key)
+        {
+            string text = (string)JsonNode.Parse(File.ReadAllText(Prefs))["strings"][key];
+            return text == null ? null : JsonNode.Parse(text);
+        }
+
+        // A save made before the game starts: key -> JSON text.
+        public void WriteSave(Dictionary<string, string> strings)
+        {
+            Directory.CreateDirectory(SaveFolder);
+            File.WriteAllText(Prefs, JsonSerializer.Serialize(new { strings }));
+        }
+
+        public static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         public void Dispose()

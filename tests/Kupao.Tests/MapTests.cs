@@ -25,20 +25,12 @@ namespace Kupao.Tests
                 ["Player_DungeonDataFlag"] = JsonSerializer.Serialize(new { cur }),
                 ["Player_DungeonSubDatasFlag"] = JsonSerializer.Serialize(subs),
             };
-            Directory.CreateDirectory(game.SaveFolder);
-            File.WriteAllText(Path.Combine(game.SaveFolder, "playerprefs.json"),
-                JsonSerializer.Serialize(new { ints = new { }, floats = new { }, strings }));
-        }
-
-        static JsonNode Saved(HostSession game, string key)
-        {
-            JsonNode prefs = JsonNode.Parse(File.ReadAllText(Path.Combine(game.SaveFolder, "playerprefs.json")));
-            return JsonNode.Parse((string)prefs["strings"][key]);
+            game.WriteSave(strings);
         }
 
         static int ItemNum(HostSession game, int id)
         {
-            foreach (JsonNode item in Saved(game, "Player_ItemDatasFlag").AsArray())
+            foreach (JsonNode item in game.Saved("Player_ItemDatasFlag").AsArray())
                 if ((int)item["id"] == id)
                     return (int)item["num"];
             return 0;
@@ -75,7 +67,7 @@ namespace Kupao.Tests
             Assert.Contains("领取当前奖励需要星星数：12", output);
             Assert.Contains("Btn_hasget", output);
             Assert.DoesNotContain("Btn_sure", output);
-            Assert.Equal(1, (int)Saved(game, "Player_DungeonDataFlag")["Cur_StarReward_Lv"]);
+            Assert.Equal(1, (int)game.Saved("Player_DungeonDataFlag")["Cur_StarReward_Lv"]);
 
             // detail of the third dungeon; double score toggled on, shield bought for gold, no diamonds for double score
             string map = shows[2];
@@ -89,7 +81,7 @@ namespace Kupao.Tests
             Assert.Equal(0, ItemNum(game, 21001));
 
             // Play spends one stamina and enters the level run; the host goes on
-            Assert.Equal(29, (int)Saved(game, "Player_MainDataFlag")["tili"]);
+            Assert.Equal(29, (int)game.Saved("Player_MainDataFlag")["tili"]);
             Assert.Contains("关卡 1001003 开始", log);
             AssertCleanUntil(log, "Enter GameState_Task state.");
             Assert.Contains("LoadingWindow", output);
@@ -122,7 +114,7 @@ namespace Kupao.Tests
             Assert.Equal(1, ItemNum(game, 21001));
 
             // Start spends one stamina and enters the endless run; the host goes on
-            Assert.Equal(29, (int)Saved(game, "Player_MainDataFlag")["tili"]);
+            Assert.Equal(29, (int)game.Saved("Player_MainDataFlag")["tili"]);
             AssertCleanUntil(log, "Enter GameState_Kupao state.");
             Assert.Contains("LoadingWindow", output);
         }

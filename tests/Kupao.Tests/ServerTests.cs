@@ -23,10 +23,7 @@ namespace Kupao.Tests
 
         public ServerTests()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = HostSession.FreePort();
             server.Start(port);
             url = "http://127.0.0.1:" + port + "/";
         }

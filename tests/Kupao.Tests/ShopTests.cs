@@ -24,15 +24,7 @@ namespace Kupao.Tests
             };
             if (ownsFirst)
                 strings["Player_PlayerDatasFlag"] = "[{\"id\":10001,\"level\":1}]";
-            Directory.CreateDirectory(game.SaveFolder);
-            File.WriteAllText(Path.Combine(game.SaveFolder, "playerprefs.json"), JsonSerializer.Serialize(new { strings }));
-        }
-
-        static JsonNode Saved(HostSession game, string key)
-        {
-            JsonNode prefs = JsonNode.Parse(File.ReadAllText(Path.Combine(game.SaveFolder, "playerprefs.json")));
-            string value = (string)prefs["strings"][key];
-            return value == null ? null : JsonNode.Parse(value);
+            game.WriteSave(strings);
         }
 
         static int Find(JsonNode list, string idKey, int id, string valueKey)
@@ -58,8 +50,8 @@ namespace Kupao.Tests
             Assert.Contains("num \"100\"", output);
             Assert.Contains("lab_title \"金币不足\"", output);
             Assert.Contains("lb_tip \"角色等级超过1级后开放\"", output);
-            Assert.Equal(1, Find(Saved(game, "Player_PropStrengthenDatasFlag"), "prop_id", 21006, "prop_lv"));
-            Assert.Equal(100, Find(Saved(game, "Player_ItemDatasFlag"), "id", 2, "num"));
+            Assert.Equal(1, Find(game.Saved("Player_PropStrengthenDatasFlag"), "prop_id", 21006, "prop_lv"));
+            Assert.Equal(100, Find(game.Saved("Player_ItemDatasFlag"), "id", 2, "num"));
             Assert.DoesNotContain("not on screen", output);
             Assert.DoesNotContain("Exception", log);
         }
@@ -87,11 +79,11 @@ namespace Kupao.Tests
             Assert.Contains("lab_title \"钻石不足\"", output);
             Assert.Contains("onPurchase(7, 1000, 五娃礼包", log);
             Assert.Contains("onPurchase(3, 600, 一袋钻石", log);
-            JsonNode items = Saved(game, "Player_ItemDatasFlag");
+            JsonNode items = game.Saved("Player_ItemDatasFlag");
             Assert.Equal(88, Find(items, "id", 1, "num"));
             Assert.Equal(10000, Find(items, "id", 2, "num"));
             Assert.Equal(5, Find(items, "id", 21005, "num"));
-            Assert.Equal(0, Find(Saved(game, "Player_PlayerDatasFlag"), "id", 10005, "level"));
+            Assert.Equal(0, Find(game.Saved("Player_PlayerDatasFlag"), "id", 10005, "level"));
             Assert.DoesNotContain("not on screen", output);
             Assert.DoesNotContain("Exception", log);
         }
@@ -113,11 +105,11 @@ namespace Kupao.Tests
             Assert.Contains("lab_text \"购买失败，请稍后再试\"", output);
             Assert.Contains("title \"体力商城\"", output);
             Assert.Contains("onPurchase(16, 600, 无限体力", log);
-            Assert.Equal(1, Find(Saved(game, "Player_PlayerDatasFlag"), "id", 10001, "level"));
-            Assert.Equal(2000, Find(Saved(game, "Player_ItemDatasFlag"), "id", 2, "num"));
-            Assert.Equal(0, (int)Saved(game, "Player_MainDataFlag")["tili_infinite"]);
-            Assert.Equal(1, Find(Saved(game, "Player_PlayerDatasFlag"), "id", 10005, "level"));   // 五娃礼包 for 10 diamonds
-            Assert.Equal(0, Find(Saved(game, "Player_ItemDatasFlag"), "id", 1, "num"));
+            Assert.Equal(1, Find(game.Saved("Player_PlayerDatasFlag"), "id", 10001, "level"));
+            Assert.Equal(2000, Find(game.Saved("Player_ItemDatasFlag"), "id", 2, "num"));
+            Assert.Equal(0, (int)game.Saved("Player_MainDataFlag")["tili_infinite"]);
+            Assert.Equal(1, Find(game.Saved("Player_PlayerDatasFlag"), "id", 10005, "level"));   // 五娃礼包 for 10 diamonds
+            Assert.Equal(0, Find(game.Saved("Player_ItemDatasFlag"), "id", 1, "num"));
             Assert.DoesNotContain("not on screen", output);
             Assert.DoesNotContain("Exception", log);
         }
