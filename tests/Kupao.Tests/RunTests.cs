@@ -183,12 +183,14 @@ namespace Kupao.Tests
             Assert.Equal(gold + coins + 200, GameData.gold);
             game.Click("RewardWindow/AnchorC/Center/Panel/BtnOk");
 
-            // Back returns to the main screen
-            game.Until(() => InProcessGame.Find("LevelResultWindow/AnchorTop/Background/BTN_Back") != null, "Back");
-            game.Click("LevelResultWindow/AnchorTop/Background/BTN_Back");
-            game.Frames(2);
+            // Restart returns to the main screen with the map open on the level's detail
+            game.Until(() => InProcessGame.Find("LevelResultWindow/AnchorTop/Background/BTN_Restart") != null, "Restart");
+            game.Click("LevelResultWindow/AnchorTop/Background/BTN_Restart");
+            game.Until(() => InProcessGame.Find("MapWindow/AnchorCenter/LevelDetail") != null, "level detail");
             Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
             Assert.Equal("main", Singleton<SceneMgr>.Instance.CurrentSceneName);
+            Assert.Equal(ConfigDungeonDataMgr.Get(1001001).name, game.Label("MapWindow/AnchorCenter/LevelDetail/Bg/levelname"));
+            game.Click("MapWindow/AnchorBL/panel/BTN-Return");
             game.AssertNoException(mark);
         }
 
@@ -221,6 +223,8 @@ namespace Kupao.Tests
         {
             int mark = game.Log.ToString().Length;
             int gold = GameData.gold;
+            // diamonds enough for the second chest only
+            GameData.diamond = ConfigConstantDataMgr.GetInt("box_cost_2");
             // BTN-WuJingStart opens the endless run's shop once the levels are far enough
             SingletonWindow<KupaoShopWindow>.Instance.Open();
             game.Click("KupaoShopWindow/AnchorBottom/btn_start");
@@ -304,6 +308,33 @@ namespace Kupao.Tests
             Assert.Equal(1, SingletonWindow<KupaoResultWindow>.Instance.ClickTime);
             Assert.Equal(diamonds - ConfigConstantDataMgr.GetInt("box_cost_1"), GameData.diamond);
 
+            // the second costs diamonds: they are spent and its prize is added and saved
+            // (no diamond prize: the missing character's fragments take that chest's place)
+            string box2 = "KupaoResultWindow/AnchorCenter/RewardPanel/ItemList/box_item_2/";
+            game.Until(() => InProcessGame.Find(box2 + "box_close").GetComponent<BoxCollider>().enabled, "second chest");
+            ConfigItemData[] items = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigItemData>();
+            int[] held = Array.ConvertAll(items, item => GameData.GetItemNum(item.id));
+            game.Click(box2 + "box_close");
+            Assert.Equal(2, SingletonWindow<KupaoResultWindow>.Instance.ClickTime);
+            Assert.Equal(0, GameData.diamond);
+            game.Until(() => InProcessGame.Find(box2 + "sp/lb_name") != null, "second prize shown");
+            int prize = Array.FindIndex(items, item => item.name == game.Label(box2 + "sp/lb_name"));
+            int prizeNum = held[prize] + int.Parse(game.Label(box2 + "sp/icon/lb_num"));
+            Assert.Equal(prizeNum, GameData.GetItemNum(items[prize].id));
+            string savedItems = File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerprefs.json")).Replace("\\\"", "\"");
+            Assert.Contains("{\"id\":1,\"num\":0}", savedItems);
+            Assert.Contains("{\"id\":" + items[prize].id + ",\"num\":" + prizeNum + "}", savedItems);
+
+            // the third, with too few diamonds, offers diamonds for money; closing it spends nothing
+            string box3 = "KupaoResultWindow/AnchorCenter/RewardPanel/ItemList/box_item_3/box_close";
+            game.Until(() => InProcessGame.Find(box3).GetComponent<BoxCollider>().enabled, "third chest");
+            game.Click(box3);
+            Assert.StartsWith("￥", game.Label("MessageBox/btn_sure2/Label"));
+            game.Click("MessageBox/btn_close");
+            Assert.Equal(2, SingletonWindow<KupaoResultWindow>.Instance.ClickTime);
+            Assert.Equal(0, GameData.diamond);
+            Assert.NotNull(InProcessGame.Find(box3));
+
             // the summary shows the score and the coins; the new best is kept and sent to the server
             game.Until(() => InProcessGame.Find("KupaoResultWindow/AnchorCenter/RewardPanel/Panel/btn_left") != null, "chest opened");
             game.Click("KupaoResultWindow/AnchorCenter/RewardPanel/Panel/btn_left");
@@ -312,6 +343,8 @@ namespace Kupao.Tests
             Assert.Equal(score.ToString(), game.Label(summary + "Panel/LB_Score"));
             Assert.Equal(coins.ToString(), game.Label(summary + "LB_GoldNum"));
             Assert.Equal(score, GameData.resultData.LastKuapoHighScore);
+            game.Click("RewardWindow/AnchorC/Center/Panel/BtnOk");
+            game.Frames(1);
             game.Click("RewardWindow/AnchorC/Center/Panel/BtnOk");
             game.Until(() => GameData.globalData.lastRank > 0, "rank from the server");
             string saved = File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerprefs.json"));
