@@ -24,10 +24,7 @@ namespace Kupao.Tests
 
         public InProcessGame()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = HostSession.FreePort();
             Server.Start(port);
             ServerUrl = "http://127.0.0.1:" + port + "/";
             Environment.SetEnvironmentVariable("KUPAO_SERVER", ServerUrl);
@@ -380,8 +377,7 @@ namespace Kupao.Tests
                 ["Player_DungeonDataFlag"] = JsonSerializer.Serialize(new { cur = 1001004 }),
                 ["Player_DungeonSubDatasFlag"] = JsonSerializer.Serialize(new[] { new { dung_id = 1001001, dung_st = 3 }, new { dung_id = 1001002, dung_st = 3 }, new { dung_id = 1001003, dung_st = 1 } }),
             };
-            Directory.CreateDirectory(game.SaveFolder);
-            File.WriteAllText(Path.Combine(game.SaveFolder, "playerprefs.json"), JsonSerializer.Serialize(new { ints = new { }, floats = new { }, strings }));
+            game.WriteSave(strings);
             var (output, log) = game.Run("frames 30; click LoginWindow/AnchorBottom/BTN-Login; frames 10; " +
                 "click MainWindow/AnchorBL/BTN-WuJingStart; frames 3; click KupaoShopWindow/AnchorBottom/btn_start; frames 90; show LoadingWindow");
             // the first scene object the run asks for (the CameraController) is missing: the exception is logged
