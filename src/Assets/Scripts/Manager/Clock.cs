@@ -6,8 +6,6 @@ using System;
 /// </summary>
 public class Clock : Singleton<Clock>
 {
-    private static readonly DateTime s_epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
     // 服务器时间 - 设备时间（秒）
     private long m_offset = 0;
     private bool m_synchronized = false;
@@ -17,7 +15,7 @@ public class Clock : Singleton<Clock>
     /// </summary>
     public long seconds
     {
-        get { return DeviceSeconds() + m_offset; }
+        get { return Utils.UnixNowTicksInSecond() + m_offset; }
     }
 
     /// <summary>
@@ -33,7 +31,7 @@ public class Clock : Singleton<Clock>
     /// </summary>
     public void SetGameTime(int serverTime)
     {
-        m_offset = serverTime - DeviceSeconds();
+        m_offset = serverTime - Utils.UnixNowTicksInSecond();
         m_synchronized = true;
     }
 
@@ -47,11 +45,6 @@ public class Clock : Singleton<Clock>
     /// </summary>
     public DateTime GetTime(int unixTime)
     {
-        return s_epoch.AddSeconds(unixTime).ToLocalTime();
-    }
-
-    private static long DeviceSeconds()
-    {
-        return (long)(DateTime.UtcNow - s_epoch).TotalSeconds;
+        return Utils.ConvertIntToDateTime(unixTime);
     }
 }
