@@ -46,7 +46,8 @@ namespace UnityEngine
             return asset;
         }
 
-        // 预制体的最简描述 (Resources/<path>.json): 子节点路径 -> 它带的组件, 类型名或 {"type": 类型名, 字段: 值};
+        // 预制体的最简描述 (Resources/<path>.json): 子节点路径 -> 它带的组件, 类型名或 {"type": 类型名, 字段: 值}
+        // ("UnityEngine.Transform" 写节点自身的字段, 如 "localPosition": [x, y, z]);
         // "#complete": 子节点已全部写明的节点路径 (其下找不到的名字返回 null)
         static void Dress(GameObject go, string file)
         {
@@ -59,7 +60,8 @@ namespace UnityEngine
                     foreach (JsonElement c in node.Value.EnumerateArray())
                     {
                         bool plain = c.ValueKind == JsonValueKind.String;
-                        Component component = target.AddComponent(FindType(plain ? c.GetString() : c.GetProperty("type").GetString()));
+                        Type type = FindType(plain ? c.GetString() : c.GetProperty("type").GetString());
+                        Component component = type == typeof(Transform) ? target.transform : target.AddComponent(type);
                         if (plain) continue;
                         foreach (JsonProperty f in c.EnumerateObject())
                         {
@@ -104,6 +106,7 @@ namespace UnityEngine
                 GameObject go = v.GetString() == "" ? owner : owner.transform.Find(v.GetString()).gameObject;
                 return t == typeof(GameObject) ? go : (object)go.GetComponent(t);
             }
+            if (t == typeof(Vector3)) return new Vector3(v[0].GetSingle(), v[1].GetSingle(), v[2].GetSingle());
             return t == typeof(string) ? v.GetString() : Convert.ChangeType(v.ToString(), t, System.Globalization.CultureInfo.InvariantCulture);
         }
 

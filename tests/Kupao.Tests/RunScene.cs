@@ -2,8 +2,7 @@ using UnityEngine;
 
 namespace Kupao.Tests
 {
-    // What the run scenes ("kupao", "task") hold, made on the engine stand-in, and what the run's prefabs carry
-    // (their components and inspector-wired fields), put on the blank assets before the game loads them.
+    // What the run scenes ("kupao", "task") hold, made on the engine stand-in.
     static class RunScene
     {
         // The scene's objects, as they stand once the scene is loaded: fields wired before Awake.
@@ -47,57 +46,6 @@ namespace Kupao.Tests
             go.SetActive(true);
         }
 
-        // The prefabs the run loads: characters with Player, track pieces with Piece, items with Item, the intro.
-        public static void DressPrefabs()
-        {
-            ConfigManager configs = Singleton<ConfigManager>.Instance;
-            foreach (ConfigPlayerData data in configs.GetAllConfig<ConfigPlayerData>())
-            {
-                GameObject role = Resources.Load<GameObject>("Character/" + data.model);
-                if (role.GetComponents<Player>().Length > 0)
-                    continue;
-                role.AddComponent<Animator>();
-                Player player = role.AddComponent<Player>();
-                player.CenterPoint = Child(role.transform, "CenterPoint", new Vector3(0, 1.5f, 0));
-                player.HeadPoint = Child(role.transform, "HeadPoint", new Vector3(0, 3f, 0));
-            }
-
-            foreach (ConfigPieceData data in configs.GetAllConfig<ConfigPieceData>())
-            {
-                GameObject map = Resources.Load<GameObject>("Map/" + data.model);
-                if (map.GetComponents<Piece>().Length > 0)
-                    continue;
-                Piece piece = map.AddComponent<Piece>();
-                piece.startTr = Child(map.transform, "start");
-                piece.endTr = Child(map.transform, "end", new Vector3(0, 0, PieceLength));
-            }
-
-            foreach (ConfigItemData data in configs.GetAllConfig<ConfigItemData>())
-            {
-                if (string.IsNullOrEmpty(data.model))
-                    continue;
-                GameObject model = Resources.Load<GameObject>("Item/" + data.model);
-                if (model.GetComponents<Item>().Length > 0)
-                    continue;
-                model.AddComponent<Item>().itemId = data.id;
-                model.AddComponent<BoxCollider>();
-            }
-
-            GameObject intro = Resources.Load<GameObject>("Map/AppearTitles");
-            if (intro.GetComponents<AppearTitles>().Length == 0)
-            {
-                // the intro's own stretch ends where the track begins
-                intro.transform.position = new Vector3(0, 0, -150);
-                AppearTitles titles = intro.AddComponent<AppearTitles>();
-                titles.transTerrain = Child(intro.transform, "Terrain");
-                titles.transRoleNodes = Child(intro.transform, "RoleNodes");
-                titles.transTarget = Child(intro.transform, "Target", new Vector3(0, 0, 120));
-            }
-        }
-
-        // Length of a track piece along z.
-        public const float PieceLength = 120f;
-
         static GameObject Inactive(string name)
         {
             GameObject go = new GameObject(name);
@@ -105,11 +53,10 @@ namespace Kupao.Tests
             return go;
         }
 
-        static Transform Child(Transform parent, string name, Vector3 localPosition = default(Vector3))
+        static Transform Child(Transform parent, string name)
         {
             Transform child = new GameObject(name).transform;
             child.parent = parent;
-            child.localPosition = localPosition;
             return child;
         }
     }

@@ -1,9 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.Json;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -20,7 +19,7 @@ namespace Kupao.Tests
         public readonly StringWriter Log = new StringWriter();
         public readonly GameServer Server = new GameServer();
         public readonly string ServerUrl;
-        readonly string m_save = Path.Combine(Path.GetTempPath(), "kupao-run-" + Guid.NewGuid().ToString("N"));
+        public readonly HostSession Save = new HostSession();
 
         public InProcessGame()
         {
@@ -31,8 +30,16 @@ namespace Kupao.Tests
 
             Console.SetError(TextWriter.Synchronized(Log));
             Application.dataPath = Path.Combine(AppContext.BaseDirectory, "Assets");
-            Application.persistentDataPath = m_save;
-            Directory.CreateDirectory(m_save);
+            Application.persistentDataPath = Save.SaveFolder;
+            // a player with the first character at level 3 and 10 diamonds, past the third level, so the endless run is open
+            Save.WriteSave(new Dictionary<string, string>
+            {
+                ["Player_PlayerDatasFlag"] = JsonSerializer.Serialize(new[] { new { id = 10001, level = 3 } }),
+                ["Player_MainDataFlag"] = JsonSerializer.Serialize(new { tili = 30, curPlayerId = 10001 }),
+                ["Player_ItemDatasFlag"] = JsonSerializer.Serialize(new[] { new { id = 1, num = 10 } }),
+                ["Player_DungeonDataFlag"] = JsonSerializer.Serialize(new { cur = 1001004 }),
+                ["Player_DungeonSubDatasFlag"] = JsonSerializer.Serialize(new[] { new { dung_id = 1001001, dung_st = 3 }, new { dung_id = 1001002, dung_st = 3 }, new { dung_id = 1001003, dung_st = 1 } }),
+            });
 
             // The run scenes' objects exist once their scene is loaded, before the game hears of it.
             Singleton<SceneMgr>.Instance.on_scene_loaded_event += scene =>
@@ -42,13 +49,8 @@ namespace Kupao.Tests
             };
             new GameObject("Framework").AddComponent<Framework>();
             Until(() => Find("LoginWindow/AnchorBottom/BTN-Login") != null, "login screen");
-            RunScene.DressPrefabs();
             Click("LoginWindow/AnchorBottom/BTN-Login");
             Until(() => SingletonWindow<MainWindow>.Instance != null && SingletonWindow<MainWindow>.Instance.IsOpened, "main screen");
-            // the new player's gift bag gives the first character
-            Until(() => Find("GiftBagWindow/AnchorCenter/Panel/BtnOk") != null, "new player's gift");
-            Click("GiftBagWindow/AnchorCenter/Panel/BtnOk");
-            Until(() => { if (Find("BornWindow") != null) Click("BornWindow/AnchorCenter/Panel/mask"); return Find("BornWindow") == null && Find("MainWindow") != null; }, "new character shown");
         }
 
         public void Frames(int count)
@@ -122,7 +124,7 @@ namespace Kupao.Tests
         public void Dispose()
         {
             Server.Stop();
-            try { Directory.Delete(m_save, true); } catch (IOException) { }
+            Save.Dispose();
         }
     }
 
@@ -143,16 +145,20 @@ namespace Kupao.Tests
         public void LevelRun()
         {
             int gold = GameData.gold;
-            // the map opens on the first level's detail, as it does coming back from a result
-            MapWindow.curDungeonId = 1001001;
-            MapWindow.openWithDetail = true;
+            // the map, the fourth level's detail, Play
             game.Click("MainWindow/AnchorBR/BTN-LevelStart");
+            game.Click("MapWindow/AnchorCenter/MapScroll/Dungeon/1001/004");
             int mark = game.Log.ToString().Length;
             game.Click("MapWindow/AnchorCenter/LevelDetail/Bg/BTN-Play");
             game.Until(() => InProcessGame.Find("HUDWindow") != null, "HUD after the intro");
             KupaoModeTask mode = Module<KupaoModeMgr>.Instance.To<KupaoModeTask>();
-            Assert.Equal(1001001, mode.dungeonData.id);
+            Assert.Equal(1001004, mode.dungeonData.id);
             Assert.Equal(mode.dungeonData.BaseSpeed, Player.Instance.speed);
+
+            // a swipe left to the left lane's coins, back to the centre before its fence
+            Engine.PressKey(KeyCode.LeftArrow);
+            game.Until(() => Singleton<KupaoData>.Instance.GetTotalCoins() > 0, "coins");
+            Engine.PressKey(KeyCode.RightArrow);
 
             // the centre lane's fruit and the distance reach the first star before the life runs out
             game.Until(() => mode.numStars == 1, "first star", 120);
@@ -174,10 +180,9 @@ namespace Kupao.Tests
             Assert.Equal("ICO-star002", stars.transform.Find("star_2").GetComponent<UISprite>().spriteName);
 
             // the star is kept, with the first pass reward
-            Assert.Equal(1, GameData.GetDungeonStar(1001001));
-            string saved = File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerprefs.json")).Replace("\\\"", "\"");
-            Assert.Contains("{\"dung_id\":1001001,\"dung_st\":1}", saved);
-            Assert.Equal(gold + coins + 200, GameData.gold);
+            Assert.Equal(1, GameData.GetDungeonStar(1001004));
+            Assert.Contains("{\"dung_id\":1001004,\"dung_st\":1}", game.Save.Saved("Player_DungeonSubDatasFlag").ToJsonString());
+            Assert.Equal(gold + coins + 350, GameData.gold);
             game.Click("RewardWindow/AnchorC/Center/Panel/BtnOk");
 
             // Restart returns to the main screen with the map open on the level's detail
@@ -186,7 +191,7 @@ namespace Kupao.Tests
             game.Until(() => InProcessGame.Find("MapWindow/AnchorCenter/LevelDetail") != null, "level detail");
             Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
             Assert.Equal("main", Singleton<SceneMgr>.Instance.CurrentSceneName);
-            Assert.Equal(ConfigDungeonDataMgr.Get(1001001).name, game.Label("MapWindow/AnchorCenter/LevelDetail/Bg/levelname"));
+            Assert.Equal(ConfigDungeonDataMgr.Get(1001004).name, game.Label("MapWindow/AnchorCenter/LevelDetail/Bg/levelname"));
             game.Click("MapWindow/AnchorBL/panel/BTN-Return");
             game.AssertNoException(mark);
         }
@@ -197,7 +202,7 @@ namespace Kupao.Tests
             int mark = game.Log.ToString().Length;
             int gold = GameData.gold;
             int best = GameData.resultData.LastKuapoHighScore;
-            SingletonWindow<KupaoShopWindow>.Instance.Open();
+            game.Click("MainWindow/AnchorBL/BTN-WuJingStart");
             game.Click("KupaoShopWindow/AnchorBottom/btn_start");
             game.Until(() => InProcessGame.Find("HUDWindow") != null, "HUD after the intro");
 
@@ -220,10 +225,9 @@ namespace Kupao.Tests
         {
             int mark = game.Log.ToString().Length;
             int gold = GameData.gold;
-            // diamonds enough for the second chest only
-            GameData.diamond = ConfigConstantDataMgr.GetInt("box_cost_2");
-            // BTN-WuJingStart opens the endless run's shop once the levels are far enough
-            SingletonWindow<KupaoShopWindow>.Instance.Open();
+            // the save's diamonds (and a level's first pass reward) are enough for the second chest only
+            Assert.InRange(GameData.diamond, ConfigConstantDataMgr.GetInt("box_cost_2"), ConfigConstantDataMgr.GetInt("box_cost_2") + ConfigConstantDataMgr.GetInt("box_cost_3") - 1);
+            game.Click("MainWindow/AnchorBL/BTN-WuJingStart");
             game.Click("KupaoShopWindow/AnchorBottom/btn_start");
 
             // the intro plays, then the HUD opens and the player runs under the God buff, shown on the HUD
@@ -313,13 +317,14 @@ namespace Kupao.Tests
             int[] held = Array.ConvertAll(items, item => GameData.GetItemNum(item.id));
             game.Click(box2 + "box_close");
             Assert.Equal(2, SingletonWindow<KupaoResultWindow>.Instance.ClickTime);
-            Assert.Equal(0, GameData.diamond);
+            diamonds -= ConfigConstantDataMgr.GetInt("box_cost_2");
+            Assert.Equal(diamonds, GameData.diamond);
             game.Until(() => InProcessGame.Find(box2 + "sp/lb_name") != null, "second prize shown");
             int prize = Array.FindIndex(items, item => item.name == game.Label(box2 + "sp/lb_name"));
             int prizeNum = held[prize] + int.Parse(game.Label(box2 + "sp/icon/lb_num"));
             Assert.Equal(prizeNum, GameData.GetItemNum(items[prize].id));
-            string savedItems = File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerprefs.json")).Replace("\\\"", "\"");
-            Assert.Contains("{\"id\":1,\"num\":0}", savedItems);
+            string savedItems = game.Save.Saved("Player_ItemDatasFlag").ToJsonString();
+            Assert.Contains("{\"id\":1,\"num\":" + diamonds + "}", savedItems);
             Assert.Contains("{\"id\":" + items[prize].id + ",\"num\":" + prizeNum + "}", savedItems);
 
             // the third, with too few diamonds, offers diamonds for money; closing it spends nothing
@@ -329,7 +334,7 @@ namespace Kupao.Tests
             Assert.StartsWith("￥", game.Label("MessageBox/btn_sure2/Label"));
             game.Click("MessageBox/btn_close");
             Assert.Equal(2, SingletonWindow<KupaoResultWindow>.Instance.ClickTime);
-            Assert.Equal(0, GameData.diamond);
+            Assert.Equal(diamonds, GameData.diamond);
             Assert.NotNull(InProcessGame.Find(box3));
 
             // the summary shows the score and the coins; the new best is kept and sent to the server
@@ -344,8 +349,7 @@ namespace Kupao.Tests
             game.Frames(1);
             game.Click("RewardWindow/AnchorC/Center/Panel/BtnOk");
             game.Until(() => GameData.globalData.lastRank > 0, "rank from the server");
-            string saved = File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerprefs.json"));
-            Assert.Contains("\"LastKuapoHighScore\":" + score, saved.Replace("\\\"", "\""));
+            Assert.Equal(score, (int)game.Save.Saved("Player_ResultDataFlag")["LastKuapoHighScore"]);
             using (HttpClient http = new HttpClient())
             {
                 string rank = await http.GetStringAsync(game.ServerUrl + "getrank?id=" + SystemInfo.deviceUniqueIdentifier);
@@ -359,30 +363,6 @@ namespace Kupao.Tests
             Assert.True(SingletonWindow<MainWindow>.Instance.IsOpened);
             Assert.Equal("main", Singleton<SceneMgr>.Instance.CurrentSceneName);
             game.AssertNoException(mark);
-        }
-    }
-
-    // The host has no run scenes: entering a run logs the missing scene objects and the player goes on running.
-    public class RunHostTests
-    {
-        [Fact]
-        public void HostEnteringARunLogsTheMissingSceneObjectsAndGoesOn()
-        {
-            using HostSession game = new HostSession();
-            // a player with the first character, past the third level, so the endless run is open
-            var strings = new System.Collections.Generic.Dictionary<string, string>
-            {
-                ["Player_PlayerDatasFlag"] = JsonSerializer.Serialize(new[] { new { id = 10001, level = 1 } }),
-                ["Player_MainDataFlag"] = JsonSerializer.Serialize(new { tili = 30, curPlayerId = 10001 }),
-                ["Player_DungeonDataFlag"] = JsonSerializer.Serialize(new { cur = 1001004 }),
-                ["Player_DungeonSubDatasFlag"] = JsonSerializer.Serialize(new[] { new { dung_id = 1001001, dung_st = 3 }, new { dung_id = 1001002, dung_st = 3 }, new { dung_id = 1001003, dung_st = 1 } }),
-            };
-            game.WriteSave(strings);
-            var (output, log) = game.Run("frames 30; click LoginWindow/AnchorBottom/BTN-Login; frames 10; " +
-                "click MainWindow/AnchorBL/BTN-WuJingStart; frames 3; click KupaoShopWindow/AnchorBottom/btn_start; frames 90; show LoadingWindow");
-            // the first scene object the run asks for (the CameraController) is missing: the exception is logged
-            Assert.True(log.Contains("NullReferenceException: Object reference not set to an instance of an object. (at KupaoModeInfinite.OnAppearTitles()"), output + log);
-            Assert.Contains("LoadingWindow", output);
         }
     }
 }

@@ -264,11 +264,6 @@ public class PieceController : MonoBehaviour
     {
         if (m_data.tail == 0 || m_pieces.Count <= 0)
         {
-            // 没有尾段: 终点是最后一段的终点
-            if (m_pieces.Count > 0)
-            {
-                m_endPos = m_pieces[m_pieces.Count - 1].endPos;
-            }
             return;
         }
 
