@@ -87,19 +87,32 @@ static class Program
         }
     }
 
-    // PATH = the window's bundle name, then the path inside it.
+    // PATH = the window's bundle name, then the path inside it; NAME#n is the n-th child named NAME (from 1).
+    // Walks the children there are: Transform.Find would bring missing ones into being under a placeholder.
     static GameObject FindUI(string path)
     {
-        string[] parts = path.Split('/', 2);
+        string[] parts = path.Split('/');
         foreach (Transform window in Windows())
         {
             if (window.name != parts[0] || !window.gameObject.activeInHierarchy)
                 continue;
-            Transform target = parts.Length > 1 ? window.Find(parts[1]) : window;
+            Transform target = window;
+            for (int i = 1; i < parts.Length && target != null; i++)
+                target = Child(target, parts[i]);
             if (target != null && target.gameObject.activeInHierarchy)
                 return target.gameObject;
         }
         Console.WriteLine("not on screen: " + path);
+        return null;
+    }
+
+    static Transform Child(Transform parent, string step)
+    {
+        string[] name = step.Split('#');
+        int n = name.Length > 1 ? int.Parse(name[1]) : 1;
+        for (int i = 0; i < parent.childCount; i++)
+            if (parent.GetChild(i).name == name[0] && --n == 0)
+                return parent.GetChild(i);
         return null;
     }
 

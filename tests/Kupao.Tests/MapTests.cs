@@ -9,7 +9,7 @@ namespace Kupao.Tests
     public class MapTests
     {
         const string Grid = "MapWindow/AnchorCenter/LevelDetail/SCV_Items/Grid/";
-        const string KupaoItem = "KupaoShopWindow/AnchorCenter/SCV_Items/Item/ShopItem/";
+        const string KupaoItem = "KupaoShopWindow/AnchorCenter/SCV_Items/Item/ShopItem";
 
         // A player who owns the first character, with the given gold, diamonds and dungeon stars.
         static void WriteSave(HostSession game, int gold, int diamonds, int cur, params (int id, int star)[] dungeons)
@@ -97,11 +97,11 @@ namespace Kupao.Tests
             Assert.Contains("通关葫芦山第3关后开放无尽模式", locked);
             Assert.DoesNotContain("KupaoShopWindow", locked);
 
-            WriteSave(game, 0, 7, 1001004, (1001001, 3), (1001002, 3), (1001003, 1));
+            WriteSave(game, 1000, 7, 1001004, (1001001, 3), (1001002, 3), (1001003, 1));
             var (output, log) = game.Run("frames 30; click LoginWindow/AnchorBottom/BTN-Login; frames 10; " +
                 "click MainWindow/AnchorBL/BTN-WuJingStart; frames 3; " +
-                $"click {KupaoItem}btn_buy; click {KupaoItem}BTN_Open; frames 3; show KupaoShopWindow; " +
-                $"click {KupaoItem}btn_buy; frames 3; show MessageBox; click MessageBox/btn_close; " +
+                $"click {KupaoItem}/btn_buy; click {KupaoItem}/BTN_Open; click {KupaoItem}#2/btn_buy; frames 3; show KupaoShopWindow; " +
+                $"click {KupaoItem}/btn_buy; frames 3; show MessageBox; click MessageBox/btn_close; " +
                 "click KupaoShopWindow/AnchorBottom/btn_start; frames 60; show");
 
             // the first item (double score, 5 diamonds): bought once (which flags it for use), then toggled off; a second buy lacks diamonds
@@ -112,6 +112,11 @@ namespace Kupao.Tests
             Assert.Contains("lab_title \"钻石不足\"", output);
             Assert.Equal(2, ItemNum(game, 1));
             Assert.Equal(1, ItemNum(game, 21001));
+            // the second (shield, 1000 gold) bought once
+            int shield = output.IndexOf("name \"护盾\"");
+            Assert.Contains("count \"1\"", output.Substring(shield, output.IndexOf("name \"开局冲刺\"") - shield));
+            Assert.Equal(0, ItemNum(game, 2));
+            Assert.Equal(1, ItemNum(game, 21002));
 
             // Start spends one stamina and enters the endless run; the host goes on
             Assert.Equal(29, (int)game.Saved("Player_MainDataFlag")["tili"]);
