@@ -20,7 +20,7 @@ static class Program
         new GameObject("Framework").AddComponent<Framework>();
 
         string line;
-        while ((line = Console.ReadLine()) != null && !Engine.QuitRequested)
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
             string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#"))

@@ -34,6 +34,10 @@ namespace UnityEngine
             foreach (object a in args) parts.Add(a == null ? "null" : a.ToString());
             Debug.Log("[" + m_className + "] " + methodName + "(" + string.Join(", ", parts) + ")");
 
+            // 退出游戏: 手机上结束应用
+            if (methodName == "ExitGame")
+                Application.Quit();
+
             // onPurchase(app_product_id, price, name, desc, id): 下一帧回调 PluginResponse
             if (methodName == "onPurchase" && args.Length >= 5)
             {

@@ -141,10 +141,13 @@ namespace Kupao.Tests
             using HostSession game = new HostSession();
             var (output, log) = game.Run(EnterMain
                 + "; key Escape; frames 2; show MessageBox; click MessageBox/btn_sure; frames 2; show MessageBox"
-                + "; click " + Grid + "BTN-Quit; frames 2; click MessageBox/btn_cancel; frames 2; show MessageBox");
+                + "; click " + Grid + "BTN-Quit; frames 2; click MessageBox/btn_cancel; frames 2; show MessageBox; show MainWindow");
             Assert.Contains("lab_title \"退出游戏\"", output);
             Assert.Equal(1, Count(output, "MessageBox"));
             Assert.Equal(1, Count(log, "[activity] ExitGame()"));
+            // the player ends there: what follows is not read
+            Assert.Contains("Application.Quit", log);
+            Assert.DoesNotContain("MainWindow", output);
             Assert.DoesNotContain("Exception", log);
         }
     }
