@@ -66,7 +66,7 @@ namespace Kupao.Tests
                 "click MainWindow/AnchorTR/up/BTN-Shop; frames 3; click " + AdRow + "0/btn_buy; frames 3; show MessageBox; " +
                 "click MessageBox/btn_sure2; click PurchaseWindow/AnchorBottom/btn_prop; frames 2; click " + AdRow + "1/btn_buy; frames 2; " +
                 "show RewardWindow; click RewardWindow/AnchorC/Center/Panel/BtnOk; click PurchaseWindow/AnchorCenter/BG/btn_back; frames 2; " +
-                // ShopWindow: a bag of gold for diamonds, a real-money diamond pack, then infinite stamina short of diamonds
+                // ShopWindow: a bag of gold for diamonds, a real-money diamond pack, then infinite stamina for real money
                 "click MainFrameTopWindow/AnchorTL/gold/BTN-Add; frames 2; click " + ShopRow + "; frames 2; " +
                 "click RewardWindow/AnchorC/Center/Panel/BtnOk; frames 2; show MainFrameTopWindow; " +
                 "click MainFrameTopWindow/AnchorTL/fuhuo/BTN-Add; frames 2; click " + ShopRow + "; frames 3; show MessageBox; click MessageBox/btn_sure2; " +
@@ -76,7 +76,7 @@ namespace Kupao.Tests
             Assert.Contains("name \"能量药水\"", output);
             Assert.Contains("num \"10000\"", output);
             Assert.Contains("num \"88\"", output);
-            Assert.Contains("lab_title \"钻石不足\"", output);
+            Assert.Contains("onPurchase(6, 3000, 无限体力", log);
             Assert.Contains("onPurchase(7, 1000, 五娃礼包", log);
             Assert.Contains("onPurchase(3, 600, 一袋钻石", log);
             JsonNode items = game.Saved("Player_ItemDatasFlag");
