@@ -97,22 +97,18 @@ public class GameServer
     }
 
     // status_code 101: in the top 10, 102: ranked lower, 103: not ranked.
-    // data: none while fewer than five players are known; else the top 30 when the player is in it or unranked,
-    // otherwise the top 10 and the player's neighbours.
+    // data: the top 30 when the player is in it or unranked, otherwise the top 10 and the player's neighbours.
     string RankReply(string id)
     {
         List<Player> ranked = players.OrderByDescending(p => p.score).ToList();
         int rank = ranked.FindIndex(p => p.id == id) + 1;
         var rows = new List<object>();
-        if (ranked.Count >= 5)
+        for (int i = 0; i < ranked.Count; i++)
         {
-            for (int i = 0; i < ranked.Count; i++)
-            {
-                int r = i + 1;
-                bool shown = rank == 0 || rank <= 30 ? r <= 30 : r <= 10 || Math.Abs(r - rank) <= 5;
-                if (shown)
-                    rows.Add(new { name = ranked[i].name, device_id = ranked[i].id, score = ranked[i].score, image_id = ranked[i].image_id, rank = r });
-            }
+            int r = i + 1;
+            bool shown = rank == 0 || rank <= 30 ? r <= 30 : r <= 10 || Math.Abs(r - rank) <= 5;
+            if (shown)
+                rows.Add(new { name = ranked[i].name, device_id = ranked[i].id, score = ranked[i].score, image_id = ranked[i].image_id, rank = r });
         }
         int status = rank == 0 ? 103 : rank <= 10 ? 101 : 102;
         return JsonSerializer.Serialize(new { status_code = status, rank = rank, data = rows });

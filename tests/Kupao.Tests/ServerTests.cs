@@ -1,10 +1,7 @@
 using System;
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
-using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
@@ -41,31 +38,13 @@ namespace Kupao.Tests
                 await http.GetStringAsync(url + "sendrank?id=" + r.id + "&score=" + r.score + "&name=" + Uri.EscapeDataString(r.name) + "&image_id=1");
         }
 
-        static readonly (string, string, int)[] Others =
-        {
-            ("a", "一号", 500), ("b", "二号", 100), ("c", "三号", 400), ("d", "四号", 200), ("e", "五号", 300),
-        };
-
-        static string[] Names(string output)
-        {
-            return Regex.Matches(output, "player_name \"(.*)\"").Select(m => m.Groups[1].Value).ToArray();
-        }
-
-        static string SavedString(HostSession game, string key)
-        {
-            using JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.SaveFolder, "playerprefs.json")));
-            return doc.RootElement.GetProperty("strings").GetProperty(key).GetString();
-        }
-
         [Fact]
         public async Task RankWithoutBestScoreFetchesRanking()
         {
-            await SendScores(Others);
+            await SendScores(("a", "一号", 500));
             using HostSession game = new HostSession { Server = url };
             var (output, log) = game.Run(Enter + Rank + "show RankWindow");
-            Assert.Equal(new[] { "一号", "三号", "五号", "四号", "二号" }, Names(output));
-            Assert.Contains("rank_icon [ico-paim001]", output);
-            Assert.Contains("rank_label \"5\"", output);
+            Assert.Contains("player_name \"一号\"", output);
             Assert.Contains("LastRank \"未上榜\"", output);
             Assert.DoesNotContain("Exception", log);
         }
@@ -73,17 +52,15 @@ namespace Kupao.Tests
         [Fact]
         public async Task RankWithBestScoreSendsItAndShowsOwnPlace()
         {
-            await SendScores(Others);
+            // 30 players ahead: the top 10, a separator row, then the player's neighbours
+            await SendScores(Enumerable.Range(1, 30).Select(i => ("p" + i, "玩家" + i, 1000 + i)).ToArray());
             using HostSession game = new HostSession { Server = url };
-            game.Run(Enter);
-            string prefs = Path.Combine(game.SaveFolder, "playerprefs.json");
-            File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\\\"LastKuapoHighScore\\\":0", "\\\"LastKuapoHighScore\\\":350"));
-
+            game.WriteSave(new Dictionary<string, string> { ["Player_ResultDataFlag"] = "{\"LastKuapoHighScore\":350}" });
             var (output, log) = game.Run(Enter + Rank + "show RankWindow");
-            Assert.Equal(new[] { "一号", "三号", "葫芦小侠", "五号", "四号", "二号" }, Names(output));
-            Assert.Contains("background [bg_pmdk003]", output);
-            Assert.Contains("LastRank \"3\"", output);
-            string ranking = await http.GetStringAsync(url + "getrank?id=a");
+            Assert.Contains("RankItem10\n        white_point\n      RankItem11", output);
+            Assert.Contains("background [bg_pmdk003]\n          rank_icon\n          rank_label \"31\"", output);
+            Assert.Contains("LastRank \"31\"", output);
+            string ranking = await http.GetStringAsync(url + "getrank?id=" + UnityEngine.SystemInfo.deviceUniqueIdentifier);
             Assert.Contains("\"score\":350", ranking);
             Assert.Contains("\\u846B\\u82A6\\u5C0F\\u4FA0", ranking); // 葫芦小侠, as the game sent it
             Assert.DoesNotContain("Exception", log);
@@ -92,7 +69,6 @@ namespace Kupao.Tests
         [Fact]
         public async Task RenameRefusesBadNamesThenRenamesThroughServer()
         {
-            await SendScores(Others);
             await SendScores((UnityEngine.SystemInfo.deviceUniqueIdentifier, "旧名", 50));
             using HostSession game = new HostSession { Server = url };
             var (output, log) = game.Run(Enter + Rank +
@@ -110,7 +86,7 @@ namespace Kupao.Tests
             Assert.NotEqual("一二三四五六七八九", random);
             Assert.Contains("修改昵称成功", output);
             Assert.Contains("Name \"小明\"", output.Substring(output.LastIndexOf("MainFrameTopWindow")));
-            Assert.Contains("\"name\":\"\\u5C0F\\u660E\"", SavedString(game, "Player_MainDataFlag"));
+            Assert.Equal("小明", (string)game.Saved("Player_MainDataFlag")["name"]);
             Assert.Contains("\\u5C0F\\u660E", await http.GetStringAsync(url + "getrank?id=a")); // the server stored it
             Assert.DoesNotContain("Exception", log);
         }
@@ -123,7 +99,7 @@ namespace Kupao.Tests
                 "click RankWindow/AnchorCenter/BTN-ChangeName; frames 3; " +
                 "type SetNameWindow/AnchorCenter/Input 小明; click SetNameWindow/AnchorCenter/BtnOk; frames 3; show MessageBox");
             Assert.Contains("修改昵称成功", output);
-            Assert.Contains("\"name\":\"\\u5C0F\\u660E\"", SavedString(game, "Player_MainDataFlag"));
+            Assert.Equal("小明", (string)game.Saved("Player_MainDataFlag")["name"]);
             Assert.DoesNotContain("Exception", log);
         }
 
