@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 跑酷输入：触屏/鼠标滑动和方向键（WASD）转为上下左右
+/// 跑酷输入：触屏/鼠标滑动和方向键转为上下左右
 /// </summary>
 public class InputController : MonoBehaviour
 {
@@ -77,19 +77,19 @@ public class InputController : MonoBehaviour
 
     private void UpdateKeys()
     {
-        if (Input.GetKeyDown(KeyCode.UpArrow) || Input.GetKeyDown(KeyCode.W))
+        if (Input.GetKeyDown(KeyCode.UpArrow))
         {
             Swipe(DirectionTypes.Up);
         }
-        else if (Input.GetKeyDown(KeyCode.DownArrow) || Input.GetKeyDown(KeyCode.S))
+        else if (Input.GetKeyDown(KeyCode.DownArrow))
         {
             Swipe(DirectionTypes.Down);
         }
-        else if (Input.GetKeyDown(KeyCode.LeftArrow) || Input.GetKeyDown(KeyCode.A))
+        else if (Input.GetKeyDown(KeyCode.LeftArrow))
         {
             Swipe(DirectionTypes.Left);
         }
-        else if (Input.GetKeyDown(KeyCode.RightArrow) || Input.GetKeyDown(KeyCode.D))
+        else if (Input.GetKeyDown(KeyCode.RightArrow))
         {
             Swipe(DirectionTypes.Right);
         }
