@@ -38,14 +38,7 @@ public static class Scheduler
             e.remain -= deltaMs;
             if (e.remain > 0 || !m_events.Remove(e))
                 continue;
-            try
-            {
-                e.callback();
-            }
-            catch (System.Exception ex)
-            {
-                UnityEngine.Debug.LogException(ex);
-            }
+            e.callback();
         }
     }
 }

@@ -55,16 +55,7 @@ public class WindowManager
     public void Update()
     {
         foreach (Window window in new List<Window>(m_windows.Values))
-        {
-            try
-            {
-                window.Update();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
-        }
+            window.Update();
     }
 
     public Transform GetLayerRoot(WindowDef.LayerType layer)
