@@ -6,21 +6,8 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum LogType
-    {
-        Error,
-        Assert,
-        Warning,
-        Log,
-        Exception
-    }
-
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        public static event LogCallback logMessageReceived;
-
         static string s_dataPath = Directory.GetCurrentDirectory();
         static string s_persistentDataPath = Path.Combine(Path.GetTempPath(), "kupao-persistent");
 
@@ -47,28 +34,20 @@ namespace UnityEngine
             Debug.Log("Application.Quit");
             Engine.QuitRequested = true;
         }
-
-        internal static void RaiseLog(string condition, string stackTrace, LogType type)
-        {
-            LogCallback cb = logMessageReceived;
-            if (cb != null) cb(condition, stackTrace, type);
-        }
     }
 
     public static class Debug
     {
-        static void Write(string prefix, object message, LogType type, string stackTrace)
+        static void Write(string prefix, object message)
         {
-            string text = message == null ? "Null" : message.ToString();
-            Console.Error.WriteLine(prefix + text);
-            Application.RaiseLog(text, stackTrace, type);
+            Console.Error.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
         }
 
-        public static void Log(object message) { Write("", message, LogType.Log, ""); }
+        public static void Log(object message) { Write("", message); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogWarning(object message) { Write("Warning: ", message, LogType.Warning, ""); }
+        public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogError(object message) { Write("Error: ", message, LogType.Error, ""); }
+        public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { LogError(message); }
 
         // 一行: 异常类型, 消息和出错位置
@@ -84,7 +63,6 @@ namespace UnityEngine
             }
             string text = exception.GetType().Name + ": " + exception.Message + (top.Length > 0 ? " (" + top + ")" : "");
             Console.Error.WriteLine("Exception: " + text);
-            Application.RaiseLog(exception.GetType().Name + ": " + exception.Message, stack, LogType.Exception);
         }
     }
 
