@@ -39,14 +39,8 @@ namespace DG.Tweening
             if (t >= 1f) Complete();
         }
 
-        internal void Complete()
+        void Complete()
         {
-            if (!m_started)
-            {
-                m_started = true;
-                Startup();
-            }
-            Apply(1f);
             killed = true;
             if (onComplete == null) return;
             try
@@ -118,10 +112,10 @@ namespace DG.Tweening
             return t;
         }
 
-        // 去掉该目标的补间, 不触发回调 (complete 为真时先跳到终点并回调)
-        public static int DOKill(this Component target, bool complete = false)
+        // 去掉该目标的补间, 不触发回调
+        public static int DOKill(this Component target)
         {
-            return DOTweenComponent.Kill(target, complete);
+            return DOTweenComponent.Kill(target);
         }
     }
 
@@ -157,13 +151,12 @@ namespace DG.Tweening
             s_tweens.Add(t);
         }
 
-        internal static int Kill(Component target, bool complete)
+        internal static int Kill(Component target)
         {
             int n = 0;
             foreach (Tween t in s_tweens.ToArray())
             {
                 if (t.killed || !ReferenceEquals(t.target, target)) continue;
-                if (complete) t.Complete();
                 t.killed = true;
                 n++;
             }

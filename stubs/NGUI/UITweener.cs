@@ -32,11 +32,7 @@ public abstract class UITweener : MonoBehaviour
     public enum Method
     {
         Linear,
-        EaseIn,
-        EaseOut,
-        EaseInOut,
         BounceIn,
-        BounceOut,
     }
 
     public Method method = Method.Linear;
@@ -102,24 +98,8 @@ public abstract class UITweener : MonoBehaviour
     protected void Sample(float factor, bool isFinished)
     {
         float val = Mathf.Clamp01(factor);
-        switch (method)
-        {
-            case Method.EaseIn:
-                val = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - val));
-                break;
-            case Method.EaseOut:
-                val = Mathf.Sin(0.5f * Mathf.PI * val);
-                break;
-            case Method.EaseInOut:
-                val = val - Mathf.Sin(val * Mathf.PI * 2f) / (Mathf.PI * 2f);
-                break;
-            case Method.BounceIn:
-                val = BounceLogic(val);
-                break;
-            case Method.BounceOut:
-                val = 1f - BounceLogic(1f - val);
-                break;
-        }
+        if (method == Method.BounceIn)
+            val = BounceLogic(val);
         OnUpdate(val, isFinished);
     }
 

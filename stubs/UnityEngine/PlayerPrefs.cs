@@ -14,7 +14,6 @@ namespace UnityEngine
         class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -49,14 +48,13 @@ namespace UnityEngine
         {
             Store d = Data;
             d.ints.Remove(key);
-            d.floats.Remove(key);
             d.strings.Remove(key);
         }
 
         public static bool HasKey(string key)
         {
             Store d = Data;
-            return d.ints.ContainsKey(key) || d.floats.ContainsKey(key) || d.strings.ContainsKey(key);
+            return d.ints.ContainsKey(key) || d.strings.ContainsKey(key);
         }
 
         public static int GetInt(string key, int defaultValue = 0)
@@ -75,13 +73,6 @@ namespace UnityEngine
         {
             Remove(key);
             Data.ints[key] = value;
-            Write();
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Remove(key);
-            Data.floats[key] = value;
             Write();
         }
 

@@ -141,21 +141,8 @@ namespace UnityEngine
             }
         }
 
-        public string url { get { return m_url; } }
         public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
         public string error { get { return m_error; } }
-        public byte[] bytes { get { return m_bytes ?? new byte[0]; } }
-
-        public string text
-        {
-            get
-            {
-                if (m_bytes == null) return "";
-                string s = Encoding.UTF8.GetString(m_bytes);
-                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
-            }
-        }
 
         public Texture2D texture
         {
