@@ -5,7 +5,7 @@ public class HttpDispatchFactory : IHttpDispatchFactory
 {
     public HttpDispatch Create(HttpSession session)
     {
-        HttpDispatch dispatch = new HttpDispatch(session);
+        HttpDispatch dispatch = new HttpDispatch();
         dispatch.Register(new SyncTimePktFactory(), new SyncTimeHandle());
         dispatch.Register(new GetRankInfoPktFactory(), new GetRankInfoHandle());
         dispatch.Register(new SendScorePktFactory(), new SendScoreHandle());

@@ -9,10 +9,6 @@ public class HttpDispatch
     private Dictionary<string, HttpPacketFactory> factorys_ = new Dictionary<string, HttpPacketFactory>();
     private Dictionary<string, HttpHandleBase> handles_ = new Dictionary<string, HttpHandleBase>();
 
-    public HttpDispatch(HttpSession session)
-    {
-    }
-
     public void Register(HttpPacketFactory factory, HttpHandleBase handle)
     {
         factorys_[factory.GetPacketAction()] = factory;

@@ -5,15 +5,4 @@ using System;
 /// </summary>
 public class GameException : Exception
 {
-    public GameException()
-    {
-    }
-
-    public GameException(string message) : base(message)
-    {
-    }
-
-    public GameException(string message, Exception innerException) : base(message, innerException)
-    {
-    }
 }
