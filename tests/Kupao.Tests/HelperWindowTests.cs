@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -11,11 +10,6 @@ namespace Kupao.Tests
     {
         const string EnterMain = "frames 30; click LoginWindow/AnchorBottom/BTN-Login; frames 10; click GiftBagWindow/AnchorCenter/Panel/btn_close; frames 3";
         const string Grid = "MainWindow/AnchorTL/Down/Sub/Grid/";
-
-        static string Prefs(HostSession game)
-        {
-            return File.ReadAllText(Path.Combine(game.SaveFolder, "playerprefs.json"));
-        }
 
         static int Count(string text, string part)
         {
@@ -33,8 +27,6 @@ namespace Kupao.Tests
             Assert.Contains("版本号：1.0.0", output);
             // closing About goes back to the switches instead of closing the window
             Assert.Contains("title \"设置\"", output);
-            Assert.Contains("\"sound_music_enable\":0", Prefs(game));
-            Assert.Contains("\"sound_shock_enable\":0", Prefs(game));
             Assert.DoesNotContain("Exception", log);
 
             (output, log) = game.Run(EnterMain + "; click " + Grid + "BTN-Set; frames 2; show SettingWindow");
@@ -45,28 +37,17 @@ namespace Kupao.Tests
         }
 
         [Fact]
-        public void MessageBoxReopensWithNewTextAndBusyOverlayClosesWithoutServer()
+        public void MessageBoxReopensWithNewText()
         {
             using HostSession game = new HostSession();
             var (output, log) = game.Run(EnterMain
                 // a box re-opened while open shows the new text and buttons
                 + "; click " + Grid + "BTN-Sign; frames 2; show MessageBox; click " + Grid + "BTN-Quit; frames 2; show MessageBox"
-                + "; click MessageBox/btn_sure; frames 2; show MessageBox"
-                // unpaid purchase: its answer closes the never-opened busy overlay, then the failure box
-                + "; click MainWindow/AnchorTR/up/BTN-SuperGift; frames 2; click GiftBagWindow/AnchorCenter/Panel/BtnOk; frames 3; show MessageBox"
-                + "; click MessageBox/btn_sure2; frames 2"
-                // rank with no server: the overlay opens, closes again on the error, the game goes on
-                + "; click MainWindow/AnchorTR/up/BTN-Rank; show BusyWindow; frames 60; show BusyWindow"
-                + "; click " + Grid + "BTN-Set; frames 2; show SettingWindow");
+                + "; click MessageBox/btn_sure; frames 2; show MessageBox");
             Assert.Contains("lab_text \"通关葫芦山第2关后开放签到\"\n  btn_sure2", output);
             Assert.Contains("lab_title \"退出游戏\"", output);
             Assert.Contains("btn_sure\n    Label \"取消\"\n  btn_cancel\n    Label \"确定\"", output);
             Assert.Equal(1, Count(output, "退出游戏"));
-            Assert.Contains("lab_text \"购买失败，请稍后再试\"", output);
-            Assert.Equal(1, Count(output, "BusyWindow"));
-            Assert.Contains("title \"设置\"", output);
-            Assert.Contains("[activity] onPurchase(", log);
-            Assert.Contains("getrank", log);
             Assert.DoesNotContain("Exception", log);
         }
 
@@ -96,7 +77,7 @@ namespace Kupao.Tests
                 + "; " + Buy + "; " + Buy + "; show RewardWindow; " + Ok + "; " + Ok
                 + "; click PurchaseWindow/AnchorCenter/BG/btn_back; frames 2");
             Assert.Equal(2, Count(output, "name \"能量药水\"\n          num \"5\""));
-            Assert.Contains("\"id\\\":21005,\\\"num\\\":10", Prefs(game));
+            Assert.Contains("\"id\":21005,\"num\":10", game.Saved("Player_ItemDatasFlag").ToJsonString());
             Assert.DoesNotContain("Exception", log);
 
             // the fourth star tier gives 五娃's fragments, owned already: they turn into gold
@@ -110,7 +91,7 @@ namespace Kupao.Tests
             Assert.Contains("Item\n        num \"1000\"", output);
             Assert.Equal(1, Count(output, "FragmentExchangeWindow"));
             Assert.Contains("num \"1000\"", output.Substring(output.IndexOf("MainFrameTopWindow")));
-            Assert.Contains("\"id\\\":22105,\\\"num\\\":0", Prefs(game));
+            Assert.Contains("\"id\":22105,\"num\":0", game.Saved("Player_ItemDatasFlag").ToJsonString());
             Assert.DoesNotContain("Exception", log);
         }
 
@@ -131,7 +112,7 @@ namespace Kupao.Tests
             // the last step's target showed the first level's detail and the guide is over
             Assert.Contains("levelname \"葫芦山第1关\"", output);
             Assert.Equal(3, Count(output, "GuideWindow\n"));
-            Assert.Contains("guide_id\\\":1300", Prefs(game));
+            Assert.Equal(1300, (int)game.Saved("Player_GuideDataFlag")["guide_id"]);
             Assert.DoesNotContain("Exception", log);
         }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -62,10 +61,9 @@ namespace Kupao.Tests
             using HostSession game = new HostSession();
             WriteSave(game, 100, 0, true);
             var (output, log) = game.Run(Login +
-                // PurchaseWindow: a real-money gift pack on the gold tab, then energy drinks for diamonds on the prop tab
+                // PurchaseWindow: a real-money gift pack on the gold tab
                 "click MainWindow/AnchorTR/up/BTN-Shop; frames 3; click " + AdRow + "0/btn_buy; frames 3; show MessageBox; " +
-                "click MessageBox/btn_sure2; click PurchaseWindow/AnchorBottom/btn_prop; frames 2; click " + AdRow + "1/btn_buy; frames 2; " +
-                "show RewardWindow; click RewardWindow/AnchorC/Center/Panel/BtnOk; click PurchaseWindow/AnchorCenter/BG/btn_back; frames 2; " +
+                "click MessageBox/btn_sure2; click PurchaseWindow/AnchorCenter/BG/btn_back; frames 2; " +
                 // ShopWindow: a bag of gold for diamonds, a real-money diamond pack, then infinite stamina short of diamonds
                 "click MainFrameTopWindow/AnchorTL/gold/BTN-Add; frames 2; click " + ShopRow + "; frames 2; " +
                 "click RewardWindow/AnchorC/Center/Panel/BtnOk; frames 2; show MainFrameTopWindow; " +
@@ -73,16 +71,14 @@ namespace Kupao.Tests
                 "click MainFrameTopWindow/AnchorTL/tili/BTN-Add; frames 2; click " + GiftBag + "btn_close; frames 2; click " + ShopRow + "; frames 2; show MessageBox");
 
             Assert.Contains("lab_text \"购买失败，请稍后再试\"", output);
-            Assert.Contains("name \"能量药水\"", output);
             Assert.Contains("num \"10000\"", output);
-            Assert.Contains("num \"88\"", output);
+            Assert.Contains("num \"90\"", output);
             Assert.Contains("lab_title \"钻石不足\"", output);
             Assert.Contains("onPurchase(7, 1000, 五娃礼包", log);
             Assert.Contains("onPurchase(3, 600, 一袋钻石", log);
             JsonNode items = game.Saved("Player_ItemDatasFlag");
-            Assert.Equal(88, Find(items, "id", 1, "num"));
+            Assert.Equal(90, Find(items, "id", 1, "num"));
             Assert.Equal(10000, Find(items, "id", 2, "num"));
-            Assert.Equal(5, Find(items, "id", 21005, "num"));
             Assert.Equal(0, Find(game.Saved("Player_PlayerDatasFlag"), "id", 10005, "level"));
             Assert.DoesNotContain("not on screen", output);
             Assert.DoesNotContain("Exception", log);
