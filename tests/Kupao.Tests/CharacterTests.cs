@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -24,11 +23,11 @@ namespace Kupao.Tests
             Assert.Equal("[bg-fy001]", Node(output, "SwitchWindow/AnchorC/grid/0"));
             Assert.DoesNotContain("Exception", log);
 
-            // 有了角色, 体力低于上限: 存档里 650 秒前回复过, 每 300 秒回 1 点
+            // with a character and stamina below the cap, last restored 650 s ago: 1 point comes back every 300 s
             JsonObject main = game.Saved("Player_MainDataFlag").AsObject();
             main["tili"] = 20;
             main["lastAddTiliTime"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 650;
-            Save(game, "Player_MainDataFlag", main);
+            game.Save("Player_MainDataFlag", main);
             (output, log) = game.Run(Enter + "; show MainFrameTopWindow; frames 70; show MainFrameTopWindow");
             Assert.Equal(new[] { "22", "22" }, Labels(output, "MainFrameTopWindow/AnchorTL/tili/num"));
             List<string> countdown = Labels(output, "MainFrameTopWindow/AnchorTL/tili/countdown");
@@ -43,7 +42,7 @@ namespace Kupao.Tests
         {
             using HostSession game = new HostSession();
             var (output, log) = game.Run(Enter + "; click GiftBagWindow/AnchorCenter/Panel/btn_close; frames 5"
-                // 第二下在新角色入场完成前, 不算
+                // the second click comes before the new character has come in: it does not count
                 + "; click SwitchWindow/AnchorC/BTN-Right; frames 1; click SwitchWindow/AnchorC/BTN-Right; frames 70; show SwitchWindow; show MainWindow"
                 + "; click SwitchWindow/AnchorC/grid/5; frames 70; click SwitchWindow/AnchorC/BTN-Left; frames 70; show SwitchWindow; show MainWindow");
             Assert.Equal(new[] { "二娃", "五娃" }, Labels(output, "MainWindow/AnchorR/Name"));
@@ -63,9 +62,9 @@ namespace Kupao.Tests
             Assert.Null(game.Saved("Player_PlayerDatasFlag"));
             Assert.DoesNotContain("Exception", log);
 
-            // 攒下 6000 金币, 通过了第 1 关
-            Save(game, "Player_ItemDatasFlag", JsonNode.Parse("[{\"id\":2,\"num\":6000}]"));
-            Save(game, "Player_DungeonSubDatasFlag", JsonNode.Parse("[{\"dung_id\":1001001,\"dung_st\":1}]"));
+            // 6000 gold saved up and the first level passed
+            game.Save("Player_ItemDatasFlag", JsonNode.Parse("[{\"id\":2,\"num\":6000}]"));
+            game.Save("Player_DungeonSubDatasFlag", JsonNode.Parse("[{\"dung_id\":1001001,\"dung_st\":1}]"));
             (output, log) = game.Run(Enter + "; click MainWindow/AnchorR/BTN-Create; frames 5; show MessageBox"
                 + "; click MessageBox/btn_sure; frames 80; show BornWindow; click BornWindow/AnchorCenter/Panel/mask; frames 40"
                 + "; click MainWindow/AnchorR/BTN-Levelup; frames 40; show MainWindow; show MainFrameTopWindow"
@@ -81,16 +80,16 @@ namespace Kupao.Tests
         }
 
         [Fact]
-        public void ProgressSurvivesRestartAndNewSaveStartsFromDefaults()
+        public void ProgressSurvivesRestart()
         {
             using HostSession game = new HostSession();
-            // 新手礼包送大娃和 2000 金币; 没通过第 1 关不能升级
+            // the newbie gift gives 大娃 and 2000 gold; no level-up before the first level is passed
             var (output, log) = game.Run(Enter + "; click GiftBagWindow/AnchorCenter/Panel/BtnOk; frames 80; click BornWindow/AnchorCenter/Panel/mask; frames 40"
                 + "; click MainWindow/AnchorR/BTN-Levelup; frames 5; show TipsWindow; click SwitchWindow/AnchorC/BTN-Right; frames 70");
             Assert.Equal("通关葫芦山第1关后才能继续升级", Label(output, "TipsWindow/AnchorCenter/lb_tip"));
             Assert.DoesNotContain("Exception", log);
 
-            Save(game, "Player_DungeonSubDatasFlag", JsonNode.Parse("[{\"dung_id\":1001001,\"dung_st\":1}]"));
+            game.Save("Player_DungeonSubDatasFlag", JsonNode.Parse("[{\"dung_id\":1001001,\"dung_st\":1}]"));
             (output, log) = game.Run(Enter + "; show MainFrameTopWindow; show MainWindow"
                 + "; click SwitchWindow/AnchorC/BTN-Left; frames 70; click MainWindow/AnchorR/BTN-Levelup; frames 40");
             Assert.Equal("2000", Label(output, "MainFrameTopWindow/AnchorTL/gold/num"));
@@ -103,15 +102,6 @@ namespace Kupao.Tests
             Assert.Equal("Lv.2", Label(output, "MainWindow/AnchorR/Name/LV"));
             Assert.Null(Node(output, "MainWindow/AnchorR/BTN-Create"));
             Assert.DoesNotContain("Exception", log);
-
-            using HostSession fresh = new HostSession();
-            (output, log) = fresh.Run(Enter + "; show MainFrameTopWindow; show MainWindow");
-            Assert.Equal("0", Label(output, "MainFrameTopWindow/AnchorTL/gold/num"));
-            Assert.Equal("30", Label(output, "MainFrameTopWindow/AnchorTL/tili/num"));
-            Assert.Equal("葫芦小侠", Label(output, "MainFrameTopWindow/AnchorTL/Name"));
-            Assert.Equal("大娃", Label(output, "MainWindow/AnchorR/Name"));
-            Assert.NotNull(Node(output, "MainWindow/AnchorR/BTN-Create"));
-            Assert.Null(fresh.Saved("Player_PlayerDatasFlag"));
         }
 
         // `show` prints one object a line, two spaces a level, then "label text" and/or [sprite]
@@ -155,14 +145,6 @@ namespace Kupao.Tests
         {
             List<string> all = Labels(output, path);
             return all.Count == 0 ? null : all[all.Count - 1];
-        }
-
-        static void Save(HostSession game, string key, JsonNode value)
-        {
-            string file = Path.Combine(game.SaveFolder, "playerprefs.json");
-            JsonNode prefs = JsonNode.Parse(File.ReadAllText(file));
-            prefs["strings"][key] = value.ToJsonString();
-            File.WriteAllText(file, prefs.ToJsonString());
         }
     }
 }

@@ -50,6 +50,14 @@ namespace Kupao.Tests
             File.WriteAllText(Prefs, JsonSerializer.Serialize(new { strings }));
         }
 
+        // One key of the save set between runs, the others kept.
+        public void Save(string key, JsonNode value)
+        {
+            JsonNode prefs = JsonNode.Parse(File.ReadAllText(Prefs));
+            prefs["strings"][key] = value.ToJsonString();
+            File.WriteAllText(Prefs, prefs.ToJsonString());
+        }
+
         public static int FreePort()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
