@@ -122,11 +122,10 @@ namespace UnityEngine
     public sealed class WWW : IDisposable
     {
         readonly string m_url;
-        byte[] m_bytes;
         string m_error;
         Texture2D m_texture;
 
-        // 只支持本机文件 (file:// 或普通路径), 立即读完
+        // 只支持本机文件 (file:// 或普通路径), 立即打开
         public WWW(string url)
         {
             m_url = url;
@@ -135,7 +134,7 @@ namespace UnityEngine
             try
             {
                 if (path.Contains("://")) m_error = "unsupported URL: " + url;
-                else m_bytes = File.ReadAllBytes(path);
+                else using (File.OpenRead(path)) { }
             }
             catch (Exception e)
             {
@@ -159,9 +158,6 @@ namespace UnityEngine
             }
         }
 
-        public void Dispose()
-        {
-            m_bytes = null;
-        }
+        public void Dispose() { }
     }
 }
