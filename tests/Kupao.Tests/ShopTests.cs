@@ -68,7 +68,9 @@ namespace Kupao.Tests
                 "click MainFrameTopWindow/AnchorTL/gold/BTN-Add; frames 2; click " + ShopRow + "; frames 2; " +
                 "click RewardWindow/AnchorC/Center/Panel/BtnOk; frames 2; show MainFrameTopWindow; " +
                 "click MainFrameTopWindow/AnchorTL/fuhuo/BTN-Add; frames 2; click " + ShopRow + "; frames 3; show MessageBox; click MessageBox/btn_sure2; " +
-                "click MainFrameTopWindow/AnchorTL/tili/BTN-Add; frames 2; click " + GiftBag + "btn_close; frames 2; click " + ShopRow + "; frames 2; show MessageBox");
+                "click MainFrameTopWindow/AnchorTL/tili/BTN-Add; frames 2; click " + GiftBag + "btn_close; frames 2; click " + ShopRow + "; frames 2; show MessageBox; " +
+                // and a basket of peaches (5 stamina) for 5 diamonds
+                "click MessageBox/btn_sure2; click " + ShopRow.Replace("ShopItem", "ShopItem#2") + "; frames 2");
 
             Assert.Contains("lab_text \"购买失败，请稍后再试\"", output);
             Assert.Contains("num \"10000\"", output);
@@ -77,7 +79,8 @@ namespace Kupao.Tests
             Assert.Contains("onPurchase(7, 1000, 五娃礼包", log);
             Assert.Contains("onPurchase(3, 600, 一袋钻石", log);
             JsonNode items = game.Saved("Player_ItemDatasFlag");
-            Assert.Equal(90, Find(items, "id", 1, "num"));
+            Assert.Equal(85, Find(items, "id", 1, "num"));
+            Assert.Equal(5, (int)game.Saved("Player_MainDataFlag")["tili"]);
             Assert.Equal(10000, Find(items, "id", 2, "num"));
             Assert.Equal(0, Find(game.Saved("Player_PlayerDatasFlag"), "id", 10005, "level"));
             Assert.DoesNotContain("not on screen", output);

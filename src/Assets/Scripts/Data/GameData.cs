@@ -99,6 +99,10 @@ public class GameData {
         if (ConfigItemDataMgr.Get(itemId) == null) {
             return;
         }
+        if (itemId == 3) {
+            globalData.tili += num;
+            return;
+        }
 		bool spare = false;
 		for (int j = 0; j < itemDatas.Count; ++j)
 			if (itemDatas[j].id == itemId)

@@ -1251,6 +1251,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
                         }
                     }
                 } else {
+                    GameData.SetItemNum(data.save_cost[1], GameData.GetItemNum(data.save_cost[1]) - data.save_cost[2]);
                     BuySuc();
                 }
             } else {
