@@ -49,7 +49,7 @@ namespace DG.Tweening
             }
             catch (Exception e)
             {
-                Debug.LogError(e);
+                Debug.LogException(e);
             }
         }
     }
