@@ -39,18 +39,28 @@ namespace Kupao.Tests
         {
             using HostSession game = new HostSession();
             WriteSave(game, 0, 600, true);
+            // four levels passed with three stars: the second star tier (20 diamonds) waits on the map
+            game.Save("Player_DungeonDataFlag", JsonNode.Parse("{\"cur\":1001005,\"Cur_StarReward_Lv\":1}"));
+            game.Save("Player_DungeonSubDatasFlag", JsonNode.Parse("[{\"dung_id\":1001001,\"dung_st\":3},{\"dung_id\":1001002,\"dung_st\":3},{\"dung_id\":1001003,\"dung_st\":3},{\"dung_id\":1001004,\"dung_st\":3}]"));
             var (output, log) = game.Run(Login +
                 "click MainWindow/AnchorTR/down/BTN-Skill; frames 3; click " + GiftBag + "btn_close; frames 3; " +
                 "click " + Row + "1/btn_buy; frames 3; show StrengthenWindow; show MainFrameTopWindow; frames 65; " +
                 "click " + Row + "2/btn_buy; frames 3; show MessageBox; click MessageBox/btn_close; frames 3; " +
-                "click " + Row + "1/btn_buy; frames 3; show TipsWindow");
+                "click " + Row + "1/btn_buy; frames 3; show TipsWindow; " +
+                // the bag of gold for diamonds: none yet, so the diamond pack offered for money comes back unpaid; then 20 diamonds from the stars pay 10
+                "click " + Row + "2/btn_buy; frames 3; click MessageBox/btn_sure2; frames 3; click MessageBox/btn_sure2; frames 3; click MessageBox/btn_sure2; " +
+                "click MainWindow/AnchorBR/BTN-LevelStart; frames 10; click MapWindow/AnchorBR/panel/btn_star; frames 3; click StarRewardWindow/AnchorCenter/Btn_sure; frames 3; " +
+                "click RewardWindow/AnchorC/Center/Panel/BtnOk; click " + Row + "2/btn_buy; frames 3; click MessageBox/btn_sure2; frames 3");
 
             Assert.Contains("old_desc \"磁铁：持续6秒\"", output);
             Assert.Contains("num \"100\"", output);
             Assert.Contains("lab_title \"金币不足\"", output);
             Assert.Contains("lb_tip \"角色等级超过1级后开放\"", output);
+            Assert.Contains("onPurchase(3, 600, 一袋钻石", log);
             Assert.Equal(1, Find(game.Saved("Player_PropStrengthenDatasFlag"), "prop_id", 21006, "prop_lv"));
-            Assert.Equal(100, Find(game.Saved("Player_ItemDatasFlag"), "id", 2, "num"));
+            Assert.Equal(1, Find(game.Saved("Player_PropStrengthenDatasFlag"), "prop_id", 21007, "prop_lv"));
+            Assert.Equal(100 + 10000 - 500, Find(game.Saved("Player_ItemDatasFlag"), "id", 2, "num"));
+            Assert.Equal(20 - 10, Find(game.Saved("Player_ItemDatasFlag"), "id", 1, "num"));
             Assert.DoesNotContain("not on screen", output);
             Assert.DoesNotContain("Exception", log);
         }

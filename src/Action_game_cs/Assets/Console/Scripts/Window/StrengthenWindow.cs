@@ -241,6 +241,7 @@ public class StrengthenWindow : SingletonWindow<StrengthenWindow>
                                 if (GameData.GetItemNum(1) >= data.price / 100)
                                 {
                                     ConfigPurchaseDataMgr.CurPurchaseData = data;
+                                    SingletonWindow<StrengthenWindow>.Instance.curPurchaseData = null; //钻石购买，不领之前未付款的充值
                                     SingletonWindow<StrengthenWindow>.Instance.RewardForPurchase(data);
                                     GameData.SetItemNum(1, GameData.GetItemNum(1) - data.price / 100);
                                     GameData.AddSpeedDiamond(data.price / 100);
