@@ -215,7 +215,7 @@ public class StrengthenWindow : SingletonWindow<StrengthenWindow>
 
             if (GameData.gold >= m_std.need_gold)
             {
-                if (this.m_std.lv < ConfigStrengthenDataMgr.GetStrengthenDataByItemId(m_std.item_id).Count)
+                if (this.m_std.lv < ConfigStrengthenDataMgr.GetStrengthenDataByItemId(m_std.item_id).Count - 1)
                 {
                     SingletonWindow<StrengthenWindow>.Instance.CurStrengthenId = m_index;
                     StrengthenSuc();
