@@ -540,11 +540,11 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow> {
 
 		if (active)
 		{
-			Logger.Debug("_giftDefaultData.BundleId == "+_giftDefaultData.BundleId);
 			isPurchaseSuc = false;
-			ConfigGiftBagUIData uiData = ConfigGiftBagUIDataMgr.Get(_giftDefaultData.BundleId);
 			if (_giftDefaultData != null)
 			{
+				Logger.Debug("_giftDefaultData.BundleId == "+_giftDefaultData.BundleId);
+				ConfigGiftBagUIData uiData = ConfigGiftBagUIDataMgr.Get(_giftDefaultData.BundleId);
 				_OpenByPurchaseData();
 					StartCoroutine(PlayButtonEffect());
 				if (GuideWindow.HasNewbieGuide && !GuideWindow.isActive){
