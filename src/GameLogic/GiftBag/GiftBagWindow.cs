@@ -1115,7 +1115,7 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow> {
 				icon = new string[3];
 				num = new int[3];
 				List<ConfigPurchaseData.GiftData> gifts = cpd.GetGiftItems();
-				int m_count = gifts.Count;
+				int m_count = gifts != null ? gifts.Count : 0;
 				if(m_count > 3)
 				{
 					m_count = 3;
