@@ -284,7 +284,7 @@ public class KupaoResultWindow : SingletonWindow<KupaoResultWindow>
 						SingletonWindow<ShopWindow>.Instance.OpenByType(ConfigPurchaseDataMgr.PurchaseType.Diamond);
 					}
 				};
-				MessageBox.Open(title, text, mode, func);
+				MessageBox.Open(title, text, mode, func, null, delegate{onResume();});
 			}
         }
         else
