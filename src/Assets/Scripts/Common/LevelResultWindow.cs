@@ -564,7 +564,7 @@ public class LevelResultWindow : SingletonWindow<LevelResultWindow>
         SoundManager.PlayAudio("jisuan");
         while (StartTime <= RunTime)
         {
-            int RunScore = StartScore + Mathf.CeilToInt((StartTime / RunTime) * EndScore);
+            int RunScore = StartScore + Mathf.CeilToInt((StartTime / RunTime) * (EndScore - StartScore));
             levelPassPanel.RefreshScore(RunScore.ToString());
             int RunGoldNum = 0 + Mathf.CeilToInt((StartTime / RunTime) * EndGoldNum);
             levelPassPanel.RefreshGoldNum(RunGoldNum.ToString());

@@ -331,7 +331,7 @@ public class KupaoResultWindow : SingletonWindow<KupaoResultWindow>
     {
         while (StartTime <= RunTime)
         {
-            int RunScore = StartScore + Mathf.CeilToInt(StartTime / RunTime * EndScore);
+            int RunScore = StartScore + Mathf.CeilToInt(StartTime / RunTime * (EndScore - StartScore));
             kupaoPassPanel.RefreshScore(RunScore.ToString());
             StartTime += 0.01f;
             int RunGoldNum = 0 + Mathf.CeilToInt(StartTime / RunTime * EndGoldNum);
