@@ -585,7 +585,7 @@ public class MapWindow : SingletonWindow<MapWindow>
     void OnPlay()
     {
         int tiliLevelCost = ConfigConstantDataMgr.GetInt("tili_level_cost");
-        if (tiliLevelCost == 1)
+        if (tiliLevelCost >= 1)
         {
             if (GameData.globalData.tili_infinite == 0)
             {
