@@ -592,7 +592,6 @@ public class MapWindow : SingletonWindow<MapWindow>
                 GameData.globalData.tili -= tiliLevelCost;
                 PluginRequest.Instance.ConsumeItem("3", "仙桃", tiliLevelCost, "关卡消耗");
             }
-            PluginRequest.Instance.BeginLevel(curDungeonId.ToString());
             canClickGo = false;
             mask_panel.SetActive(true);
             Singleton<AssetMgr>.Instance.LoadEffect("ui_xiantaofei_effect01", (prefab) =>
