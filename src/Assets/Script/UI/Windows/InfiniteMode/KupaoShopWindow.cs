@@ -130,7 +130,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
         }
         else
         {
-            m_scroll_panel.enabled = true;
+            m_scroll_view.enabled = true;
         }
 
         descPanel.SetActive(false);
