@@ -108,6 +108,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
         }
         else
         {
+            lb_tips.gameObject.SetActive(true);
             if (GameMgr.DiffDay(GameData.resultData.KuapoHighScoreTimestamp) == 0)
             {
                 lb_tips.text = "刚刚创建";
