@@ -640,7 +640,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
                 lb_count.text = string.Format("{0}", GameData.GetItemNum(m_data.GetItemId()));
 
                 ConfigItemData configItem = ConfigItemDataMgr.Get(m_data.GetItemId());
-                PluginRequest.Instance.ConsumeItem("1", "钻石", m_data.price, "无尽_购买" + configItem.name);
+                PluginRequest.Instance.ConsumeItem(m_data.price_type.ToString(), ConfigItemDataMgr.Get(m_data.price_type).name, m_data.price, "无尽_购买" + configItem.name);
                 PluginRequest.Instance.BuyItem(m_data.id.ToString(), "无尽_" + configItem.name, 1, m_data.price, "钻石", "无尽开局道具");
             }
             else
