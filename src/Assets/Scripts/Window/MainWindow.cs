@@ -197,7 +197,7 @@ public class MainWindow : SingletonWindow<MainWindow>
         Camera camera = GameObject.Find("roles/Camera").GetComponent<Camera>();
         camera.transform.localPosition = pos;
         camera.transform.localRotation = Quaternion.Euler(rot);
-        camera.fieldOfView = 4f;
+        camera.fieldOfView = fov;
         camera.nearClipPlane = near;
         camera.farClipPlane = far;
 
