@@ -52,18 +52,18 @@ public class PurchaseAdItem : MonoBehaviour {
             lb_init_price.gameObject.SetActive(true);
 
             if (m_cpd.price >= 100) {
-                lb_price.text = string.Format("￥ {0}{1}", m_cpd.price / 100, data2.value);
+                lb_price.text = string.Format("￥ {0}{1}", m_cpd.price / 100f, data2.value);
             } else if (m_cpd.price >= 10) {
-                lb_price.text = string.Format("￥ 0.{0}{1}", m_cpd.price / 10, data2.value);
+                lb_price.text = string.Format("￥ 0.{0}{1}", m_cpd.price, data2.value);
             } else {
                 lb_price.text = string.Format("￥ 0.0{0}{1}", m_cpd.price, data2.value);
             }
 
             // 原价
             if (m_cpd.init_price >= 100) {
-                lb_init_price.text = string.Format("{0}: {1}{2}", data1.value, m_cpd.init_price / 100, data2.value);
+                lb_init_price.text = string.Format("{0}: {1}{2}", data1.value, m_cpd.init_price / 100f, data2.value);
             } else if (m_cpd.init_price >= 10) {
-                lb_init_price.text = string.Format("{0}: 0.{1}{2}", data1.value, m_cpd.init_price / 10, data2.value);
+                lb_init_price.text = string.Format("{0}: 0.{1}{2}", data1.value, m_cpd.init_price, data2.value);
             } else {
                 lb_init_price.text = string.Format("{0}: 0.0{1}{2}", data1.value, m_cpd.init_price, data2.value);
             }
