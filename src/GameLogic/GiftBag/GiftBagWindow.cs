@@ -540,11 +540,11 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow> {
 
 		if (active)
 		{
-			Logger.Debug("_giftDefaultData.BundleId == "+_giftDefaultData.BundleId);
 			isPurchaseSuc = false;
-			ConfigGiftBagUIData uiData = ConfigGiftBagUIDataMgr.Get(_giftDefaultData.BundleId);
 			if (_giftDefaultData != null)
 			{
+				Logger.Debug("_giftDefaultData.BundleId == "+_giftDefaultData.BundleId);
+				ConfigGiftBagUIData uiData = ConfigGiftBagUIDataMgr.Get(_giftDefaultData.BundleId);
 				_OpenByPurchaseData();
 					StartCoroutine(PlayButtonEffect());
 				if (GuideWindow.HasNewbieGuide && !GuideWindow.isActive){
@@ -1115,7 +1115,7 @@ public class GiftBagWindow : SingletonWindow<GiftBagWindow> {
 				icon = new string[3];
 				num = new int[3];
 				List<ConfigPurchaseData.GiftData> gifts = cpd.GetGiftItems();
-				int m_count = gifts.Count;
+				int m_count = gifts != null ? gifts.Count : 0;
 				if(m_count > 3)
 				{
 					m_count = 3;

@@ -585,14 +585,13 @@ public class MapWindow : SingletonWindow<MapWindow>
     void OnPlay()
     {
         int tiliLevelCost = ConfigConstantDataMgr.GetInt("tili_level_cost");
-        if (tiliLevelCost == 1)
+        if (tiliLevelCost >= 1)
         {
             if (GameData.globalData.tili_infinite == 0)
             {
                 GameData.globalData.tili -= tiliLevelCost;
                 PluginRequest.Instance.ConsumeItem("3", "仙桃", tiliLevelCost, "关卡消耗");
             }
-            PluginRequest.Instance.BeginLevel(curDungeonId.ToString());
             canClickGo = false;
             mask_panel.SetActive(true);
             Singleton<AssetMgr>.Instance.LoadEffect("ui_xiantaofei_effect01", (prefab) =>

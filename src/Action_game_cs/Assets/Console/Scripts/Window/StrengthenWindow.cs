@@ -215,7 +215,7 @@ public class StrengthenWindow : SingletonWindow<StrengthenWindow>
 
             if (GameData.gold >= m_std.need_gold)
             {
-                if (this.m_std.lv < ConfigStrengthenDataMgr.GetStrengthenDataByItemId(m_std.item_id).Count)
+                if (this.m_std.lv < ConfigStrengthenDataMgr.GetStrengthenDataByItemId(m_std.item_id).Count - 1)
                 {
                     SingletonWindow<StrengthenWindow>.Instance.CurStrengthenId = m_index;
                     StrengthenSuc();
@@ -241,6 +241,7 @@ public class StrengthenWindow : SingletonWindow<StrengthenWindow>
                                 if (GameData.GetItemNum(1) >= data.price / 100)
                                 {
                                     ConfigPurchaseDataMgr.CurPurchaseData = data;
+                                    SingletonWindow<StrengthenWindow>.Instance.curPurchaseData = null; //钻石购买，不领之前未付款的充值
                                     SingletonWindow<StrengthenWindow>.Instance.RewardForPurchase(data);
                                     GameData.SetItemNum(1, GameData.GetItemNum(1) - data.price / 100);
                                     GameData.AddSpeedDiamond(data.price / 100);

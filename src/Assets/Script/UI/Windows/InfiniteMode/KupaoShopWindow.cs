@@ -108,6 +108,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
         }
         else
         {
+            lb_tips.gameObject.SetActive(true);
             if (GameMgr.DiffDay(GameData.resultData.KuapoHighScoreTimestamp) == 0)
             {
                 lb_tips.text = "刚刚创建";
@@ -130,7 +131,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
         }
         else
         {
-            m_scroll_panel.enabled = true;
+            m_scroll_view.enabled = true;
         }
 
         descPanel.SetActive(false);
@@ -639,7 +640,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
                 lb_count.text = string.Format("{0}", GameData.GetItemNum(m_data.GetItemId()));
 
                 ConfigItemData configItem = ConfigItemDataMgr.Get(m_data.GetItemId());
-                PluginRequest.Instance.ConsumeItem("1", "钻石", m_data.price, "无尽_购买" + configItem.name);
+                PluginRequest.Instance.ConsumeItem(m_data.price_type.ToString(), ConfigItemDataMgr.Get(m_data.price_type).name, m_data.price, "无尽_购买" + configItem.name);
                 PluginRequest.Instance.BuyItem(m_data.id.ToString(), "无尽_" + configItem.name, 1, m_data.price, "钻石", "无尽开局道具");
             }
             else
