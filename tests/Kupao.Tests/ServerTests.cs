@@ -76,7 +76,7 @@ namespace Kupao.Tests
                 "type SetNameWindow/AnchorCenter/Input 大蛇精; click SetNameWindow/AnchorCenter/BtnOk; frames 3; show MessageBox; click MessageBox/btn_sure2; frames 2; " +
                 "type SetNameWindow/AnchorCenter/Input 一二三四五六七八九; click SetNameWindow/AnchorCenter/BtnOk; frames 3; show MessageBox; click MessageBox/btn_sure2; frames 2; " +
                 "click SetNameWindow/AnchorCenter/BtnRandomName; frames 2; show SetNameWindow; " +
-                "type SetNameWindow/AnchorCenter/Input 小明; click SetNameWindow/AnchorCenter/BtnOk; frames 60; show MessageBox; " +
+                "type SetNameWindow/AnchorCenter/Input 小&明; click SetNameWindow/AnchorCenter/BtnOk; frames 60; show MessageBox; " +
                 "click MessageBox/btn_sure2; frames 3; show MainFrameTopWindow");
             int banned = output.IndexOf("昵称包含敏感词汇");
             int tooLong = output.IndexOf("昵称字数过多");
@@ -85,9 +85,9 @@ namespace Kupao.Tests
             Assert.NotEqual("", random);
             Assert.NotEqual("一二三四五六七八九", random);
             Assert.Contains("修改昵称成功", output);
-            Assert.Contains("Name \"小明\"", output.Substring(output.LastIndexOf("MainFrameTopWindow")));
-            Assert.Equal("小明", (string)game.Saved("Player_MainDataFlag")["name"]);
-            Assert.Contains("\\u5C0F\\u660E", await http.GetStringAsync(url + "getrank?id=a")); // the server stored it
+            Assert.Contains("Name \"小&明\"", output.Substring(output.LastIndexOf("MainFrameTopWindow")));
+            Assert.Equal("小&明", (string)game.Saved("Player_MainDataFlag")["name"]);
+            Assert.Contains("\\u5C0F\\u0026\\u660E", await http.GetStringAsync(url + "getrank?id=a")); // the server stored it whole
             Assert.DoesNotContain("Exception", log);
         }
 

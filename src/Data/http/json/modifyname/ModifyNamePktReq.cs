@@ -14,6 +14,6 @@ public class ModifyNamePktReq : HttpPacketBase
 
     public override string GetRequire()
     {
-        return "id=" + id + "&name=" + name + "&image_id=" + image_id;
+        return "id=" + System.Uri.EscapeDataString(id) + "&name=" + System.Uri.EscapeDataString(name) + "&image_id=" + image_id;
     }
 }
