@@ -347,11 +347,11 @@ public class ObstacleAi : MonoBehaviour
 
 				if(motionMoveDistance > 0)
 				{
-					vPos = Vector3.Min(vPos, m_motionDstPos);
+					vPos.z = Mathf.Min(vPos.z, m_motionDstPos.z);
 				}
 				else if(motionMoveDistance < 0)
 				{
-					vPos = Vector3.Max(vPos, m_motionDstPos);
+					vPos.z = Mathf.Max(vPos.z, m_motionDstPos.z);
 				}
 			}
 			else
