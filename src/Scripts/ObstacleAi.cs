@@ -224,6 +224,7 @@ public class ObstacleAi : MonoBehaviour
 		m_rotationTriggered = false;
 		m_soundPlayed = false;
 		m_paused = false;
+		m_animHit = false;
 		m_anims.Clear();
 
 		if(!string.IsNullOrEmpty(animName))
