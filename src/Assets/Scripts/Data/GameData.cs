@@ -160,6 +160,10 @@ public class GameData {
             if (ConfigItemDataMgr.Get(lists[i].id) == null) {
                 continue;
             }
+            if (lists[i].id == 3) {
+                AddItem(lists[i].id, lists[i].num);
+                continue;
+            }
             bool spare = false;
             for (int j = 0; j < itemDatas.Count; ++j) {
                 if (itemDatas[j].id == lists[i].id) {
