@@ -349,6 +349,7 @@ namespace Kupao.Tests
             game.Frames(1);
             game.Click("RewardWindow/AnchorC/Center/Panel/BtnOk");
             game.Until(() => GameData.globalData.lastRank > 0, "rank from the server");
+            Assert.Contains(InProcessGame.Find("KupaoResultWindow/AnchorTop/Background/SCV_Items/RankPanel/RankBg/rankInfo").GetComponentsInChildren<UILabel>(), label => label.text == GameData.globalData.name);
             Assert.Equal(score, (int)game.Save.Saved("Player_ResultDataFlag")["LastKuapoHighScore"]);
             using (HttpClient http = new HttpClient())
             {

@@ -895,6 +895,10 @@ public class GameData {
 
     public static List<RankInfo> GetFiveRankDatas(int rank, List<RankInfo> datas) {
         List<RankInfo> lists = new List<RankInfo>();
+        if (datas.Count < 5) {
+            lists.AddRange(datas);
+            return lists;
+        }
 
         int index = 0;
         for (int i = 0; i < datas.Count; i++) {
