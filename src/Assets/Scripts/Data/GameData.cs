@@ -900,21 +900,21 @@ public class GameData {
             return lists;
         }
 
-        int index = 0;
+        int index = -1;
         for (int i = 0; i < datas.Count; i++) {
             if (rank == datas[i].rank) {
                 index = i;
                 break;
             }
         }
-        if (index == 0) {
+        if (index < 0) {
             for (int i = 0; i < 3; i++) {
                 lists.Add(datas[i]);
             }
             for (int j = datas.Count - 2; j < datas.Count; j++) {
                 lists.Add(datas[j]);
             }
-        } else if (index <= 3 && index > 0) {
+        } else if (index <= 3) {
             for (int i = 0; i < 5; i++) {
                 lists.Add(datas[i]);
             }
