@@ -966,7 +966,7 @@ public class Player: MonoBehaviour {
         m_jumpPadPather.SetParms(srcPos, middlePos, middlePos, dstPos, jpp.duration);
         m_jumpPadParms = jpp;
         m_isJumpPad = true;
-        _targetTrack = (int)(m_jumpPadPather.bezier.GetPoint(1f).x / Singleton<SceneHelper>.Instance.trackWidth);
+        _targetTrack = (int)Mathf.Round(m_jumpPadPather.bezier.GetPoint(1f).x / Singleton<SceneHelper>.Instance.trackWidth);
         _curTrack = _targetTrack;
     }
 
