@@ -27,7 +27,7 @@ public class PluginRequest : MonoBehaviour
 		}
     }
 
-    private void OnDestory()
+    private void OnDestroy()
     {
         _instance = null;
 
