@@ -25,36 +25,43 @@ static class Program
             string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#"))
                 continue;
-            switch (words[0])
+            try
             {
-                case "frames":
-                    RunFrames(int.Parse(words[1]));
-                    break;
-                case "click":
-                    GameObject go = FindUI(words[1]);
-                    if (go != null)
-                    {
-                        UICamera.Notify(go, "OnPress", true);
-                        UICamera.Notify(go, "OnPress", false);
-                        UICamera.Notify(go, "OnClick", null);
-                    }
-                    break;
-                case "type":
-                    GameObject input = FindUI(words[1]);
-                    if (input != null)
-                        input.GetComponent<UIInput>().value = words.Length > 2 ? words[2] : "";
-                    break;
-                case "key":
-                    Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
-                    break;
-                case "show":
-                    Console.Write(Show(words.Length > 1 ? words[1] : null));
-                    break;
-                case "quit":
-                    return 0;
-                default:
-                    Console.WriteLine("unknown command: " + words[0]);
-                    break;
+                switch (words[0])
+                {
+                    case "frames":
+                        RunFrames(int.Parse(words[1]));
+                        break;
+                    case "click":
+                        GameObject go = FindUI(words[1]);
+                        if (go != null)
+                        {
+                            UICamera.Notify(go, "OnPress", true);
+                            UICamera.Notify(go, "OnPress", false);
+                            UICamera.Notify(go, "OnClick", null);
+                        }
+                        break;
+                    case "type":
+                        GameObject input = FindUI(words[1]);
+                        if (input != null)
+                            input.GetComponent<UIInput>().value = words.Length > 2 ? words[2] : "";
+                        break;
+                    case "key":
+                        Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+                        break;
+                    case "show":
+                        Console.Write(Show(words.Length > 1 ? words[1] : null));
+                        break;
+                    case "quit":
+                        return 0;
+                    default:
+                        Console.WriteLine("unknown command: " + words[0]);
+                        break;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("bad command: " + line + " (" + e.Message + ")");
             }
         }
         return 0;
