@@ -224,6 +224,7 @@ public class ObstacleAi : MonoBehaviour
 		m_rotationTriggered = false;
 		m_soundPlayed = false;
 		m_paused = false;
+		m_animHit = false;
 		m_anims.Clear();
 
 		if(!string.IsNullOrEmpty(animName))
@@ -347,11 +348,11 @@ public class ObstacleAi : MonoBehaviour
 
 				if(motionMoveDistance > 0)
 				{
-					vPos = Vector3.Min(vPos, m_motionDstPos);
+					vPos.z = Mathf.Min(vPos.z, m_motionDstPos.z);
 				}
 				else if(motionMoveDistance < 0)
 				{
-					vPos = Vector3.Max(vPos, m_motionDstPos);
+					vPos.z = Mathf.Max(vPos.z, m_motionDstPos.z);
 				}
 			}
 			else

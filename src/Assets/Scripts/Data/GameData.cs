@@ -160,6 +160,10 @@ public class GameData {
             if (ConfigItemDataMgr.Get(lists[i].id) == null) {
                 continue;
             }
+            if (lists[i].id == 3) {
+                AddItem(lists[i].id, lists[i].num);
+                continue;
+            }
             bool spare = false;
             for (int j = 0; j < itemDatas.Count; ++j) {
                 if (itemDatas[j].id == lists[i].id) {
@@ -891,22 +895,26 @@ public class GameData {
 
     public static List<RankInfo> GetFiveRankDatas(int rank, List<RankInfo> datas) {
         List<RankInfo> lists = new List<RankInfo>();
+        if (datas.Count < 5) {
+            lists.AddRange(datas);
+            return lists;
+        }
 
-        int index = 0;
+        int index = -1;
         for (int i = 0; i < datas.Count; i++) {
             if (rank == datas[i].rank) {
                 index = i;
                 break;
             }
         }
-        if (index == 0) {
+        if (index < 0) {
             for (int i = 0; i < 3; i++) {
                 lists.Add(datas[i]);
             }
             for (int j = datas.Count - 2; j < datas.Count; j++) {
                 lists.Add(datas[j]);
             }
-        } else if (index <= 3 && index > 0) {
+        } else if (index <= 3) {
             for (int i = 0; i < 5; i++) {
                 lists.Add(datas[i]);
             }
