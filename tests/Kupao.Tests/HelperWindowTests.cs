@@ -74,10 +74,16 @@ namespace Kupao.Tests
             var (output, log) = game.Run("frames 30; click LoginWindow/AnchorBottom/BTN-Login; frames 10"
                 // energy drinks bought twice: the second reward waits for the first to close
                 + "; click MainWindow/AnchorTR/up/BTN-Shop; frames 3; click PurchaseWindow/AnchorBottom/btn_prop; frames 2"
-                + "; " + Buy + "; " + Buy + "; show RewardWindow; " + Ok + "; " + Ok
+                + "; " + Buy + "; " + Buy + "; show RewardWindow; " + Ok
+                // peaches bought in the stamina shop meanwhile are shown after it, then the shop comes back
+                + "; click MainFrameTopWindow/AnchorTL/tili/BTN-Add; frames 2; click GiftBagWindow/AnchorCenter/Panel/btn_close; frames 2"
+                + "; click ShopWindow/AnchorCenter/SCV_Items/Item/ShopItem#2/btn_buy; frames 2; " + Ok + "; " + Ok + "; show ShopWindow"
                 + "; click PurchaseWindow/AnchorCenter/BG/btn_back; frames 2");
             Assert.Equal(2, Count(output, "name \"能量药水\"\n          num \"5\""));
             Assert.Contains("\"id\":21005,\"num\":10", game.Saved("Player_ItemDatasFlag").ToJsonString());
+            Assert.Contains("name \"体力\"\n          num \"5\"", output);
+            Assert.Contains("title \"体力商城\"", output);
+            Assert.Equal(5, (int)game.Saved("Player_MainDataFlag")["tili"]);
             Assert.DoesNotContain("Exception", log);
 
             // the fourth star tier gives 五娃's fragments, owned already: they turn into gold

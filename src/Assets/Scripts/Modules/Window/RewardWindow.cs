@@ -283,7 +283,7 @@ public class RewardWindow : SingletonWindow<RewardWindow>
         {
             return;
         }
-        if (closeHandle != null)
+        if (closeHandle != null && !IsOpened)
         {
             closeHandle.Clear();
         }
