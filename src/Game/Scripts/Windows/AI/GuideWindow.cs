@@ -653,6 +653,7 @@ public class GuideWindow : SingletonWindow<GuideWindow>
         label.gameObject.SetActive(false);
 
         doFlyingGuide_TriggerType_Background(data);
+        onBackgroundClickEvent += onGuideFlyComplete;
     }
 
     private void doFlyingGuide_TriggerType_Cursor(ConfigGuideData data)
