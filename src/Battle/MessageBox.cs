@@ -276,6 +276,8 @@ public class MessageBox : SingletonWindow<MessageBox> {
 	
 	public static void Open(string title, string message, Mode mode = Mode.OkCancel, Action<Array> handleOk = null, Array okArgs = null, VoidHandle handleCancel = null)
 	{
+		SingletonWindow<MessageBox>.Instance.type = 0;
+
 		message = message.Replace('^', '\n');
 		
 		SingletonWindow<MessageBox>.Instance.m_title = title;
@@ -320,6 +322,8 @@ public class MessageBox : SingletonWindow<MessageBox> {
 	                        , VoidHandle handleCancel = null
 	                        , VoidHandle handleClose = null)
 	{
+		SingletonWindow<MessageBox>.Instance.type = 0;
+
 		message = message.Replace('^', '\n');
 
 		SingletonWindow<MessageBox>.Instance.m_title = title;
