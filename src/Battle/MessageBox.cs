@@ -337,7 +337,7 @@ public class MessageBox : SingletonWindow<MessageBox> {
             //一个按钮
 
 			if(lb_sure != null){
-					SingletonWindow<MessageBox>.Instance.m_sure = lb_sure;
+					SingletonWindow<MessageBox>.Instance.m_ok = lb_sure;
             }else{
 				ConfigMultilingualData confgmulti = ConfigMultilingualDataMgr.Get(20);
 				SingletonWindow<MessageBox>.Instance.m_ok = confgmulti.value;
@@ -350,12 +350,12 @@ public class MessageBox : SingletonWindow<MessageBox> {
             if(lb_sure == null || lb_sure == string.Empty)
             {
 				ConfigMultilingualData confgmulti = ConfigMultilingualDataMgr.Get(20);
-				lb_sure = confgmulti.value;
+				SingletonWindow<MessageBox>.Instance.m_sure = confgmulti.value;
             }
             if(lb_cancel == null || lb_cancel == string.Empty)
             {
 					ConfigMultilingualData confgmulti = ConfigMultilingualDataMgr.Get(21);
-					lb_cancel = confgmulti.value;
+					SingletonWindow<MessageBox>.Instance.m_cancel = confgmulti.value;
             }
         }
         else
