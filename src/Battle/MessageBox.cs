@@ -365,6 +365,7 @@ public class MessageBox : SingletonWindow<MessageBox> {
 				ConfigMultilingualData confgmulti = ConfigMultilingualDataMgr.Get(20);
 				lb_close = confgmulti.value;
             }
+            SingletonWindow<MessageBox>.Instance.m_ok = lb_close;
         }
 		SingletonWindow<MessageBox>.Instance.handleOk = handleOk;
 		SingletonWindow<MessageBox>.Instance.handleMiddle = handleOk;
