@@ -291,7 +291,7 @@ public class MessageBox : SingletonWindow<MessageBox> {
 			ConfigMultilingualData confgmulti = ConfigMultilingualDataMgr.Get(20);
 			SingletonWindow<MessageBox>.Instance.m_ok = confgmulti.value;
 		}
-		else if (mode == Mode.OkCancel)
+		else if (mode == Mode.OkCancel || mode == Mode.OkMultilingual)
 		{
 			ConfigMultilingualData confgmulti = ConfigMultilingualDataMgr.Get(20);
 			SingletonWindow<MessageBox>.Instance.m_sure = confgmulti.value;
