@@ -22,9 +22,9 @@ public class TextPicture_UILabel : UILabel
         }
     }
 
-    // 写入道具图标标记
+    // 在 content 末尾写入道具图标标记
     public static void ReplaceItemId(int itemId, ref string content)
     {
-        content = string.Format("[item={0}]", itemId);
+        content += string.Format("[item={0}]", itemId);
     }
 }
