@@ -58,7 +58,7 @@ public class RewardWindow : SingletonWindow<RewardWindow>
         {
             closeHandle.Add(delegate()
             {
-                Open(type, rewardList, string.Empty);
+                Open(type, rewardList, tip);
             });
             return;
         }
