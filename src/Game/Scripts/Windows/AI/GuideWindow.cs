@@ -678,14 +678,14 @@ public class GuideWindow : SingletonWindow<GuideWindow>
                 CheckFlyingGuideComplete();
 
                 _Close();
-            }
 
-            Module<KupaoModeMgr>.Instance.KupaoMode.Play();
+                Module<KupaoModeMgr>.Instance.KupaoMode.Play();
                     
-            Window _subWindow = Singleton<WindowManager>.Instance.Find(data.trigger_wnd);
-            if (!Utils.IsNullOrWhiteSpace(data.trigger_func))
-            {
-                System.Type.GetType(data.trigger_wnd).InvokeMember(data.trigger_func, System.Reflection.BindingFlags.OptionalParamBinding | System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, _subWindow, null);
+                Window _subWindow = Singleton<WindowManager>.Instance.Find(data.trigger_wnd);
+                if (!Utils.IsNullOrWhiteSpace(data.trigger_func))
+                {
+                    System.Type.GetType(data.trigger_wnd).InvokeMember(data.trigger_func, System.Reflection.BindingFlags.OptionalParamBinding | System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, _subWindow, null);
+                }
             }
         };
 
