@@ -74,7 +74,10 @@ public class GuideWindow : SingletonWindow<GuideWindow>
                 else
                 {
                     upgrade = false;
-                    mGo.transform.position = Vector3.zero;
+                    if (mGo != null)
+                    {
+                        mGo.transform.position = Vector3.zero;
+                    }
                 }
             }
         }
