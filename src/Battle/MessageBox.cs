@@ -276,6 +276,8 @@ public class MessageBox : SingletonWindow<MessageBox> {
 	
 	public static void Open(string title, string message, Mode mode = Mode.OkCancel, Action<Array> handleOk = null, Array okArgs = null, VoidHandle handleCancel = null)
 	{
+		SingletonWindow<MessageBox>.Instance.type = 0;
+
 		message = message.Replace('^', '\n');
 		
 		SingletonWindow<MessageBox>.Instance.m_title = title;
@@ -289,7 +291,7 @@ public class MessageBox : SingletonWindow<MessageBox> {
 			ConfigMultilingualData confgmulti = ConfigMultilingualDataMgr.Get(20);
 			SingletonWindow<MessageBox>.Instance.m_ok = confgmulti.value;
 		}
-		else if (mode == Mode.OkCancel)
+		else if (mode == Mode.OkCancel || mode == Mode.OkMultilingual)
 		{
 			ConfigMultilingualData confgmulti = ConfigMultilingualDataMgr.Get(20);
 			SingletonWindow<MessageBox>.Instance.m_sure = confgmulti.value;
@@ -320,6 +322,8 @@ public class MessageBox : SingletonWindow<MessageBox> {
 	                        , VoidHandle handleCancel = null
 	                        , VoidHandle handleClose = null)
 	{
+		SingletonWindow<MessageBox>.Instance.type = 0;
+
 		message = message.Replace('^', '\n');
 
 		SingletonWindow<MessageBox>.Instance.m_title = title;
@@ -333,7 +337,7 @@ public class MessageBox : SingletonWindow<MessageBox> {
             //一个按钮
 
 			if(lb_sure != null){
-					SingletonWindow<MessageBox>.Instance.m_sure = lb_sure;
+					SingletonWindow<MessageBox>.Instance.m_ok = lb_sure;
             }else{
 				ConfigMultilingualData confgmulti = ConfigMultilingualDataMgr.Get(20);
 				SingletonWindow<MessageBox>.Instance.m_ok = confgmulti.value;
@@ -346,12 +350,12 @@ public class MessageBox : SingletonWindow<MessageBox> {
             if(lb_sure == null || lb_sure == string.Empty)
             {
 				ConfigMultilingualData confgmulti = ConfigMultilingualDataMgr.Get(20);
-				lb_sure = confgmulti.value;
+				SingletonWindow<MessageBox>.Instance.m_sure = confgmulti.value;
             }
             if(lb_cancel == null || lb_cancel == string.Empty)
             {
 					ConfigMultilingualData confgmulti = ConfigMultilingualDataMgr.Get(21);
-					lb_cancel = confgmulti.value;
+					SingletonWindow<MessageBox>.Instance.m_cancel = confgmulti.value;
             }
         }
         else
@@ -361,6 +365,7 @@ public class MessageBox : SingletonWindow<MessageBox> {
 				ConfigMultilingualData confgmulti = ConfigMultilingualDataMgr.Get(20);
 				lb_close = confgmulti.value;
             }
+            SingletonWindow<MessageBox>.Instance.m_ok = lb_close;
         }
 		SingletonWindow<MessageBox>.Instance.handleOk = handleOk;
 		SingletonWindow<MessageBox>.Instance.handleMiddle = handleOk;

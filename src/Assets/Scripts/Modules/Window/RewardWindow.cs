@@ -58,7 +58,7 @@ public class RewardWindow : SingletonWindow<RewardWindow>
         {
             closeHandle.Add(delegate()
             {
-                Open(type, rewardList, string.Empty);
+                Open(type, rewardList, tip);
             });
             return;
         }
@@ -283,7 +283,7 @@ public class RewardWindow : SingletonWindow<RewardWindow>
         {
             return;
         }
-        if (closeHandle != null)
+        if (closeHandle != null && !IsOpened)
         {
             closeHandle.Clear();
         }

@@ -74,7 +74,10 @@ public class GuideWindow : SingletonWindow<GuideWindow>
                 else
                 {
                     upgrade = false;
-                    mGo.transform.position = Vector3.zero;
+                    if (mGo != null)
+                    {
+                        mGo.transform.position = Vector3.zero;
+                    }
                 }
             }
         }
@@ -624,7 +627,7 @@ public class GuideWindow : SingletonWindow<GuideWindow>
             Logger.Debug("nest step id:{0}", _currNewbieGuideId);
             _isGuiding = false;
             _Close();
-            if (ConfigGuideDataMgr.Get(_currNewbieGuideId).condition != (int)GuideConditionType.DistanceTrigger)
+            if (ConfigGuideDataMgr.Get(_currNewbieGuideId) == null || ConfigGuideDataMgr.Get(_currNewbieGuideId).condition != (int)GuideConditionType.DistanceTrigger)
             {
                 DoGuiGuide(window);
                                   
@@ -653,6 +656,7 @@ public class GuideWindow : SingletonWindow<GuideWindow>
         label.gameObject.SetActive(false);
 
         doFlyingGuide_TriggerType_Background(data);
+        onBackgroundClickEvent += onGuideFlyComplete;
     }
 
     private void doFlyingGuide_TriggerType_Cursor(ConfigGuideData data)
@@ -677,14 +681,14 @@ public class GuideWindow : SingletonWindow<GuideWindow>
                 CheckFlyingGuideComplete();
 
                 _Close();
-            }
 
-            Module<KupaoModeMgr>.Instance.KupaoMode.Play();
+                Module<KupaoModeMgr>.Instance.KupaoMode.Play();
                     
-            Window _subWindow = Singleton<WindowManager>.Instance.Find(data.trigger_wnd);
-            if (!Utils.IsNullOrWhiteSpace(data.trigger_func))
-            {
-                System.Type.GetType(data.trigger_wnd).InvokeMember(data.trigger_func, System.Reflection.BindingFlags.OptionalParamBinding | System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, _subWindow, null);
+                Window _subWindow = Singleton<WindowManager>.Instance.Find(data.trigger_wnd);
+                if (!Utils.IsNullOrWhiteSpace(data.trigger_func))
+                {
+                    System.Type.GetType(data.trigger_wnd).InvokeMember(data.trigger_func, System.Reflection.BindingFlags.OptionalParamBinding | System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, _subWindow, null);
+                }
             }
         };
 
