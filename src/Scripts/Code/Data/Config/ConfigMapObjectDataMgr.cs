@@ -66,6 +66,8 @@ public class ConfigMapObjectData : ConfigBase
     private static Dictionary<string, ConfigMapObjectData> fields_caches = new Dictionary<string, ConfigMapObjectData>(30000);
     private bool FindOrAddFields (string fieldName, FieldsHandle handle)
     {
+        //不同字段可能是相同文本，缓存按字段种类区分
+        fieldName = handle.Method.Name + ":" + fieldName;
         ConfigMapObjectData cmod = null;
         if (fields_caches.TryGetValue (fieldName, out cmod))
         {
