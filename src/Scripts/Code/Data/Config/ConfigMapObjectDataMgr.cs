@@ -113,6 +113,9 @@ public class ConfigMapObjectData : ConfigBase
             return;
         }
 
+        fields.trans_rot = Quaternion.identity;
+        fields.trans_scale = Vector3.one;
+
         string[] arr = trans.Split(new char[1]{';'});
 
         if (!string.IsNullOrEmpty(arr[0]))
