@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class ConfigMapObjectData : ConfigBase
@@ -122,9 +123,9 @@ public class ConfigMapObjectData : ConfigBase
         {
             string[] posArr = arr[0].Split(new char[1]{','});
 
-            fields.trans_pos.x = float.Parse (posArr [0]);
-            fields.trans_pos.y = float.Parse (posArr [1]);
-            fields.trans_pos.z = float.Parse (posArr [2]);
+            fields.trans_pos.x = float.Parse (posArr [0], CultureInfo.InvariantCulture);
+            fields.trans_pos.y = float.Parse (posArr [1], CultureInfo.InvariantCulture);
+            fields.trans_pos.z = float.Parse (posArr [2], CultureInfo.InvariantCulture);
         }
 
         if (!string.IsNullOrEmpty(arr[1]))
@@ -132,9 +133,9 @@ public class ConfigMapObjectData : ConfigBase
             string[] rotArr = arr[1].Split(new char[1]{','});
 
             Vector3 rotVec = Vector3.zero;
-            rotVec.x = float.Parse (rotArr [0]);
-            rotVec.y = float.Parse (rotArr [1]);
-            rotVec.z = float.Parse (rotArr [2]);
+            rotVec.x = float.Parse (rotArr [0], CultureInfo.InvariantCulture);
+            rotVec.y = float.Parse (rotArr [1], CultureInfo.InvariantCulture);
+            rotVec.z = float.Parse (rotArr [2], CultureInfo.InvariantCulture);
 
             fields.trans_rot = Quaternion.Euler(rotVec);
         }
@@ -143,9 +144,9 @@ public class ConfigMapObjectData : ConfigBase
         {
             string[] scaleArr = arr[2].Split(new char[1]{','});
 
-            fields.trans_scale.x = float.Parse (scaleArr [0]);
-            fields.trans_scale.y = float.Parse (scaleArr [1]);
-            fields.trans_scale.z = float.Parse (scaleArr [2]);
+            fields.trans_scale.x = float.Parse (scaleArr [0], CultureInfo.InvariantCulture);
+            fields.trans_scale.y = float.Parse (scaleArr [1], CultureInfo.InvariantCulture);
+            fields.trans_scale.z = float.Parse (scaleArr [2], CultureInfo.InvariantCulture);
         }
     }
 
@@ -171,18 +172,18 @@ public class ConfigMapObjectData : ConfigBase
         {
             string[] centerArr = arr[0].Split(new char[1]{','});
 
-            fields.box_collider_center.x = float.Parse (centerArr [0]);
-            fields.box_collider_center.y = float.Parse (centerArr [1]);
-            fields.box_collider_center.z = float.Parse (centerArr [2]);
+            fields.box_collider_center.x = float.Parse (centerArr [0], CultureInfo.InvariantCulture);
+            fields.box_collider_center.y = float.Parse (centerArr [1], CultureInfo.InvariantCulture);
+            fields.box_collider_center.z = float.Parse (centerArr [2], CultureInfo.InvariantCulture);
         }
 
         if (!string.IsNullOrEmpty(arr[1]))
         {
             string[] sizeArr = arr[1].Split(new char[1]{','});
 
-            fields.box_collider_size.x = float.Parse (sizeArr [0]);
-            fields.box_collider_size.y = float.Parse (sizeArr [1]);
-            fields.box_collider_size.z = float.Parse (sizeArr [2]);
+            fields.box_collider_size.x = float.Parse (sizeArr [0], CultureInfo.InvariantCulture);
+            fields.box_collider_size.y = float.Parse (sizeArr [1], CultureInfo.InvariantCulture);
+            fields.box_collider_size.z = float.Parse (sizeArr [2], CultureInfo.InvariantCulture);
         }
     }
 
@@ -210,19 +211,19 @@ public class ConfigMapObjectData : ConfigBase
         {
             string[] deltaArr = arr[0].Split(new char[1]{','});
 
-            fields.jump_pad_jpp.delta.x = float.Parse (deltaArr [0]);
-            fields.jump_pad_jpp.delta.y = float.Parse (deltaArr [1]);
-            fields.jump_pad_jpp.delta.z = float.Parse (deltaArr [2]);
+            fields.jump_pad_jpp.delta.x = float.Parse (deltaArr [0], CultureInfo.InvariantCulture);
+            fields.jump_pad_jpp.delta.y = float.Parse (deltaArr [1], CultureInfo.InvariantCulture);
+            fields.jump_pad_jpp.delta.z = float.Parse (deltaArr [2], CultureInfo.InvariantCulture);
         }
 
         if (!string.IsNullOrEmpty(arr[1]))
         {
-            fields.jump_pad_jpp.height = float.Parse (arr [1]);
+            fields.jump_pad_jpp.height = float.Parse (arr [1], CultureInfo.InvariantCulture);
         }
 
         if (!string.IsNullOrEmpty(arr[2]))
         {
-            fields.jump_pad_jpp.duration = float.Parse (arr [2]);
+            fields.jump_pad_jpp.duration = float.Parse (arr [2], CultureInfo.InvariantCulture);
         }
     }
 
@@ -256,9 +257,9 @@ public class ConfigMapObjectData : ConfigBase
         {
             string[] parmsArr = arr[1].Split(new char[1]{','});
 
-            fields.motion_trigger_distance = float.Parse (parmsArr [0]);
-            fields.motion_move_distance = float.Parse (parmsArr [1]);
-            fields.motion_speed = float.Parse (parmsArr [2]);
+            fields.motion_trigger_distance = float.Parse (parmsArr [0], CultureInfo.InvariantCulture);
+            fields.motion_move_distance = float.Parse (parmsArr [1], CultureInfo.InvariantCulture);
+            fields.motion_speed = float.Parse (parmsArr [2], CultureInfo.InvariantCulture);
         }
     }
 
@@ -292,9 +293,9 @@ public class ConfigMapObjectData : ConfigBase
         {
             string[] parmsArr = arr[1].Split(new char[1]{','});
 
-            fields.action_trigger_distance = float.Parse (parmsArr [0]);
-            fields.action_move_distance = float.Parse (parmsArr [1]);
-            fields.action_move_speed = float.Parse (parmsArr [2]);
+            fields.action_trigger_distance = float.Parse (parmsArr [0], CultureInfo.InvariantCulture);
+            fields.action_move_distance = float.Parse (parmsArr [1], CultureInfo.InvariantCulture);
+            fields.action_move_speed = float.Parse (parmsArr [2], CultureInfo.InvariantCulture);
         }
     }
 
@@ -323,7 +324,7 @@ public class ConfigMapObjectData : ConfigBase
 
         if (!string.IsNullOrEmpty(arr[1]))
         {
-            fields.anim_trigger_distance = float.Parse (arr [1]);
+            fields.anim_trigger_distance = float.Parse (arr [1], CultureInfo.InvariantCulture);
         }
     }
 
@@ -347,12 +348,12 @@ public class ConfigMapObjectData : ConfigBase
 
         if (!string.IsNullOrEmpty(arr[0]))
         {
-            fields.active_distance_min = float.Parse (arr [0]);
+            fields.active_distance_min = float.Parse (arr [0], CultureInfo.InvariantCulture);
         }
 
         if (!string.IsNullOrEmpty(arr[1]))
         {
-            fields.active_distance_max = float.Parse (arr [1]);
+            fields.active_distance_max = float.Parse (arr [1], CultureInfo.InvariantCulture);
         }
     }
 
@@ -396,8 +397,8 @@ public class ConfigMapObjectData : ConfigBase
         {
             string[] parmsArr = arr[1].Split(new char[1]{','});
 
-            fields.rotation_trigger_distance = float.Parse (parmsArr [0]);
-            fields.rotation_angles = float.Parse (parmsArr [1]);
+            fields.rotation_trigger_distance = float.Parse (parmsArr [0], CultureInfo.InvariantCulture);
+            fields.rotation_angles = float.Parse (parmsArr [1], CultureInfo.InvariantCulture);
         }
     }
 
@@ -428,9 +429,9 @@ public class ConfigMapObjectData : ConfigBase
 
                 string[] posArr = instArr[i].Split(new char[1]{','});
 
-                fields.inst_coords[i].x = float.Parse (posArr [0]);
-                fields.inst_coords[i].y = float.Parse (posArr [1]);
-                fields.inst_coords[i].z = float.Parse (posArr [2]);
+                fields.inst_coords[i].x = float.Parse (posArr [0], CultureInfo.InvariantCulture);
+                fields.inst_coords[i].y = float.Parse (posArr [1], CultureInfo.InvariantCulture);
+                fields.inst_coords[i].z = float.Parse (posArr [2], CultureInfo.InvariantCulture);
             }
         }
     }
