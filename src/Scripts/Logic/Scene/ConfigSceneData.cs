@@ -1,5 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
+using System.Globalization;
 
 public class ConfigSceneData : ConfigBase
 {
@@ -43,7 +44,7 @@ public class ConfigSceneData : ConfigBase
         {
 	        string[]	fs = cs[i].Split(',');
 			ref Vector4 v4 = ref fields.curved_parms_v4s[i];
-			v4 = new Vector4(float.Parse(fs[0]), float.Parse(fs[1]), 0f, 0f);
+			v4 = new Vector4(float.Parse(fs[0], CultureInfo.InvariantCulture), float.Parse(fs[1], CultureInfo.InvariantCulture), 0f, 0f);
         }
     }
 }

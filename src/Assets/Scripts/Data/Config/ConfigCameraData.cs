@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class ConfigCameraData : ConfigBase
 {
@@ -26,9 +27,9 @@ public class ConfigCameraData : ConfigBase
     {
         Vector3 v;
         string[] pos = str.Split(',');
-        v.x = float.Parse(pos[0]);
-        v.y = float.Parse(pos[1]);
-        v.z = float.Parse(pos[2]);
+        v.x = float.Parse(pos[0], CultureInfo.InvariantCulture);
+        v.y = float.Parse(pos[1], CultureInfo.InvariantCulture);
+        v.z = float.Parse(pos[2], CultureInfo.InvariantCulture);
         return v;
     }
 
