@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 //转换数据管理
 public static class ConfigItemConvDataMgr
@@ -71,9 +72,9 @@ public class ConfigItemConvData:ConfigBase
 		{
 			string[] data = infos[i].Split(',');
 			Vector3 item = new Vector3();
-			float.TryParse(data[0],out item.x);
-			float.TryParse(data[1],out item.y);
-			float.TryParse(data[2],out item.z);
+			float.TryParse(data[0], NumberStyles.Float, CultureInfo.InvariantCulture, out item.x);
+			float.TryParse(data[1], NumberStyles.Float, CultureInfo.InvariantCulture, out item.y);
+			float.TryParse(data[2], NumberStyles.Float, CultureInfo.InvariantCulture, out item.z);
 			result.Add(item);
 		}
 		

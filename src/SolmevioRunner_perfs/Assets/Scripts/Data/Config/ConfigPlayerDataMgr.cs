@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using CodeTitans.JSon;
 
 public class ReturnConversion {
@@ -77,13 +78,13 @@ public class ConfigPlayerData : ConfigBase
         if (root.Contains("center"))
         {
             string[] c = root["center"].StringValue.Split(',');
-            float.TryParse(c[0], out center.x);
-            float.TryParse(c[1], out center.y);
-            float.TryParse(c[2], out center.z);
+            float.TryParse(c[0], NumberStyles.Float, CultureInfo.InvariantCulture, out center.x);
+            float.TryParse(c[1], NumberStyles.Float, CultureInfo.InvariantCulture, out center.y);
+            float.TryParse(c[2], NumberStyles.Float, CultureInfo.InvariantCulture, out center.z);
         }
         if (root.Contains("radius"))
         {
-            float.TryParse(root["radius"].StringValue, out radius);
+            float.TryParse(root["radius"].StringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out radius);
         }
     }
 }
