@@ -97,6 +97,7 @@ public static class ConfigMapObjectDungeonDataMgr
     {
         if (_mapObjectDungeonDataDict == null)
         {
+            _mapObjectDungeonDataDict = new Dictionary<int, ConfigMapObjectDungeonData>();
             ConfigMapObjectDungeonData[] mapObjectDungeonDataArr = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigMapObjectDungeonData>();
 
             if (mapObjectDungeonDataArr != null && mapObjectDungeonDataArr.Length > 0)
