@@ -292,7 +292,7 @@ public class ConfigTreasureboxDataMgr
   		List<T> newList = new List<T>();  
         foreach (T item in ListT)
 		{
-			newList.Insert(random.Next(newList.Count), item); 
+			newList.Insert(random.Next(newList.Count + 1), item); 
 		}
         return newList;
 	}
