@@ -249,6 +249,7 @@ public class ConfigTreasureboxDataMgr
 		byte[] bytes =new byte[4];
 		RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider();
 		rng.GetBytes(bytes);
+		rng.Dispose();
 		return BitConverter.ToInt32(bytes, 0);
 	}
 	
