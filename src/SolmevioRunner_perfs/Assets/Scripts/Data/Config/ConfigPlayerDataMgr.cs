@@ -129,7 +129,11 @@ public static class ConfigPlayerDataMgr
     
     public static List<ConfigPlayerData> Players
     {
-        get { return _players; }
+        get {
+            if (_players == null)
+                _players = new List<ConfigPlayerData>(GetAllData().Values);
+            return _players;
+        }
     }
     public static List<ConfigPlayerData> PlayerLists
     {
