@@ -166,7 +166,7 @@ public static class ConfigPlayerLvDataMgr
     }
 
     public static int GetMaxStar(int baseId) {
-        int lv = GetMaxLv(baseId) + 1;
+        int lv = GetMaxLv(baseId);
         ConfigPlayerLvData configPlayer = GetData(baseId,lv);
         if (configPlayer != null) {
             return configPlayer.star;
