@@ -208,7 +208,7 @@ public static class ConfigItemShopDataMgr
         List<ConfigItemShopData> backlist = new List<ConfigItemShopData>();
         for (int i = 0; i < list.Count; i++)
         {
-            if (list[i].type == type && list[i].type_mode == typemode)
+            if (list[i].type == type && (list[i].type_mode == typemode || list[i].type_mode == 2))
             {
                 backlist.Add(list[i]);
             }
