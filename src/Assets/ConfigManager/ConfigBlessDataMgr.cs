@@ -86,6 +86,7 @@ public static class ConfigBlessDataMgr
     {
         if (_blessDataDict == null)
         {
+            _blessDataDict = new Dictionary<int, ConfigBlessData>();
             ConfigBlessData[] allTips = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigBlessData>();
             if (allTips != null && allTips.Length > 0)
             {

@@ -69,6 +69,7 @@ public class ConfigAboutDataMgr
     {
         if (_aboutDataDict == null)
         {
+           _aboutDataDict = new Dictionary<int, ConfigAboutData>();
            ConfigAboutData[] aboutData = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigAboutData>();
            if(aboutData != null && aboutData.Length > 0)
            {

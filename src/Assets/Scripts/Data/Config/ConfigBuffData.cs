@@ -57,6 +57,7 @@ public static class ConfigBuffDataMgr
     {
         if (null == _buffDataDict)
         {
+            _buffDataDict = new Dictionary<int, ConfigBuffData>();
             ConfigBuffData[] configs = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigBuffData>();
             if (null != configs && configs.Length > 0)
             {

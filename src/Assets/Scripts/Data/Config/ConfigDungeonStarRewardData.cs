@@ -78,6 +78,7 @@ public class ConfigDungeonStarRewardDataMgr
     {
         if (null == _dungeonStarShopDataDict)
         {
+            _dungeonStarShopDataDict = new Dictionary<int, ConfigDungeonStarRewardData>();
             ConfigDungeonStarRewardData[] configs = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigDungeonStarRewardData>();
             if (null != configs && configs.Length > 0)
             {

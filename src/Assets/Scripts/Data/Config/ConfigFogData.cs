@@ -51,6 +51,7 @@ public static class ConfigFogDataMgr
     {
         if (null == _fogDataDict)
         {
+            _fogDataDict = new Dictionary<int, ConfigFogData>();
             ConfigFogData[] configs = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigFogData>();
             if (null != configs && configs.Length > 0)
             {

@@ -31,6 +31,7 @@ public static class ConfigMultilingualDataMgr
     public static void Load()
     {
         if (_multilingualDataDict == null) {
+            _multilingualDataDict = new Dictionary<int, ConfigMultilingualData>();
             ConfigMultilingualData[] datas = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigMultilingualData>();
             if (datas != null && datas.Length > 0) {
                 for (int i = 0; i < datas.Length; ++i) {

@@ -119,6 +119,7 @@ public static class ConfigGuideDataMgr{
 	
 	public static void Load(){
 		if (_guideDataDict == null) {
+			_guideDataDict = new Dictionary<int, ConfigGuideData>();
 			ConfigGuideData[] array = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigGuideData>();   
 			if (array != null && array.Length > 0) {
 				for (int i = 0; i < array.Length; ++i) {

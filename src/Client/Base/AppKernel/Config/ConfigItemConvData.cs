@@ -40,6 +40,7 @@ public static class ConfigItemConvDataMgr
 	{
 		if (_itemConvDataDict == null) 
 		{
+			_itemConvDataDict = new Dictionary<int, ConfigItemConvData>();
 			ConfigItemConvData[] array = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigItemConvData>();   
 			if (array != null && array.Length > 0) 
 			{

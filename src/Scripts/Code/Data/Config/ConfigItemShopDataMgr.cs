@@ -273,6 +273,7 @@ public static class ConfigItemShopDataMgr
     {
         if (_itemShopDataDict == null)
         {
+            _itemShopDataDict = new Dictionary<int, ConfigItemShopData>();
             ConfigItemShopData[] itemShopDataArr = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigItemShopData>();
 
             if (itemShopDataArr != null && itemShopDataArr.Length > 0)

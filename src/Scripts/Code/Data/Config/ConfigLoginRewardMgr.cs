@@ -92,6 +92,7 @@ public class ConfigLoginRewardDataMgr
     {
         if (_loginRewardDataDict == null)
         {
+            _loginRewardDataDict = new Dictionary<int, ConfigLoginRewardData>();
             ConfigLoginRewardData[] loginrewardarr = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigLoginRewardData>();
 
             if (loginrewardarr != null && loginrewardarr.Length > 0)

@@ -560,6 +560,7 @@ public static class ConfigMapObjectDataMgr
     {
         if (_mapObjectDataDict == null)
         {
+            _mapObjectDataDict = new Dictionary<int, ConfigMapObjectData>();
             ConfigMapObjectData[] mapObjectDataArr = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigMapObjectData>();
 
             if (mapObjectDataArr != null && mapObjectDataArr.Length > 0)
