@@ -109,7 +109,7 @@ public class ConfigGiftDefaultDataMgr{
 		System.Random random = new System.Random();
 		int probabilityNum = random.Next(0,100);
 		Logger.Debug("probabilityNum == " + probabilityNum);
-		if(probabilityNum <=all_probability)
+		if(probabilityNum <all_probability)
 			return true;
 		return false;
 	}
