@@ -249,6 +249,7 @@ public class ConfigTreasureboxDataMgr
 		byte[] bytes =new byte[4];
 		RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider();
 		rng.GetBytes(bytes);
+		rng.Dispose();
 		return BitConverter.ToInt32(bytes, 0);
 	}
 	
@@ -292,7 +293,7 @@ public class ConfigTreasureboxDataMgr
   		List<T> newList = new List<T>();  
         foreach (T item in ListT)
 		{
-			newList.Insert(random.Next(newList.Count), item); 
+			newList.Insert(random.Next(newList.Count + 1), item); 
 		}
         return newList;
 	}

@@ -208,7 +208,7 @@ public static class ConfigItemShopDataMgr
         List<ConfigItemShopData> backlist = new List<ConfigItemShopData>();
         for (int i = 0; i < list.Count; i++)
         {
-            if (list[i].type == type && list[i].type_mode == typemode)
+            if (list[i].type == type && (list[i].type_mode == typemode || list[i].type_mode == 2))
             {
                 backlist.Add(list[i]);
             }
@@ -273,6 +273,7 @@ public static class ConfigItemShopDataMgr
     {
         if (_itemShopDataDict == null)
         {
+            _itemShopDataDict = new Dictionary<int, ConfigItemShopData>();
             ConfigItemShopData[] itemShopDataArr = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigItemShopData>();
 
             if (itemShopDataArr != null && itemShopDataArr.Length > 0)
