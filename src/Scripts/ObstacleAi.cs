@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class ObstacleAi : MonoBehaviour
 {
@@ -123,7 +124,7 @@ public class ObstacleAi : MonoBehaviour
 		{
 			var rndXs = randomPositionX.Split(new char[]{','});
 			var posX = m_item.transform.position;
-			if(float.TryParse(rndXs[Utils.Rnd(0, rndXs.Length)], out posX.x))
+			if(float.TryParse(rndXs[Utils.Rnd(0, rndXs.Length)], NumberStyles.Float, CultureInfo.InvariantCulture, out posX.x))
 			{
 				m_item.transform.position = posX;
 			}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using CodeTitans.JSon;
+using System.Globalization;
 
 public static class ConfigDungeonDataMgr
 {
@@ -516,7 +517,7 @@ public class ConfigDungeonData : ConfigBase
 		IJSonObject jsonResult = new JSonReader().ReadAsJSonObject(this.speed);
 		if (jsonResult.Contains("base"))
 		{
-			float.TryParse(jsonResult["base"].StringValue, out speed);
+			float.TryParse(jsonResult["base"].StringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out speed);
 		}
 
 		return speed; 
@@ -532,7 +533,7 @@ public class ConfigDungeonData : ConfigBase
 		IJSonObject jsonResult = new JSonReader().ReadAsJSonObject(this.speed);
 		if (jsonResult.Contains("delta"))
 		{
-			float.TryParse(jsonResult["delta"].StringValue, out speed);
+			float.TryParse(jsonResult["delta"].StringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out speed);
 		}
 
 		return speed; 
