@@ -343,7 +343,11 @@ public class LevelResultWindow : SingletonWindow<LevelResultWindow>
                     {
                         SingletonWindow<ShopWindow>.Instance.OpenByType(ConfigPurchaseDataMgr.PurchaseType.Diamond);
                     }
-                }, null, null);
+                }, null, () =>
+                {
+                    if (ClickTime == 0)
+                        onResume();
+                });
             }
         }
         else
