@@ -627,7 +627,8 @@ public class GuideWindow : SingletonWindow<GuideWindow>
             Logger.Debug("nest step id:{0}", _currNewbieGuideId);
             _isGuiding = false;
             _Close();
-            if (ConfigGuideDataMgr.Get(_currNewbieGuideId) == null || ConfigGuideDataMgr.Get(_currNewbieGuideId).condition != (int)GuideConditionType.DistanceTrigger)
+            ConfigGuideData nextData = ConfigGuideDataMgr.Get(_currNewbieGuideId);
+            if (nextData == null || nextData.condition != (int)GuideConditionType.DistanceTrigger)
             {
                 DoGuiGuide(window);
                                   
