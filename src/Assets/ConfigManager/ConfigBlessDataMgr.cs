@@ -87,12 +87,12 @@ public static class ConfigBlessDataMgr
         if (_blessDataDict == null)
         {
             _blessDataDict = new Dictionary<int, ConfigBlessData>();
-            ConfigBlessData[] allTips = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigBlessData>();
-            if (allTips != null && allTips.Length > 0)
+            ConfigBlessData[] allBless = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigBlessData>();
+            if (allBless != null && allBless.Length > 0)
             {
-                for (int i = 0; i < allTips.Length; i++)
+                for (int i = 0; i < allBless.Length; i++)
                 {
-                    Add(allTips[i]);
+                    Add(allBless[i]);
                 }
             }
             else

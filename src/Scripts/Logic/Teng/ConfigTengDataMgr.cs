@@ -115,7 +115,7 @@ public static class ConfigTengDataMgr
 			Load();
 		}
 		
-		int scoringMultiple = 0;
+		int reFullLifeTimes = 0;
 		int count = GameData.playerCount;
 		
 		List<ConfigTengData> list = new List<ConfigTengData> (_tengDataDict.Values);
@@ -123,11 +123,11 @@ public static class ConfigTengDataMgr
 		{
 			if (list[i].id <= count && list[i].type == 4)
 			{
-				scoringMultiple += list[i].effect;
+				reFullLifeTimes += list[i].effect;
 			}
 		}
 		
-		return scoringMultiple;
+		return reFullLifeTimes;
 	}
 	#endregion
 	

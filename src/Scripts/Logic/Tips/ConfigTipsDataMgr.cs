@@ -75,10 +75,10 @@ public static class ConfigTipsDataMgr
 	}
 	public static string GetRandomLoadingTip(int type)
 	{
-		List<string> attackTips = GetTipsByType(type);
-		if (attackTips != null && attackTips.Count > 0)
+		List<string> tips = GetTipsByType(type);
+		if (tips != null && tips.Count > 0)
 		{
-			return attackTips[Utils.Rnd(0, attackTips.Count)].Replace('^', '\n');
+			return tips[Utils.Rnd(0, tips.Count)].Replace('^', '\n');
 		}
 		return string.Empty;
 	}

@@ -30,35 +30,35 @@ public class ConfigDungeonStarRewardData : ConfigBase
 
 public class ConfigDungeonStarRewardDataMgr
 {
-    private static Dictionary<int, ConfigDungeonStarRewardData> _dungeonStarShopDataDict = null;
+    private static Dictionary<int, ConfigDungeonStarRewardData> _dungeonStarRewardDataDict = null;
 
     public static void Add(ConfigDungeonStarRewardData data)
     {
-        if (null == _dungeonStarShopDataDict)
+        if (null == _dungeonStarRewardDataDict)
         {
-            _dungeonStarShopDataDict = new Dictionary<int, ConfigDungeonStarRewardData>();
+            _dungeonStarRewardDataDict = new Dictionary<int, ConfigDungeonStarRewardData>();
         }
 
-        if (_dungeonStarShopDataDict.ContainsKey(data.id))
+        if (_dungeonStarRewardDataDict.ContainsKey(data.id))
         {
-            _dungeonStarShopDataDict[data.id] = data;
+            _dungeonStarRewardDataDict[data.id] = data;
         }
         else
         {
-            _dungeonStarShopDataDict.Add(data.id, data);
+            _dungeonStarRewardDataDict.Add(data.id, data);
         }
     }
 
     public static ConfigDungeonStarRewardData Get(int id)
     {
-        if (null == _dungeonStarShopDataDict)
+        if (null == _dungeonStarRewardDataDict)
         {
             Load();
         }
 
-        if (_dungeonStarShopDataDict.ContainsKey(id))
+        if (_dungeonStarRewardDataDict.ContainsKey(id))
         {
-            return _dungeonStarShopDataDict[id];
+            return _dungeonStarRewardDataDict[id];
         }
 
         return null;
@@ -66,19 +66,19 @@ public class ConfigDungeonStarRewardDataMgr
 
     public static int GetCount()
     {
-        if (null == _dungeonStarShopDataDict)
+        if (null == _dungeonStarRewardDataDict)
         {
             Load();
         }
 
-        return _dungeonStarShopDataDict.Count;
+        return _dungeonStarRewardDataDict.Count;
     }
 
     public static void Load()
     {
-        if (null == _dungeonStarShopDataDict)
+        if (null == _dungeonStarRewardDataDict)
         {
-            _dungeonStarShopDataDict = new Dictionary<int, ConfigDungeonStarRewardData>();
+            _dungeonStarRewardDataDict = new Dictionary<int, ConfigDungeonStarRewardData>();
             ConfigDungeonStarRewardData[] configs = Singleton<ConfigManager>.Instance.GetAllConfig<ConfigDungeonStarRewardData>();
             if (null != configs && configs.Length > 0)
             {
