@@ -206,8 +206,7 @@ public class ConfigTreasureboxDataMgr
 		List<ConfigTreasureboxData> finalDatas = new List<ConfigTreasureboxData>();
 		for (int i = 0; i < count && i < AllWeights.Count; i++)
 		{
-			ConfigTreasureboxData tdata = boxDatas [AllWeights[i].Key];
-			finalDatas.Add(tdata);
+			finalDatas.Add(boxDatas [AllWeights[i].Key]);
 		}
 		
 		return finalDatas;
@@ -240,8 +239,7 @@ public class ConfigTreasureboxDataMgr
 				return kvp2.Value - kvp1.Value;
             });
 		
-		ConfigTreasureboxData finalDatas = finalBoxlist [AllWeights [0].Key];		
-		return finalDatas;
+		return finalBoxlist [AllWeights [0].Key];
 	}
 
 	private static int GetRandomSeed()

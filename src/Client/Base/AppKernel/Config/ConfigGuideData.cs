@@ -203,8 +203,7 @@ public class ConfigGuideData:ConfigBase
 
         IJSonObject j = new JSonReader().ReadAsJSonObject(ignore_value);
         //resId是跳过Key
-        string resId;
-        resId = string.Empty;
+        string resId = string.Empty;
         switch (ignore_type)
         {
             case 1:

@@ -70,9 +70,7 @@ public class ConfigItemShopData : ConfigBase
         IJSonObject jsonObj = reader.ReadAsJSonObject(item);
         if (jsonObj.Contains("num"))
         {
-            int num = jsonObj["num"].Int32Value;
-
-            return num;
+            return jsonObj["num"].Int32Value;
         }
 
         return 1;

@@ -249,8 +249,7 @@ public class ConfigMapObjectData : ConfigBase
 
         if (!string.IsNullOrEmpty(arr[0]))
         {
-            int type = int.Parse(arr[0]);
-            fields.motion_type = (ObstacleAi.MotionTypes)type;
+            fields.motion_type = (ObstacleAi.MotionTypes)int.Parse(arr[0]);
         }
 
         if (!string.IsNullOrEmpty(arr[1]))
@@ -285,8 +284,7 @@ public class ConfigMapObjectData : ConfigBase
 
         if (!string.IsNullOrEmpty(arr[0]))
         {
-            int type = int.Parse(arr[0]);
-            fields.action_type = (ObstacleAi.ActionTypes)type;
+            fields.action_type = (ObstacleAi.ActionTypes)int.Parse(arr[0]);
         }
 
         if (!string.IsNullOrEmpty(arr[1]))
@@ -389,8 +387,7 @@ public class ConfigMapObjectData : ConfigBase
 
         if (!string.IsNullOrEmpty(arr[0]))
         {
-            int type = int.Parse(arr[0]);
-            fields.rotation_type = (ObstacleAi.RotateTypes)type;
+            fields.rotation_type = (ObstacleAi.RotateTypes)int.Parse(arr[0]);
         }
 
         if (!string.IsNullOrEmpty(arr[1]))
