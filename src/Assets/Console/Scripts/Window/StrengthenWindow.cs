@@ -66,11 +66,9 @@ public class StrengthenWindow : SingletonWindow<StrengthenWindow>
 
         public void Refresh()
         {
-            ConfigItemData m_itemData = ConfigItemDataMgr.Get(m_std.item_id);
-            icon.spriteName = m_itemData.icon;
+            icon.spriteName = ConfigItemDataMgr.Get(m_std.item_id).icon;
 
-            ConfigMultilingualData m_languageData = ConfigMultilingualDataMgr.Get(39);
-            lb_old_desc.text = string.Format(m_languageData.value, ConfigItemDataMgr.Get(m_std.item_id).name, ConfigStrengthenDataMgr.GetStrengthenValue(m_std.item_id, GameData.GetPropStrengthenLv(m_std.item_id)));
+            lb_old_desc.text = string.Format(ConfigMultilingualDataMgr.Get(39).value, ConfigItemDataMgr.Get(m_std.item_id).name, ConfigStrengthenDataMgr.GetStrengthenValue(m_std.item_id, GameData.GetPropStrengthenLv(m_std.item_id)));
             
             ConfigStrengthenData nextData = ConfigStrengthenDataMgr.GetStrengthenData(m_std.item_id, GameData.GetPropStrengthenLv(m_std.item_id) + 1);
             if (nextData != null)
@@ -123,9 +121,9 @@ public class StrengthenWindow : SingletonWindow<StrengthenWindow>
             }
             else if (sData.open_type == 1)
             {
-                int t = 0;
+                int min = 0;
                 int max = 0;
-                GameData.GetDungeonMinMax(ref t, ref max);
+                GameData.GetDungeonMinMax(ref min, ref max);
                 if (max <= sData.open_lv)
                 {
                     lb_tips.text = string.Format(ConfigMultilingualDataMgr.Get(62).value, ConfigDungeonDataMgr.Get(sData.open_lv).name);
@@ -200,9 +198,9 @@ public class StrengthenWindow : SingletonWindow<StrengthenWindow>
             }
             else if (sData.open_type == 1)
             {
-                int t = 0;
+                int min = 0;
                 int max = 0;
-                GameData.GetDungeonMinMax(ref t, ref max);
+                GameData.GetDungeonMinMax(ref min, ref max);
                 if (max <= sData.open_lv)
                 {
                     TipsWindow.Open(string.Format(ConfigMultilingualDataMgr.Get(62).value, ConfigDungeonDataMgr.Get(sData.open_lv).name), 0f, 0f);
@@ -654,9 +652,9 @@ public class StrengthenWindow : SingletonWindow<StrengthenWindow>
         }
         else if(m_std.open_type == 1)
         {
-            int t = 0;
+            int min = 0;
             int max = 0;
-            GameData.GetDungeonMinMax(ref t, ref max);
+            GameData.GetDungeonMinMax(ref min, ref max);
             Logger.Debug("current_data.lv == " + m_std.open_lv + " max == " + max);
             if(max > m_std.open_lv)
             {
