@@ -769,7 +769,7 @@ public class LevelResultWindow : SingletonWindow<LevelResultWindow>
                 {
                     if (SingletonWindow<LevelResultWindow>.Instance != null)
                     {
-                        effect = Utils.Instantiate(prefab, SingletonWindow<LevelResultWindow>.Instance.m_wnd.transform) as GameObject;
+                        effect = Utils.Instantiate(prefab, SingletonWindow<LevelResultWindow>.Instance.m_wnd.transform);
                         effect.SetActive(true);
                     }
                 }, false);
