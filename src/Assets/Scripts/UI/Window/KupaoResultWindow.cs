@@ -160,11 +160,11 @@ public class KupaoResultWindow : SingletonWindow<KupaoResultWindow>
 		GameData.gold += EndGoldNum;
 		PluginRequest.Instance.GetItem ("2", "金币", EndGoldNum, "无尽中获得");
 
-		List<ConfigTreasureboxData> dta = ConfigTreasureboxDataMgr.GetFinalBoxList(EndScore);
+		List<ConfigTreasureboxData> boxes = ConfigTreasureboxDataMgr.GetFinalBoxList(EndScore);
 
 		for (int i = 0; i < 3; i++ ) {
 			m_ItemPrefab[i].transform.localPosition = new Vector3(startX + intervalX * i, 0, 0);
-			boxList.Add (new BoxItem (m_ItemPrefab[i], dta[i], i));
+			boxList.Add (new BoxItem (m_ItemPrefab[i], boxes[i], i));
 		}
 
         m_ResultPanel.SetActive(false);
@@ -712,12 +712,12 @@ public class RankPanel
 	{
 		m_item_target.SetActive (true);
 		if (GameData.GetRankDatas().Count > 0) {
-			List<RankInfo> List = GameData.GetFiveRankDatas(GameData.globalData.lastRank, GameData.GetRankDatas());
-			for (int i = 0; i < List.Count; i++) {
+			List<RankInfo> ranks = GameData.GetFiveRankDatas(GameData.globalData.lastRank, GameData.GetRankDatas());
+			for (int i = 0; i < ranks.Count; i++) {
 				GameObject obj = Utils.Instantiate (m_item_prefab, m_item_target.transform);
 				obj.SetActive (true);
 				obj.transform.localPosition = new Vector3 (0, -108 - 100 * i, 0);
-				ResultRankItem item = new ResultRankItem (obj, List [i], i);
+				ResultRankItem item = new ResultRankItem (obj, ranks [i], i);
 				rankItemList.Add (item);
 			}
 		}
