@@ -67,7 +67,7 @@ public class MapWindow : SingletonWindow<MapWindow>
                 int id = int.Parse(dungeonTr.parent.gameObject.name) * 1000 + int.Parse(dungeonTr.gameObject.name);
 
                 dungeonTr.Find("name").gameObject.GetComponent<UILabel>().text = ConfigDungeonDataMgr.Get(id).title + "";
-                dungeonTr.gameObject.GetComponent<UISprite>().spriteName = ConfigDungeonDataMgr.Get(id).block == 1 ? "btn-dunzi001" : "btn-dunzi004"; ;
+                dungeonTr.gameObject.GetComponent<UISprite>().spriteName = ConfigDungeonDataMgr.Get(id).block == 1 ? "btn-dunzi001" : "btn-dunzi004";
                 dungeonTr.gameObject.GetComponent<UISprite>().MakePixelPerfect();
 
             }
@@ -1137,12 +1137,7 @@ public class MapWindow : SingletonWindow<MapWindow>
 
     void FocusAtDungeon(Transform dungeonTr)
     {
-        float pos = 0;
-        Vector3 tmpPos1;
-        Vector3 tmpPos2;
-        tmpPos1 = dungeonTr.localPosition;
-        tmpPos2 = dungeonTr.parent.localPosition;
-        pos = Mathf.Clamp(tmpPos1.y + tmpPos2.y, 0, 3251);
+        float pos = Mathf.Clamp(dungeonTr.localPosition.y + dungeonTr.parent.localPosition.y, 0, 3251);
         if (MapScroll.GetComponent<SpringPanel>())
         {
             MapScroll.GetComponent<SpringPanel>().enabled = false;
