@@ -532,17 +532,17 @@ public class MapWindow : SingletonWindow<MapWindow>
         int autoBuyItemshop = ConfigConstantDataMgr.GetInt("auto_buy_itemshop");
         if (autoBuyItemshop != 0)
         {
-            List<int> sorted_keys = new List<int>(ItemShopDataMgr.TaskStartUsingItemDict.Keys);
-            for (int i = 0; i < sorted_keys.Count; i++)
+            List<int> itemIdList = new List<int>(ItemShopDataMgr.TaskStartUsingItemDict.Keys);
+            for (int i = 0; i < itemIdList.Count; i++)
             {
-                if (ItemShopDataMgr.TaskStartUsingItemDict[sorted_keys[i]] && GameData.GetItemNum(sorted_keys[i]) <= 0)
+                if (ItemShopDataMgr.TaskStartUsingItemDict[itemIdList[i]] && GameData.GetItemNum(itemIdList[i]) <= 0)
                 {
                     for (int ii = 0; ii < grid.transform.childCount; ii++)
                     {
                         Transform tr = grid.transform.GetChild(ii);
                         ItemShopCell cell = tr.gameObject.GetComponent<ItemShopCell>();
 
-                        if (cell.itemId == sorted_keys[i])
+                        if (cell.itemId == itemIdList[i])
                         {
                             int hasPriceNum = GameData.GetItemNum(cell.price_type);
                             int costPriceNum = cell.price;
