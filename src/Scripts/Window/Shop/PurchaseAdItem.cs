@@ -42,8 +42,8 @@ public class PurchaseAdItem : MonoBehaviour {
 
         lb_buy_num.gameObject.SetActive(false);
 
-        var data1 = ConfigMultilingualDataMgr.Get(25); //原价
-        var data2 = ConfigMultilingualDataMgr.Get(19); //元
+        var originalPriceConfigData = ConfigMultilingualDataMgr.Get(25); //原价
+        var rmbConfigData = ConfigMultilingualDataMgr.Get(19); //元
         // price
         if (m_cpd.price_type == (int)ConfigPurchaseDataMgr.PriceType.Money) {
             sp.SetActive(false);
@@ -52,20 +52,20 @@ public class PurchaseAdItem : MonoBehaviour {
             lb_init_price.gameObject.SetActive(true);
 
             if (m_cpd.price >= 100) {
-                lb_price.text = string.Format("￥ {0}{1}", m_cpd.price / 100f, data2.value);
+                lb_price.text = string.Format("￥ {0}{1}", m_cpd.price / 100f, rmbConfigData.value);
             } else if (m_cpd.price >= 10) {
-                lb_price.text = string.Format("￥ 0.{0}{1}", m_cpd.price, data2.value);
+                lb_price.text = string.Format("￥ 0.{0}{1}", m_cpd.price, rmbConfigData.value);
             } else {
-                lb_price.text = string.Format("￥ 0.0{0}{1}", m_cpd.price, data2.value);
+                lb_price.text = string.Format("￥ 0.0{0}{1}", m_cpd.price, rmbConfigData.value);
             }
 
             // 原价
             if (m_cpd.init_price >= 100) {
-                lb_init_price.text = string.Format("{0}: {1}{2}", data1.value, m_cpd.init_price / 100f, data2.value);
+                lb_init_price.text = string.Format("{0}: {1}{2}", originalPriceConfigData.value, m_cpd.init_price / 100f, rmbConfigData.value);
             } else if (m_cpd.init_price >= 10) {
-                lb_init_price.text = string.Format("{0}: 0.{1}{2}", data1.value, m_cpd.init_price, data2.value);
+                lb_init_price.text = string.Format("{0}: 0.{1}{2}", originalPriceConfigData.value, m_cpd.init_price, rmbConfigData.value);
             } else {
-                lb_init_price.text = string.Format("{0}: 0.0{1}{2}", data1.value, m_cpd.init_price, data2.value);
+                lb_init_price.text = string.Format("{0}: 0.0{1}{2}", originalPriceConfigData.value, m_cpd.init_price, rmbConfigData.value);
             }
 
             if (m_cpd.price == m_cpd.init_price) {

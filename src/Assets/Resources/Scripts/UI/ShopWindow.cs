@@ -334,24 +334,24 @@ public class ShopItem
         lb_name.text = m_cpd.name;
         lb_desc.gameObject.SetActive(m_cpd.desc_flag == 1);
 
-        ConfigMultilingualData config1 = ConfigMultilingualDataMgr.Get(25);
-        ConfigMultilingualData config2 = ConfigMultilingualDataMgr.Get(19);
+        ConfigMultilingualData originalPriceConfigData = ConfigMultilingualDataMgr.Get(25);
+        ConfigMultilingualData rmbConfigData = ConfigMultilingualDataMgr.Get(19);
         if (m_cpd.price_type == 1)//人民币购买的
         {
             if (m_cpd.price >= 100)
             {
-                lb_price.text = string.Format("￥ {0}{1}", m_cpd.price / 100, config2.value);
-                lb_init_price.text = string.Format("{0}: {1}{2}", config1.value, m_cpd.init_price/100, config2.value);
+                lb_price.text = string.Format("￥ {0}{1}", m_cpd.price / 100, rmbConfigData.value);
+                lb_init_price.text = string.Format("{0}: {1}{2}", originalPriceConfigData.value, m_cpd.init_price/100, rmbConfigData.value);
             }
             else if (m_cpd.price >= 10)
             {
-                lb_price.text = string.Format("￥ 0.{0}{1}", m_cpd.price / 10, config2.value);
-                lb_init_price.text = string.Format("{0}: 0.{1}{2}", config1.value, m_cpd.init_price / 10, config2.value);
+                lb_price.text = string.Format("￥ 0.{0}{1}", m_cpd.price / 10, rmbConfigData.value);
+                lb_init_price.text = string.Format("{0}: 0.{1}{2}", originalPriceConfigData.value, m_cpd.init_price / 10, rmbConfigData.value);
             }
             else
             {
-                lb_price.text = string.Format("￥ 0.0{0}{1}", m_cpd.price, config2.value);
-                lb_init_price.text = string.Format("{0}: 0.0{1}{2}", config1.value, m_cpd.init_price, config2.value);
+                lb_price.text = string.Format("￥ 0.0{0}{1}", m_cpd.price, rmbConfigData.value);
+                lb_init_price.text = string.Format("{0}: 0.0{1}{2}", originalPriceConfigData.value, m_cpd.init_price, rmbConfigData.value);
             }
             lb_price.transform.localPosition = new Vector3(-8, 0, 0);
             sp_diamond.gameObject.SetActive(false);
