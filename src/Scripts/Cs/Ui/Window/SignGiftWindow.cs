@@ -84,18 +84,15 @@ public class SignGiftWindow : SingletonWindow<SignGiftWindow> {
 			mRewardList[i].init();
 		}
 
-		ConfigMultilingualData cmul = ConfigMultilingualDataMgr.Get(1);
-		lb_title.text = cmul.value;
+		lb_title.text = ConfigMultilingualDataMgr.Get(1).value;
 
 		if (GameMgr.DiffDay(GameData.signData.Login_Reward_TimeStamp) > 0) {
-			ConfigMultilingualData cmul3 = ConfigMultilingualDataMgr.Get(17);
-			lb_reward.text = cmul3.value;
+			lb_reward.text = ConfigMultilingualDataMgr.Get(17).value;
 			btn_get.SetActive(true);
 			btn_hasget.SetActive(false);
 		}
 		else {
-			ConfigMultilingualData cmul2 = ConfigMultilingualDataMgr.Get(18);
-			lb_reward.text = cmul2.value;
+			lb_reward.text = ConfigMultilingualDataMgr.Get(18).value;
 			btn_get.SetActive(false);
 			btn_hasget.SetActive(true);
 		}
@@ -104,8 +101,7 @@ public class SignGiftWindow : SingletonWindow<SignGiftWindow> {
 	private void OnClickReward(GameObject go) {
 		Logger.Debug("OnClickReward");
 		SoundManager.PlayBtnClickSnd();
-		ConfigMultilingualData cmul = ConfigMultilingualDataMgr.Get(18);
-		lb_reward.text = cmul.value;
+		lb_reward.text = ConfigMultilingualDataMgr.Get(18).value;
 		btn_get.SetActive(false);
 		btn_hasget.SetActive(true);
 		SignItem.SetSelectedEffect(false);
