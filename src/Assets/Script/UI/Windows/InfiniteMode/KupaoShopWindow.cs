@@ -160,9 +160,9 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
         if (GameData.globalData.tili_infinite == 0)
         {
             //不是体验体力
-            int tiliIns = ConfigConstantDataMgr.GetInt("tili_wujing_cost");
+            int tiliInfiniteCost = ConfigConstantDataMgr.GetInt("tili_wujing_cost");
 
-            if (GameData.globalData.tili < tiliIns)
+            if (GameData.globalData.tili < tiliInfiniteCost)
             {
                 ConfigTipsData tips = ConfigTipsDataMgr.Get(10026);
 
@@ -242,15 +242,15 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
 
     private void OnPlay()
     {
-        int tiliIns = ConfigConstantDataMgr.GetInt("tili_wujing_cost");
+        int tiliInfiniteCost = ConfigConstantDataMgr.GetInt("tili_wujing_cost");
 
-        if (tiliIns == 1)
+        if (tiliInfiniteCost == 1)
         {
             if (GameData.globalData.tili_infinite == 0)
             {
-                GameData.globalData.tili = GameData.globalData.tili - tiliIns;
+                GameData.globalData.tili = GameData.globalData.tili - tiliInfiniteCost;
 
-                PluginRequest.Instance.ConsumeItem("3", "仙桃", tiliIns, "无尽消耗");
+                PluginRequest.Instance.ConsumeItem("3", "仙桃", tiliInfiniteCost, "无尽消耗");
             }
 
             mask_panel.SetActive(true);
