@@ -114,8 +114,7 @@ public class PurchaseAdItem : MonoBehaviour {
                         lb_nums[i].text = string.Format("{0}", m_cpd.GetGiftItems()[i].num);
                         objs[i].gameObject.SetActive(true);
                     } else {
-                        var data1_1 = m_cpd.GetGiftItems()[i];
-                        var player_data = ConfigPlayerDataMgr.Get(data1_1.base_id);
+                        var player_data = ConfigPlayerDataMgr.Get(data.base_id);
                         if (player_data != null) {
                             sprites[i].spriteName = player_data.icon;
                             lb_nums[i].text = string.Format("{0}", m_cpd.GetGiftItems()[i].num);
