@@ -139,15 +139,15 @@ public class LevelResultWindow : SingletonWindow<LevelResultWindow>
             time = Mathf.Min(time, TimeMax);
             if (time < TimeMax)
             {
-                var count = TimeMax - time;
-                var count_2 = Mathf.FloorToInt(count);
-                if (m_tick != count)
+                var tick = TimeMax - time;
+                var newTick = Mathf.FloorToInt(tick);
+                if (m_tick != tick)
                 {
-                    m_tick = count;
+                    m_tick = tick;
                 }
-                if (m_tick_2 != count_2)
+                if (m_tick_2 != newTick)
                 {
-                    m_tick_2 = count_2;
+                    m_tick_2 = newTick;
                     SoundManager.PlayAudio("jishi");
                 }
                 if (sp_count != null)
