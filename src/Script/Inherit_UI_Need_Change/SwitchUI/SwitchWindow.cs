@@ -65,11 +65,11 @@ public class SwitchWindow : SingletonWindow<SwitchWindow>
         Register(BtnRight).onClick = OnClickRight;
         Register(drag).onDragStart = OnDragStart;
         Register(drag).onDragEnd = OnDragEnd;
-        List<ConfigPlayerData> CPLDs = ConfigPlayerDataMgr.PlayerLists;
-        for (int i = 0; i < CPLDs.Count; ++i)
+        List<ConfigPlayerData> playerDatas = ConfigPlayerDataMgr.PlayerLists;
+        for (int i = 0; i < playerDatas.Count; ++i)
         {
-            playerLists.Add(CPLDs[i].id);
-            if (CPLDs[i].id == GameData.globalData.curPlayerId)
+            playerLists.Add(playerDatas[i].id);
+            if (playerDatas[i].id == GameData.globalData.curPlayerId)
             {
                 curIndex = i;
             }
