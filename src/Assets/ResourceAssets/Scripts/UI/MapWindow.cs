@@ -67,7 +67,7 @@ public class MapWindow : SingletonWindow<MapWindow>
                 int id = int.Parse(dungeonTr.parent.gameObject.name) * 1000 + int.Parse(dungeonTr.gameObject.name);
 
                 dungeonTr.Find("name").gameObject.GetComponent<UILabel>().text = ConfigDungeonDataMgr.Get(id).title + "";
-                dungeonTr.gameObject.GetComponent<UISprite>().spriteName = ConfigDungeonDataMgr.Get(id).block == 1 ? "btn-dunzi001" : "btn-dunzi004"; ;
+                dungeonTr.gameObject.GetComponent<UISprite>().spriteName = ConfigDungeonDataMgr.Get(id).block == 1 ? "btn-dunzi001" : "btn-dunzi004";
                 dungeonTr.gameObject.GetComponent<UISprite>().MakePixelPerfect();
 
             }
@@ -532,17 +532,17 @@ public class MapWindow : SingletonWindow<MapWindow>
         int autoBuyItemshop = ConfigConstantDataMgr.GetInt("auto_buy_itemshop");
         if (autoBuyItemshop != 0)
         {
-            List<int> sorted_keys = new List<int>(ItemShopDataMgr.TaskStartUsingItemDict.Keys);
-            for (int i = 0; i < sorted_keys.Count; i++)
+            List<int> itemIdList = new List<int>(ItemShopDataMgr.TaskStartUsingItemDict.Keys);
+            for (int i = 0; i < itemIdList.Count; i++)
             {
-                if (ItemShopDataMgr.TaskStartUsingItemDict[sorted_keys[i]] && GameData.GetItemNum(sorted_keys[i]) <= 0)
+                if (ItemShopDataMgr.TaskStartUsingItemDict[itemIdList[i]] && GameData.GetItemNum(itemIdList[i]) <= 0)
                 {
                     for (int ii = 0; ii < grid.transform.childCount; ii++)
                     {
                         Transform tr = grid.transform.GetChild(ii);
                         ItemShopCell cell = tr.gameObject.GetComponent<ItemShopCell>();
 
-                        if (cell.itemId == sorted_keys[i])
+                        if (cell.itemId == itemIdList[i])
                         {
                             int hasPriceNum = GameData.GetItemNum(cell.price_type);
                             int costPriceNum = cell.price;
@@ -1137,12 +1137,7 @@ public class MapWindow : SingletonWindow<MapWindow>
 
     void FocusAtDungeon(Transform dungeonTr)
     {
-        float pos = 0;
-        Vector3 tmpPos1;
-        Vector3 tmpPos2;
-        tmpPos1 = dungeonTr.localPosition;
-        tmpPos2 = dungeonTr.parent.localPosition;
-        pos = Mathf.Clamp(tmpPos1.y + tmpPos2.y, 0, 3251);
+        float pos = Mathf.Clamp(dungeonTr.localPosition.y + dungeonTr.parent.localPosition.y, 0, 3251);
         if (MapScroll.GetComponent<SpringPanel>())
         {
             MapScroll.GetComponent<SpringPanel>().enabled = false;
