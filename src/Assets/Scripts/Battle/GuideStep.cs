@@ -27,9 +27,7 @@ public class GuideStep : MonoBehaviour
 
         if (!_triggered)
         {
-            var deta = (Player.Instance.cachedTr.position - _cachedTr.position).magnitude;
-            
-            if (deta <= triggerDist)
+            if ((Player.Instance.cachedTr.position - _cachedTr.position).magnitude <= triggerDist)
             {
                 _triggered = true;
 

@@ -19,9 +19,7 @@ public class TerrainCurved : MonoBehaviour
         {
             if (m_offsets != null && m_offsets.Length > 0)
             {
-                var deta = offset - m_offsets[m_idx];
-                var len = deta.sqrMagnitude;
-                if (len <= 0.001f)
+                if ((offset - m_offsets[m_idx]).sqrMagnitude <= 0.001f)
                     m_idx = (++m_idx) % m_offsets.Length;
                 float speed = 0.0f;
                 if (Player.Instance != null && !Player.Instance.isDead)

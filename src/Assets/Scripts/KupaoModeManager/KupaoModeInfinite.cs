@@ -146,8 +146,7 @@ public class KupaoModeInfinite : IKupaoMode {
             if (GuideWindow.HasHamaGuide) {
                 return;
             }
-            InputController.DirectionTypes dir = direction;
-            switch (dir) {
+            switch (direction) {
             case InputController.DirectionTypes.Left:
                 if (m_invertTouch) {
                     Player.Instance.Right();
@@ -176,7 +175,7 @@ public class KupaoModeInfinite : IKupaoMode {
         SingletonWindow<HUDWindow>.Instance.Close();
         CameraController.Instance.ChangeState("Normal", true);
         Singleton<AssetMgr>.Instance.LoadMap(appearTitles, new System.Action<UnityEngine.GameObject>((UnityEngine.GameObject prefab) => {
-            Utils.Instantiate(prefab, (UnityEngine.Transform)null);
+            Utils.Instantiate(prefab, null);
             return;
         } ), false);
     }

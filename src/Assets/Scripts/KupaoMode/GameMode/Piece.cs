@@ -111,8 +111,7 @@ public class Piece : MonoBehaviour
 
             if (VeryFar)
             {
-                Vector3 size = endPos;
-                offset = (size.z - startPos.z) * 1.5f;
+                offset = (endPos.z - startPos.z) * 1.5f;
             }
 
             return (Player.Instance.cachedTr.position.z > (endPos.z + offset));

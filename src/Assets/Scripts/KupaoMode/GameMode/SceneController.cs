@@ -60,8 +60,7 @@ public class SceneController : MonoBehaviour
             controllers[i].Init();
         }
 
-        string name = string.Format("DynamicObjects - {0}", type);
-        m_dynamicObjectsNode = new GameObject(name);
+        m_dynamicObjectsNode = new GameObject(string.Format("DynamicObjects - {0}", type));
     }
 
     protected virtual void Start()
