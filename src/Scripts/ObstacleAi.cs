@@ -412,14 +412,9 @@ public class ObstacleAi : MonoBehaviour
 
 			if(m_animHit && m_item.isHit)
 			{
-				bool switchAnim = true;
-
-				if(switchAnim)
+				if(!animState.IsName(AnimDef.Hit))
 				{
-					if(!animState.IsName(AnimDef.Hit))
-					{
-						m_animator.Play(AnimDef.Hit, -1, 0f);
-					}
+					m_animator.Play(AnimDef.Hit, -1, 0f);
 				}
 			}
 			else if (m_animTriggered)

@@ -632,8 +632,7 @@ public class Item : MonoBehaviour
                 }
             }
 
-            var kd = Singleton<KupaoData>.Instance;
-            kd.AddItems(m_data.id, 1);
+            Singleton<KupaoData>.Instance.AddItems(m_data.id, 1);
         }
 
         if ((m_data.hit_flags & 1) == 0) { Remove(); }

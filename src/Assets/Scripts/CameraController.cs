@@ -160,8 +160,7 @@ public class CameraController : MonoBehaviour
 	{
 		if (target != null)
 		{
-			float y;
-			y = target.position.y;
+			float y = target.position.y;
 
 			if (Player.Instance != null && Player.Instance.cachedTr == target)
 			{

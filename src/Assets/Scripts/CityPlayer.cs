@@ -111,8 +111,7 @@ public class CityPlayer : MonoBehaviour
 	private bool IsPlayFinished (string stateName)
 	{
 		AnimatorStateInfo info = _animator.GetCurrentAnimatorStateInfo (0);
-		bool v = info.IsName(stateName) && info.normalizedTime > 1;
-		return v;
+		return info.IsName(stateName) && info.normalizedTime > 1;
 	}
 
 	private void ChangeOtherIdle()

@@ -134,8 +134,7 @@ public class Player: MonoBehaviour {
     public Bounds localBounds
 	{
 		get {
-			Bounds bounds = new Bounds(_data.bound2_center * scale, Vector3.one * _data.bound2_radius * 2 * scale);
-			return bounds;
+			return new Bounds(_data.bound2_center * scale, Vector3.one * _data.bound2_radius * 2 * scale);
 		}
 	}
 
@@ -236,8 +235,7 @@ public class Player: MonoBehaviour {
 
     Vector3 TouchPositionTo3DWorld()
     {
-        Vector3 touchCoords = Vector3.zero;
-        touchCoords = Utils.ScreenPositionNormalized(Input.mousePosition);
+        Vector3 touchCoords = Utils.ScreenPositionNormalized(Input.mousePosition);
         return new Vector3(touchCoords.x * 5f, touchCoords.y * 3f, 0f);
     }
 
@@ -809,8 +807,7 @@ public class Player: MonoBehaviour {
 
     public void AddBuff(Buff.Types type, int level)
     {
-        int buffId = ((int)type) * 100 + level;
-        AddBuff(buffId);
+        AddBuff((int)type * 100 + level);
     }
  
     public void AddLateBuff(int buffId)
@@ -820,8 +817,7 @@ public class Player: MonoBehaviour {
 
     public void AddLateBuff(Buff.Types type, int level)
     {
-        int buffId = ((int)type) * 100 + level;
-        AddLateBuff(buffId);
+        AddLateBuff((int)type * 100 + level);
     }
 
     public void RemoveBuff(Buff.Types type)

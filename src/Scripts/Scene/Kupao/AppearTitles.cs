@@ -107,8 +107,7 @@ public class AppearTitles : MonoBehaviour
         m_bossPather.Update();
         m_bossObject.localPosition = m_bossPather.deltaPosition;
 
-        Vector3 v = m_playerObject.position;
-        if(v.z >= transTarget.position.z && 
+        if(m_playerObject.position.z >= transTarget.position.z && 
             m_playerObject.parent != LayerDefine.Instance.Roles)
         {
             m_playerObject.parent = LayerDefine.Instance.Roles;
