@@ -453,9 +453,9 @@ public class Item : MonoBehaviour
             case ItemDef.SubTypes.GoldCoinBox:
                 SoundManager.PlayAudio("chibaoxiang");
                 break;
-            case ItemDef.SubTypes.DoubleScore:
-            case ItemDef.SubTypes.HpExtra:
-            case ItemDef.SubTypes.EnergyFill:
+            case ItemDef.SubTypes.CoinConv:
+            case ItemDef.SubTypes.LotusConv:
+            case ItemDef.SubTypes.Magnet:
             case ItemDef.SubTypes.Propeller:
                 SoundManager.PlayAudio("chidaoju");
                 break;
@@ -543,25 +543,25 @@ public class Item : MonoBehaviour
         }
         else if (type == ItemDef.Types.Trigger)
         {
-            if (subType == ItemDef.SubTypes.DoubleScore)
+            if (subType == ItemDef.SubTypes.Speedup)
             {
                 Player.Instance.SetSpeedup();
             }
-            else if (subType == ItemDef.SubTypes.HpExtra)
+            else if (subType == ItemDef.SubTypes.BossPortal)
             {
                 if (Singleton<SceneHelper>.Instance.scene.type == SceneController.Types.Terrain)
                 {
                     Module<KupaoModeMgr>.Instance.To<KupaoModeInfinite>().transmit = IKupaoMode.TransmitTypes.Boss;
                 }
             }
-            else if (subType == ItemDef.SubTypes.EnergyFill)
+            else if (subType == ItemDef.SubTypes.RewardPortal)
             {
                 if (Singleton<SceneHelper>.Instance.scene.type == SceneController.Types.Terrain)
                 {
                     Module<KupaoModeMgr>.Instance.To<KupaoModeInfinite>().transmit = IKupaoMode.TransmitTypes.Rainbow;
                 }
             }
-            else if (subType == ItemDef.SubTypes.Propeller)
+            else if (subType == ItemDef.SubTypes.BossAttack)
             {
                 if (Singleton<SceneHelper>.Instance.scene.type == SceneController.Types.Boss)
                 {
