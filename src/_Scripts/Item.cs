@@ -782,7 +782,7 @@ public class Item : MonoBehaviour
                 }
             }
         }
-        else if (cid.type == 4 && cid.sub_type == 3)
+        else if (cid.type == (int)ItemDef.Types.Trigger && cid.sub_type == (int)ItemDef.SubTypes.RewardPortal)
         {
             int rnd = Utils.Rnd100();
             if (Module<KupaoModeMgr>.Instance.taskMode)
@@ -794,7 +794,7 @@ public class Item : MonoBehaviour
                 Singleton<KupaoData>.Instance.itemParms.rainbowRnd += 10;
                 return false;
             }
-            Singleton<KupaoData>.Instance.itemParms.rainbowRnd = 20;
+            Singleton<KupaoData>.Instance.itemParms.rainbowRnd = KupaoData.RAINBOW_RND_MIN;
         }
 
         return true;

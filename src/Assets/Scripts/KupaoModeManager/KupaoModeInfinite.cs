@@ -70,7 +70,7 @@ public class KupaoModeInfinite : IKupaoMode {
             blessBuffId = 0;
         }
         ConfigItemDataMgr.Loop(new System.Predicate<ConfigItemData>((ConfigItemData cid) => {
-            if (cid.type == 1) {
+            if (cid.type == (int)ItemDef.Types.InitProp) {
                 bool useItem = false;
                 if (type == IKupaoMode.Types.Infinite) {
                     useItem = ItemShopDataMgr.InfiniteStartUsingItemDict[cid.id];
