@@ -450,15 +450,15 @@ public class ObstacleAi : MonoBehaviour
 		switch(rotationType)
 		{
 			case RotateTypes.CycleX:
-				transform.Rotate(MotionTriggerDistanceDefault * Time.deltaTime, 0, 0);
+				transform.Rotate(100f * Time.deltaTime, 0, 0);
 				break;
 
 			case RotateTypes.CycleY:
-				transform.Rotate(0, MotionTriggerDistanceDefault * Time.deltaTime, 0);
+				transform.Rotate(0, 100f * Time.deltaTime, 0);
 				break;
 
 			case RotateTypes.CycleZ:
-				transform.Rotate(0, 0, MotionTriggerDistanceDefault * Time.deltaTime);
+				transform.Rotate(0, 0, 100f * Time.deltaTime);
 				break;
 
 			case RotateTypes.AngleX:
