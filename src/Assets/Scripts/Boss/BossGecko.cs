@@ -169,7 +169,7 @@ public class BossGecko : MonoBehaviour
 						SingletonWindow<HUDWindow>.Instance.ShowQTE(type);
 					};
 				}
-				CameraController.Instance.PushState("BossAttack", false);
+				CameraController.Instance.PushState(CameraController.StateDef.BossAttack, false);
 			}
 		}
 		else if (m_action == ActionTypes.Far)
@@ -192,7 +192,7 @@ public class BossGecko : MonoBehaviour
 					m_action = ActionTypes.Run;
 				}
 
-				CameraController.Instance.PopState("BossAttack");
+				CameraController.Instance.PopState(CameraController.StateDef.BossAttack);
 			}
 		}
 		else if (m_action == ActionTypes.Attack1)
@@ -437,7 +437,7 @@ public class BossGecko : MonoBehaviour
 			{
 				m_action = ActionTypes.End;
 
-				CameraController.Instance.PopState("BossAttack");
+				CameraController.Instance.PopState(CameraController.StateDef.BossAttack);
 			}
 		}
 		else if (m_action == ActionTypes.End)

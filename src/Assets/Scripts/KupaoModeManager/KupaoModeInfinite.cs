@@ -173,7 +173,7 @@ public class KupaoModeInfinite : IKupaoMode {
     }
     protected override void OnAppearTitles() {
         SingletonWindow<HUDWindow>.Instance.Close();
-        CameraController.Instance.ChangeState("Normal", true);
+        CameraController.Instance.ChangeState(CameraController.StateDef.Normal, true);
         Singleton<AssetMgr>.Instance.LoadMap(appearTitles, new System.Action<UnityEngine.GameObject>((UnityEngine.GameObject prefab) => {
             Utils.Instantiate(prefab, null);
             return;
@@ -223,14 +223,14 @@ public class KupaoModeInfinite : IKupaoMode {
         Player.Instance.speed = 45f;
         Player.Instance.cachedTr.position = UnityEngine.Vector3.zero;
         Player.Instance.Reset();
-        CameraController.Instance.ChangeState("Reward", true);
+        CameraController.Instance.ChangeState(CameraController.StateDef.Reward, true);
         SingletonWindow<HUDWindow>.Instance.RefreshBuffs();
     }
     private void OnRainbowLeave() {
         Singleton<SceneHelper>.Instance.PopArgs();
         Singleton<SceneHelper>.Instance.type = SceneController.Types.Terrain;
         Player.Instance.Reset();
-        CameraController.Instance.ChangeState("Normal", true);
+        CameraController.Instance.ChangeState(CameraController.StateDef.Normal, true);
     }
     private void OnBossEnter() {
         Singleton<SceneHelper>.Instance.PushArgs();
@@ -248,7 +248,7 @@ public class KupaoModeInfinite : IKupaoMode {
         SingletonWindow<HUDWindow>.Instance.SetLockedButtons(true);
         SingletonWindow<HUDWindow>.Instance.OpenBossBloodDialog();
         SingletonWindow<HUDWindow>.Instance.RefreshBuffs();
-        CameraController.Instance.ChangeState("ToInvert", true);
+        CameraController.Instance.ChangeState(CameraController.StateDef.ToInvert, true);
         Piece.VeryFar = true;
         Item.VeryFar = true;
         m_invertTouch = true;
@@ -261,7 +261,7 @@ public class KupaoModeInfinite : IKupaoMode {
         Singleton<SceneHelper>.Instance.type = SceneController.Types.Terrain;
         SingletonWindow<HUDWindow>.Instance.SetLockedButtons(false);
         SingletonWindow<HUDWindow>.Instance.CloseBossBloodDialog();
-        CameraController.Instance.ChangeState("Normal", true);
+        CameraController.Instance.ChangeState(CameraController.StateDef.Normal, true);
         Piece.VeryFar = false;
         Item.VeryFar = false;
         m_invertTouch = false;

@@ -80,7 +80,7 @@ public class AppearTitles : MonoBehaviour
         m_yeyeObject.localScale = Vector3.one;
 
         CameraController.Instance.target = transTarget;
-        CameraController.Instance.ChangeState("Appear");
+        CameraController.Instance.ChangeState(CameraController.StateDef.Appear);
 
         TerrainCurved.Instance.SetOffset(new Vector4[1] { new Vector4(3.5f, -5f, 0, 0) });
         SoundManager.PlayVoice("kaichang1");
@@ -112,7 +112,7 @@ public class AppearTitles : MonoBehaviour
         {
             m_playerObject.parent = LayerDefine.Instance.Roles;
             CameraController.Instance.target = m_playerObject;
-            CameraController.Instance.ChangeState("Normal");
+            CameraController.Instance.ChangeState(CameraController.StateDef.Normal);
 
             StartCoroutine(Job());
         }
