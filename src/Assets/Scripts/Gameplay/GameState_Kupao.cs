@@ -19,7 +19,7 @@ public class GameState_Kupao : GameState
         return new KupaoModeInfinite();
     }
 
-    protected virtual string sceneName { get { return "kupao"; } }
+    protected virtual string sceneName { get { return SceneDef.Kupao; } }
 
     protected override void AddWindowList()
     {

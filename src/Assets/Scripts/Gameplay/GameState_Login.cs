@@ -23,13 +23,13 @@ public class GameState_Login : GameState
         Singleton<AssetMgr>.Instance.InitResourceCfg(() =>
         {
             LoadingWindow.Instance.Close();
-            Singleton<SceneMgr>.Instance.LoadScene("login");
+            Singleton<SceneMgr>.Instance.LoadScene(SceneDef.Login);
         });
     }
 
     void OnSceneLoaded(string scene_name)
     {
-        if (scene_name.Equals("login"))
+        if (scene_name.Equals(SceneDef.Login))
         {
             Singleton<SceneMgr>.Instance.on_scene_loaded_event -= OnSceneLoaded;
             SingletonWindow<LoginWindow>.Instance.Open();

@@ -19,7 +19,7 @@ public class GameState_Main : GameState
         Logger.Debug("Enter GameState_Main state.");
         Singleton<SceneMgr>.Instance.on_scene_loaded_event += OnSceneLoaded;
         LoadingWindow.Instance.Open();
-        Singleton<SceneMgr>.Instance.LoadScene("main", progress =>
+        Singleton<SceneMgr>.Instance.LoadScene(SceneDef.Main, progress =>
         {
             LoadingWindow.Instance.SetProgress(progress);
         });
@@ -27,7 +27,7 @@ public class GameState_Main : GameState
 
     void OnSceneLoaded(string scene_name)
     {
-        if (scene_name.Equals("main"))
+        if (scene_name.Equals(SceneDef.Main))
         {
             Singleton<SceneMgr>.Instance.on_scene_loaded_event -= OnSceneLoaded;
             SingletonMonoBehaviour<CameraMgr>.Instance.SetModelCamera(new UnityEngine.Vector3(0, 35, 125), new UnityEngine.Vector3(15, -180, 0), 4, 4, 200);

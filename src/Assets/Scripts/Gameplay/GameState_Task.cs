@@ -15,7 +15,7 @@ public class GameState_Task : GameState_Kupao
         return new KupaoModeTask();
     }
 
-    protected override string sceneName { get { return "task"; } }
+    protected override string sceneName { get { return SceneDef.Task; } }
     protected override void AddWindowList()
     {
         window_list_.Add("HUDWindow");
