@@ -123,10 +123,10 @@ public class ObstacleAi : MonoBehaviour
 		if(!string.IsNullOrEmpty(randomPositionX))
 		{
 			var rndXs = randomPositionX.Split(new char[]{','});
-			var posX = m_item.transform.position;
-			if(float.TryParse(rndXs[Utils.Rnd(0, rndXs.Length)], NumberStyles.Float, CultureInfo.InvariantCulture, out posX.x))
+			var pos = m_item.transform.position;
+			if(float.TryParse(rndXs[Utils.Rnd(0, rndXs.Length)], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.x))
 			{
-				m_item.transform.position = posX;
+				m_item.transform.position = pos;
 			}
 		}
 

@@ -76,10 +76,10 @@ public class CityPlayer : MonoBehaviour
 		
 		idle = string.Empty;
 		
-		Transform nearlyTransform = transform.Find("role_huluwalvup_effect01");
-		if (nearlyTransform != null)
+		Transform levelupEffect = transform.Find("role_huluwalvup_effect01");
+		if (levelupEffect != null)
 		{
-			nearlyTransform.gameObject.SetActive(false);
+			levelupEffect.gameObject.SetActive(false);
 		}
 	}
 	

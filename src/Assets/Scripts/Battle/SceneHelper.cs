@@ -119,27 +119,27 @@ public class SceneHelper : Singleton<SceneHelper>
         return false;
     }
 
-    void OnOffScene(SceneController.Types type, bool OnOff)
+    void OnOffScene(SceneController.Types type, bool show)
     {
         switch (type)
         {
             case SceneController.Types.Terrain:
                 if(TerrainController.Instance != null)
                 {
-                    TerrainController.Instance.isShow = OnOff;
+                    TerrainController.Instance.isShow = show;
                 }
                 break;
             case SceneController.Types.Rainbow:
                 if(RainbowController.Instance != null)
                 {
-                    RainbowController.Instance.isShow = OnOff;
+                    RainbowController.Instance.isShow = show;
                 }
                 break;
 
             case SceneController.Types.Boss:
                 if(BossController.Instance != null)
                 {
-                   BossController.Instance.isShow = OnOff;
+                   BossController.Instance.isShow = show;
                 }
                 break;
         }

@@ -42,7 +42,7 @@ public class BoxItem {
 
     private GameObject _effectForOpenBox = null;
     private GameObject _effectForShouZhi = null;
-    private GameObject _mBoxBg;
+    private GameObject _boxBg;
 
     private bool isOpen = false;
 
@@ -65,7 +65,7 @@ public class BoxItem {
         iconBg = Utils.Find<UISprite>(m_panel, "sp/icon/iconbg");
         name = Utils.Find<UILabel>(m_panel, "sp/lb_name");
         lb_num = Utils.Find<UILabel>(m_panel, "sp/icon/lb_num");
-        _mBoxBg = Utils.Find(m_panel, "quan");
+        _boxBg = Utils.Find(m_panel, "quan");
         UIEventListener.Get(m_box_close).onClick = OnClickBox;
 
         if (m_data.item_id == 22001 || m_data.item_id == 22002)
@@ -112,11 +112,11 @@ public class BoxItem {
         icon.gameObject.SetActive(false);
         name.gameObject.SetActive(false);
 
-        TweenPosition[] x_tweenPos = m_panel.GetComponents<TweenPosition>();
+        TweenPosition[] tweenPos = m_panel.GetComponents<TweenPosition>();
 
-        for (int i = 0; i < x_tweenPos.Length; i++) {
-            x_tweenPos[i].ResetToBeginning();
-            x_tweenPos[i].PlayForward();
+        for (int i = 0; i < tweenPos.Length; i++) {
+            tweenPos[i].ResetToBeginning();
+            tweenPos[i].PlayForward();
         }
     }
 
@@ -144,7 +144,7 @@ public class BoxItem {
             _effectForShouZhi.SetActive(true);
         }
 
-        _mBoxBg.SetActive(true);
+        _boxBg.SetActive(true);
     }
 
 
@@ -158,13 +158,13 @@ public class BoxItem {
         icon.transform.localScale = new Vector3(1.25f, 1.25f, 1.25f);
         icon.transform.localPosition = new Vector3(12, 0, 0);
 
-        TweenPosition x_iconTween = icon.gameObject.GetComponent<TweenPosition>();
-        x_iconTween.from = new Vector3(12, 0, 0);
-        x_iconTween.to = new Vector3(12, 40, 0);
-        x_iconTween.delay = 0;
-        x_iconTween.duration = 0.3f;
-        x_iconTween.PlayForward();
-        x_iconTween.SetOnFinished(() =>
+        TweenPosition iconTween = icon.gameObject.GetComponent<TweenPosition>();
+        iconTween.from = new Vector3(12, 0, 0);
+        iconTween.to = new Vector3(12, 40, 0);
+        iconTween.delay = 0;
+        iconTween.duration = 0.3f;
+        iconTween.PlayForward();
+        iconTween.SetOnFinished(() =>
         {
             if (SingletonWindow<KupaoResultWindow>.Instance != null && SingletonWindow<KupaoResultWindow>.Instance.IsOpened)
             {
@@ -308,11 +308,11 @@ public class BoxItem {
         }
 
         m_box_close.SetActive(false);
-        ConfigTreasureboxData data2 = ConfigTreasureboxDataMgr.GetDataByIndex();
-        ConfigTreasureboxDataMgr.RemoveData(data2);
-        ConfigItemData data = ConfigItemDataMgr.Get(data2.item_id);
+        ConfigTreasureboxData boxData = ConfigTreasureboxDataMgr.GetDataByIndex();
+        ConfigTreasureboxDataMgr.RemoveData(boxData);
+        ConfigItemData data = ConfigItemDataMgr.Get(boxData.item_id);
         icon.spriteName = data.icon;
-        if (data2.item_id == 22001 || data2.item_id == 22002)
+        if (boxData.item_id == 22001 || boxData.item_id == 22002)
         {
             iconBg.gameObject.SetActive(false);
         }
@@ -321,13 +321,13 @@ public class BoxItem {
             iconBg.gameObject.SetActive(true);
         }
         name.text = string.Format("{0}", data.name);
-        lb_num.text = string.Format("{0}", data2.num);
+        lb_num.text = string.Format("{0}", boxData.num);
 
         GameData.SetItemNum(GameData.ItemIdType.Diamond, GameData.GetItemNum(GameData.ItemIdType.Diamond) - cost);
-        GameData.AddItem(data2.item_id, data2.num);
+        GameData.AddItem(boxData.item_id, boxData.num);
         GameData.AddSpeedDiamond(cost);
 
-        PluginRequest.Instance.GetItem(data2.item_id.ToString(), data.name, data2.num, "宝箱获得");
+        PluginRequest.Instance.GetItem(boxData.item_id.ToString(), data.name, boxData.num, "宝箱获得");
         PluginRequest.Instance.ConsumeItem("1", "钻石", cost, "抽取宝箱");
 
         if (SingletonWindow<KupaoResultWindow>.Instance != null && SingletonWindow<KupaoResultWindow>.Instance.IsOpened)
@@ -384,11 +384,11 @@ public class BoxItem {
 
         if (SingletonWindow<LevelResultWindow>.Instance != null && SingletonWindow<LevelResultWindow>.Instance.IsOpened)
         {
-            SingletonWindow<LevelResultWindow>.Instance.AddBoxReward(data2.item_id, data2.num);
+            SingletonWindow<LevelResultWindow>.Instance.AddBoxReward(boxData.item_id, boxData.num);
         }
         else if (SingletonWindow<KupaoResultWindow>.Instance != null && SingletonWindow<KupaoResultWindow>.Instance.IsOpened)
         {
-            SingletonWindow<KupaoResultWindow>.Instance.AddBoxReward(data2.item_id, data2.num);
+            SingletonWindow<KupaoResultWindow>.Instance.AddBoxReward(boxData.item_id, boxData.num);
         }
     }
 }

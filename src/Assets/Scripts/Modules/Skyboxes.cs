@@ -125,12 +125,12 @@ public class Skyboxes : MonoBehaviour
         m_curSkybox = name;
     }
 
-    private IEnumerator TransitionJob(Transform trans, bool InOut)
+    private IEnumerator TransitionJob(Transform trans, bool fadeIn)
     {
         Material material = trans.renderer.sharedMaterial;
         Color color = material.GetColor("_Color");
 
-        if (InOut)
+        if (fadeIn)
         {
             trans.gameObject.SetActive(true);
             color.a = 0;

@@ -124,7 +124,7 @@ public class PieceController : MonoBehaviour
             }
             else if (!string.IsNullOrEmpty(cpd.model))
             {
-                Singleton<AssetMgr>.Instance.LoadMap(cpd.model, (GameObject GameObject) =>
+                Singleton<AssetMgr>.Instance.LoadMap(cpd.model, (GameObject prefab) =>
                 {
                 }, true);
             }
@@ -139,7 +139,7 @@ public class PieceController : MonoBehaviour
             }
             else if (!string.IsNullOrEmpty(cpd.model))
             {
-                Singleton<AssetMgr>.Instance.LoadMap(cpd.model, (GameObject GameObject) =>
+                Singleton<AssetMgr>.Instance.LoadMap(cpd.model, (GameObject prefab) =>
                 {
                 }, true);
             }
@@ -154,7 +154,7 @@ public class PieceController : MonoBehaviour
             }
             else if (!string.IsNullOrEmpty(cpd.model))
             {
-                Singleton<AssetMgr>.Instance.LoadMap(cpd.model, (GameObject GameObject) =>
+                Singleton<AssetMgr>.Instance.LoadMap(cpd.model, (GameObject prefab) =>
                 {
                 }, true);
             }
