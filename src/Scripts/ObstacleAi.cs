@@ -123,10 +123,10 @@ public class ObstacleAi : MonoBehaviour
 		if(!string.IsNullOrEmpty(randomPositionX))
 		{
 			var rndXs = randomPositionX.Split(new char[]{','});
-			var posX = m_item.transform.position;
-			if(float.TryParse(rndXs[Utils.Rnd(0, rndXs.Length)], NumberStyles.Float, CultureInfo.InvariantCulture, out posX.x))
+			var pos = m_item.transform.position;
+			if(float.TryParse(rndXs[Utils.Rnd(0, rndXs.Length)], NumberStyles.Float, CultureInfo.InvariantCulture, out pos.x))
 			{
-				m_item.transform.position = posX;
+				m_item.transform.position = pos;
 			}
 		}
 
@@ -412,14 +412,9 @@ public class ObstacleAi : MonoBehaviour
 
 			if(m_animHit && m_item.isHit)
 			{
-				bool switchAnim = true;
-
-				if(switchAnim)
+				if(!animState.IsName(AnimDef.Hit))
 				{
-					if(!animState.IsName(AnimDef.Hit))
-					{
-						m_animator.Play(AnimDef.Hit, -1, 0f);
-					}
+					m_animator.Play(AnimDef.Hit, -1, 0f);
 				}
 			}
 			else if (m_animTriggered)
@@ -455,15 +450,15 @@ public class ObstacleAi : MonoBehaviour
 		switch(rotationType)
 		{
 			case RotateTypes.CycleX:
-				transform.Rotate(MotionTriggerDistanceDefault * Time.deltaTime, 0, 0);
+				transform.Rotate(100f * Time.deltaTime, 0, 0);
 				break;
 
 			case RotateTypes.CycleY:
-				transform.Rotate(0, MotionTriggerDistanceDefault * Time.deltaTime, 0);
+				transform.Rotate(0, 100f * Time.deltaTime, 0);
 				break;
 
 			case RotateTypes.CycleZ:
-				transform.Rotate(0, 0, MotionTriggerDistanceDefault * Time.deltaTime);
+				transform.Rotate(0, 0, 100f * Time.deltaTime);
 				break;
 
 			case RotateTypes.AngleX:

@@ -76,10 +76,10 @@ public class CityPlayer : MonoBehaviour
 		
 		idle = string.Empty;
 		
-		Transform nearlyTransform = transform.Find("role_huluwalvup_effect01");
-		if (nearlyTransform != null)
+		Transform levelupEffect = transform.Find("role_huluwalvup_effect01");
+		if (levelupEffect != null)
 		{
-			nearlyTransform.gameObject.SetActive(false);
+			levelupEffect.gameObject.SetActive(false);
 		}
 	}
 	
@@ -111,8 +111,7 @@ public class CityPlayer : MonoBehaviour
 	private bool IsPlayFinished (string stateName)
 	{
 		AnimatorStateInfo info = _animator.GetCurrentAnimatorStateInfo (0);
-		bool v = info.IsName(stateName) && info.normalizedTime > 1;
-		return v;
+		return info.IsName(stateName) && info.normalizedTime > 1;
 	}
 
 	private void ChangeOtherIdle()

@@ -70,7 +70,7 @@ public class KupaoModeInfinite : IKupaoMode {
             blessBuffId = 0;
         }
         ConfigItemDataMgr.Loop(new System.Predicate<ConfigItemData>((ConfigItemData cid) => {
-            if (cid.type == 1) {
+            if (cid.type == (int)ItemDef.Types.InitProp) {
                 bool useItem = false;
                 if (type == IKupaoMode.Types.Infinite) {
                     useItem = ItemShopDataMgr.InfiniteStartUsingItemDict[cid.id];
@@ -146,8 +146,7 @@ public class KupaoModeInfinite : IKupaoMode {
             if (GuideWindow.HasHamaGuide) {
                 return;
             }
-            InputController.DirectionTypes dir = direction;
-            switch (dir) {
+            switch (direction) {
             case InputController.DirectionTypes.Left:
                 if (m_invertTouch) {
                     Player.Instance.Right();
@@ -174,9 +173,9 @@ public class KupaoModeInfinite : IKupaoMode {
     }
     protected override void OnAppearTitles() {
         SingletonWindow<HUDWindow>.Instance.Close();
-        CameraController.Instance.ChangeState("Normal", true);
+        CameraController.Instance.ChangeState(CameraController.StateDef.Normal, true);
         Singleton<AssetMgr>.Instance.LoadMap(appearTitles, new System.Action<UnityEngine.GameObject>((UnityEngine.GameObject prefab) => {
-            Utils.Instantiate(prefab, (UnityEngine.Transform)null);
+            Utils.Instantiate(prefab, null);
             return;
         } ), false);
     }
@@ -224,14 +223,14 @@ public class KupaoModeInfinite : IKupaoMode {
         Player.Instance.speed = 45f;
         Player.Instance.cachedTr.position = UnityEngine.Vector3.zero;
         Player.Instance.Reset();
-        CameraController.Instance.ChangeState("Reward", true);
+        CameraController.Instance.ChangeState(CameraController.StateDef.Reward, true);
         SingletonWindow<HUDWindow>.Instance.RefreshBuffs();
     }
     private void OnRainbowLeave() {
         Singleton<SceneHelper>.Instance.PopArgs();
         Singleton<SceneHelper>.Instance.type = SceneController.Types.Terrain;
         Player.Instance.Reset();
-        CameraController.Instance.ChangeState("Normal", true);
+        CameraController.Instance.ChangeState(CameraController.StateDef.Normal, true);
     }
     private void OnBossEnter() {
         Singleton<SceneHelper>.Instance.PushArgs();
@@ -249,7 +248,7 @@ public class KupaoModeInfinite : IKupaoMode {
         SingletonWindow<HUDWindow>.Instance.SetLockedButtons(true);
         SingletonWindow<HUDWindow>.Instance.OpenBossBloodDialog();
         SingletonWindow<HUDWindow>.Instance.RefreshBuffs();
-        CameraController.Instance.ChangeState("ToInvert", true);
+        CameraController.Instance.ChangeState(CameraController.StateDef.ToInvert, true);
         Piece.VeryFar = true;
         Item.VeryFar = true;
         m_invertTouch = true;
@@ -262,7 +261,7 @@ public class KupaoModeInfinite : IKupaoMode {
         Singleton<SceneHelper>.Instance.type = SceneController.Types.Terrain;
         SingletonWindow<HUDWindow>.Instance.SetLockedButtons(false);
         SingletonWindow<HUDWindow>.Instance.CloseBossBloodDialog();
-        CameraController.Instance.ChangeState("Normal", true);
+        CameraController.Instance.ChangeState(CameraController.StateDef.Normal, true);
         Piece.VeryFar = false;
         Item.VeryFar = false;
         m_invertTouch = false;

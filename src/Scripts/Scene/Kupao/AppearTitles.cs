@@ -80,7 +80,7 @@ public class AppearTitles : MonoBehaviour
         m_yeyeObject.localScale = Vector3.one;
 
         CameraController.Instance.target = transTarget;
-        CameraController.Instance.ChangeState("Appear");
+        CameraController.Instance.ChangeState(CameraController.StateDef.Appear);
 
         TerrainCurved.Instance.SetOffset(new Vector4[1] { new Vector4(3.5f, -5f, 0, 0) });
         SoundManager.PlayVoice("kaichang1");
@@ -107,13 +107,12 @@ public class AppearTitles : MonoBehaviour
         m_bossPather.Update();
         m_bossObject.localPosition = m_bossPather.deltaPosition;
 
-        Vector3 v = m_playerObject.position;
-        if(v.z >= transTarget.position.z && 
+        if(m_playerObject.position.z >= transTarget.position.z && 
             m_playerObject.parent != LayerDefine.Instance.Roles)
         {
             m_playerObject.parent = LayerDefine.Instance.Roles;
             CameraController.Instance.target = m_playerObject;
-            CameraController.Instance.ChangeState("Normal");
+            CameraController.Instance.ChangeState(CameraController.StateDef.Normal);
 
             StartCoroutine(Job());
         }
