@@ -37,7 +37,7 @@ public class GetRankInfoPktFactory : HttpPacketFactory
         GetRankInfoPktAck GetRankInfoPktAck = new GetRankInfoPktAck();
         int status_code = json["status_code"].Int32Value;
         IJSonObject listJson = json["data"];
-        if(status_code == 103)
+        if(status_code == StatusCodeDef.NotOnRanking)
         {
             GetRankInfoPktAck.player_rank = 0;
         }

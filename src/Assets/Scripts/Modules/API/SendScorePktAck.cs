@@ -21,7 +21,7 @@ public class SendScorePktFactory : HttpPacketFactory
         
         int statusCode = json["status_code"].Int32Value;
         CodeTitans.JSon.IJSonObject data = json["data"];
-        if (statusCode == 103)
+        if (statusCode == StatusCodeDef.NotOnRanking)
         {
             pkt.player_rank = 0;
         }

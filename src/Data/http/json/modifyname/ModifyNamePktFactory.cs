@@ -10,7 +10,7 @@ public class ModifyNamePktFactory : HttpPacketFactory
     public override HttpPacketBase Create(IJSonObject json)
     {
         ModifyNamePktAck http_packet_ack_ = new ModifyNamePktAck();
-        http_packet_ack_.is_modify_succeed = (json["status_code"].Int32Value == 104) ? true : false;
+        http_packet_ack_.is_modify_succeed = json["status_code"].Int32Value == StatusCodeDef.ModifyNameSucceed;
 
         return http_packet_ack_;
     }
