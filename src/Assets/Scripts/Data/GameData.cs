@@ -26,21 +26,21 @@ public class GameData {
 
 	public static void Init()
 	{
-		signData = DataMgr.GetData<SignData>("Player_SignDayFlag");
-		propStrengthenDatas = DataMgr.GetDatas<PropStrengthenData>("Player_PropStrengthenDatasFlag");//道具强化
-		dungeonData = DataMgr.GetData<DungeonData>("Player_DungeonDataFlag");
-		globalData = DataMgr.GetData<GlobalData>("Player_MainDataFlag");
-		taskData = DataMgr.GetData<TaskData>("Player_TaskDataFlag");
-		itemDatas = DataMgr.GetDatas<ItemData>("Player_ItemDatasFlag");
-		resultData = DataMgr.GetData<ResultData>("Player_ResultDataFlag");
-		playerDatas = DataMgr.GetDatas<PlayerData>("Player_PlayerDatasFlag");
-		taskSubItemDatas = DataMgr.GetDatas<TaskItemData>("Player_TaskSubDatasFlag");
-		dungeonSubDatas = DataMgr.GetDatas<DungeonSubData>("Player_DungeonSubDatasFlag");
+		signData = DataMgr.GetData<SignData>(DataKeyDef.kPlayerSignDayFlag);
+		propStrengthenDatas = DataMgr.GetDatas<PropStrengthenData>(DataKeyDef.kPlayerPropStrengthenDatasFlag);//道具强化
+		dungeonData = DataMgr.GetData<DungeonData>(DataKeyDef.kPlayerDungeonDataFlag);
+		globalData = DataMgr.GetData<GlobalData>(DataKeyDef.kPlayerMainDataFlag);
+		taskData = DataMgr.GetData<TaskData>(DataKeyDef.kPlayerTaskDataFlag);
+		itemDatas = DataMgr.GetDatas<ItemData>(DataKeyDef.kPlayerItemDatasFlag);
+		resultData = DataMgr.GetData<ResultData>(DataKeyDef.kPlayerResultDataFlag);
+		playerDatas = DataMgr.GetDatas<PlayerData>(DataKeyDef.kPlayerPlayerDatasFlag);
+		taskSubItemDatas = DataMgr.GetDatas<TaskItemData>(DataKeyDef.kPlayerTaskSubDatasFlag);
+		dungeonSubDatas = DataMgr.GetDatas<DungeonSubData>(DataKeyDef.kPlayerDungeonSubDatasFlag);
 		purchaseDatas = DataMgr.GetDatas<PurchaseData>("Player_PurchaseDataFlag");
-		shopData = DataMgr.GetData<ShopData>("Player_ShopDataFlag");
-		rankDatas = DataMgr.GetDatas<RankInfo>("Player_RankDataFlag");
+		shopData = DataMgr.GetData<ShopData>(DataKeyDef.kPlayerShopDataFlag);
+		rankDatas = DataMgr.GetDatas<RankInfo>(DataKeyDef.kPlayerRankDataFlag);
 		giftBagDatas = DataMgr.GetDatas<GiftBagData>("Player_GiftBagDataFlag");
-		guideData = DataMgr.GetData<GuideData>("Player_GuideDataFlag");
+		guideData = DataMgr.GetData<GuideData>(DataKeyDef.kPlayerGuideDataFlag);
 
 		InitData();
 	}
@@ -219,7 +219,7 @@ public class GameData {
 	}
 
     public static void SaveItemDatas() {
-        DataMgr.SetDatas("Player_ItemDatasFlag", itemDatas);
+        DataMgr.SetDatas(DataKeyDef.kPlayerItemDatasFlag, itemDatas);
     }
 
 	#endregion // ItemData
@@ -289,7 +289,7 @@ public class GameData {
 	}
 
     public static void SavePropStrengthenDatas() {
-        DataMgr.SetDatas("Player_PropStrengthenDatasFlag", propStrengthenDatas);
+        DataMgr.SetDatas(DataKeyDef.kPlayerPropStrengthenDatasFlag, propStrengthenDatas);
     }
 	#endregion // PropStrengthenData
 
@@ -411,7 +411,7 @@ public class GameData {
 	}
 
     public static void SavePlayerDatas() {
-        DataMgr.SetDatas("Player_PlayerDatasFlag", playerDatas);
+        DataMgr.SetDatas(DataKeyDef.kPlayerPlayerDatasFlag, playerDatas);
     }
 	#endregion // PlayerData
 
@@ -627,7 +627,7 @@ public class GameData {
 
 	public static void SaveTaskSubDatas()
 	{
-		DataMgr.SetDatas("Player_TaskSubDatasFlag",taskSubItemDatas);
+		DataMgr.SetDatas(DataKeyDef.kPlayerTaskSubDatasFlag,taskSubItemDatas);
 		if (GameAction.taskChangeAction != null) {
 			GameAction.taskChangeAction ();
 		}
@@ -749,7 +749,7 @@ public class GameData {
 	} 
 
     public static void SaveDungeonSubDatas() {
-        DataMgr.SetDatas("Player_DungeonSubDatasFlag", dungeonSubDatas);
+        DataMgr.SetDatas(DataKeyDef.kPlayerDungeonSubDatasFlag, dungeonSubDatas);
         if (GameAction.dungeonChangeAction != null) {
             GameAction.dungeonChangeAction();
         }
@@ -886,7 +886,7 @@ public class GameData {
 
     public static void SetRankDatas(List<RankInfo> datas) {
         rankDatas = datas;
-        DataMgr.SetDatas("Player_RankDataFlag", rankDatas);
+        DataMgr.SetDatas(DataKeyDef.kPlayerRankDataFlag, rankDatas);
     }
 
     public static List<RankInfo> GetRankDatas() {
