@@ -83,12 +83,12 @@ public class GameData {
 	//gold
 	public static int gold
 	{
-        get { return GetItemNum(2); }
-        set { SetItemNum(2, value); }
+        get { return GetItemNum(Constant.GOLD_ITEM_BASE_ID); }
+        set { SetItemNum(Constant.GOLD_ITEM_BASE_ID, value); }
     }
     public static int diamond {
-        get { return GetItemNum(1); }
-        set { SetItemNum(1, value); }
+        get { return GetItemNum(Constant.DIAMOND_ITEM_BASE_ID); }
+        set { SetItemNum(Constant.DIAMOND_ITEM_BASE_ID, value); }
     }
 
 	public static ItemData FindItem(int itemId)
