@@ -10,7 +10,7 @@ public class SendScoreHandle : HttpHandleBase
         GameData.SetRankDatas(new System.Collections.Generic.List<RankInfo>(ack.rank_list));
 		GameData.globalData.lastRank = ack.player_rank;
 		
-		if(Singleton<SceneMgr>.Instance.CurrentSceneName == "main")
+		if(Singleton<SceneMgr>.Instance.CurrentSceneName == SceneDef.Main)
 		{
             if (SingletonWindow<SetNameWindow>.Instance.IsOpened)
 	        {
@@ -21,7 +21,7 @@ public class SendScoreHandle : HttpHandleBase
     			SingletonWindow<RankWindow>.Instance.Open();
 	        }       
 		}
-		else if(Singleton<SceneMgr>.Instance.CurrentSceneName == "kupao")
+		else if(Singleton<SceneMgr>.Instance.CurrentSceneName == SceneDef.Kupao)
         {
             if (SingletonWindow<KupaoResultWindow>.Instance != null && SingletonWindow<KupaoResultWindow>.Instance.IsOpened)
             {
