@@ -25,7 +25,6 @@ public class LayerDefine : MonoBehaviour
     
     public Item[] AllItems()
     {
-        Item[] items = Items.GetComponentsInChildren<Item>();
-        return items;
+        return Items.GetComponentsInChildren<Item>();
     }
 }
