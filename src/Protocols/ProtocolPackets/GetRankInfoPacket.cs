@@ -34,15 +34,15 @@ public class GetRankInfoPktFactory : HttpPacketFactory
 {
     public override HttpPacketBase Create(IJSonObject json)
     {
-        GetRankInfoPktAck GetRankInfoPktAck = new GetRankInfoPktAck();
+        GetRankInfoPktAck ack = new GetRankInfoPktAck();
         int status_code = json["status_code"].Int32Value;
         IJSonObject listJson = json["data"];
         if(status_code == StatusCodeDef.NotOnRanking)
         {
-            GetRankInfoPktAck.player_rank = 0;
+            ack.player_rank = 0;
         }
         else {
-            GetRankInfoPktAck.player_rank = json["rank"].Int32Value;
+            ack.player_rank = json["rank"].Int32Value;
         }
         for (int i = 0; i < listJson.Count; i++)
         {
@@ -53,9 +53,9 @@ public class GetRankInfoPktFactory : HttpPacketFactory
             data.score = item["score"].Int32Value;
             data.image_id = item["image_id"].Int32Value;
             data.rank = item["rank"].Int32Value;
-            GetRankInfoPktAck.rank_list.Add(data);
+            ack.rank_list.Add(data);
         }
-        return GetRankInfoPktAck;
+        return ack;
     }
     public override string GetPacketAction()
     {
