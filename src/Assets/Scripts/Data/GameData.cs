@@ -92,7 +92,7 @@ public class GameData {
     }
 
 	public static ItemData FindItem(int itemId)
-	{return itemDatas.Find(id=>id.id == itemId);}
+	{return itemDatas.Find(item=>item.id == itemId);}
 
 	public static void AddItem(int itemId, int num)
 	{
@@ -882,7 +882,7 @@ public class GameData {
 		return true;
 	}
     #endregion // PurchaseData  
-    #region PayInfo
+    #region RankInfo
 
     public static void SetRankDatas(List<RankInfo> datas) {
         rankDatas = datas;
@@ -943,7 +943,7 @@ public class GameData {
         return bigger;
     }
 
-    #endregion // PayInfo
+    #endregion // RankInfo
 
 	#region GiftBagData
 	public static void SetGiftBagData(List<GiftBagData> lists)
