@@ -72,11 +72,11 @@ public class MainFrameTopWindow : SingletonWindow<MainFrameTopWindow>
         if (Wnd == null)
             return;
 
-        if (itemId == 1)
+        if (itemId == Constant.DIAMOND_ITEM_BASE_ID)
         {
             LabFuhuoNum.text = num.ToString();
         }
-        else if (itemId == 2)
+        else if (itemId == Constant.GOLD_ITEM_BASE_ID)
         {
             LabGoldNum.text = num.ToString();
         }

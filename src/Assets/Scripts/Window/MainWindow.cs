@@ -264,7 +264,7 @@ public class MainWindow : SingletonWindow<MainWindow>
             RefleshPlayer();
         }
 
-        if (itemId == 2)
+        if (itemId == Constant.GOLD_ITEM_BASE_ID)
         {
             if (SingletonWindow<StrengthenWindow>.Instance != null && SingletonWindow<StrengthenWindow>.Instance.IsOpened)
             {
