@@ -1692,8 +1692,8 @@ public class HUDWindow : SingletonWindow<HUDWindow>
                     if (!m_skill_tip.activeSelf) {
                         m_skill_tip.SetActive(true);
                     }
-                    UILabel m_num = Utils.Find<UILabel>(m_skill_tip, "num");
-                    m_num.text = Mathf.CeilToInt(m_skillButtons[0].skill.remainSeconds).ToString();
+                    UILabel labNum = Utils.Find<UILabel>(m_skill_tip, "num");
+                    labNum.text = Mathf.CeilToInt(m_skillButtons[0].skill.remainSeconds).ToString();
                 }
                 else
                 {
@@ -1714,7 +1714,7 @@ public class HUDWindow : SingletonWindow<HUDWindow>
             }
         }
 
-        if (Player.Instance != null && Player.Instance.playerInfo.hp < 30)
+        if (Player.Instance != null && Player.Instance.playerInfo.hp < HpBar.WarningVal)
         {
             m_hp_tip.alpha = m_hpBar.warningTransparent;
         }
