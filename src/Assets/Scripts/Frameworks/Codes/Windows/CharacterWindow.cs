@@ -707,11 +707,11 @@ public class CharacterWindow : SingletonWindow<CharacterWindow>
 		}
 		if(level > 0 && level < maxLevel && itemAddTime2.value - itemAddTime.value > 0.1f)
 		{
-			LabItemDes.text = string.Format(ConfigMultilingualDataMgr.Get(tipDes).value, (object)string.Format("{0}([FF0000]+{1}[-])", itemAddTime.value, (itemAddTime2.value - itemAddTime.value).ToString("0.0")));
+			LabItemDes.text = string.Format(ConfigMultilingualDataMgr.Get(tipDes).value, string.Format("{0}([FF0000]+{1}[-])", itemAddTime.value, (itemAddTime2.value - itemAddTime.value).ToString("0.0")));
 		}
 		else
 		{
-			LabItemDes.text = string.Format(ConfigMultilingualDataMgr.Get(tipDes).value, (object)string.Format("{0}", itemAddTime.value));
+			LabItemDes.text = string.Format(ConfigMultilingualDataMgr.Get(tipDes).value, string.Format("{0}", itemAddTime.value));
 		}
     }
 
