@@ -572,12 +572,12 @@ public class CharacterWindow : SingletonWindow<CharacterWindow>
         if (playerId == 0)
             return;
         int level = GameData.GetPlayerLevel(playerId);
-		int background_Level = level <= 0 ? 1 : level;
+		int displayLevel = level <= 0 ? 1 : level;
         int maxLevel = ConfigPlayerLvDataMgr.GetMaxLv(playerId);
 		int allPlayerAddLife = GameData.globalData.allPlayerAddLife;
         ConfigPlayerData playerCfg = ConfigPlayerDataMgr.Get(playerId);
-        ConfigPlayerLvData data = ConfigPlayerLvDataMgr.GetData(playerId, background_Level);
-        ConfigPlayerLvData dataNext = ConfigPlayerLvDataMgr.GetData(playerId, Mathf.Clamp(background_Level + 1, 1, maxLevel));
+        ConfigPlayerLvData data = ConfigPlayerLvDataMgr.GetData(playerId, displayLevel);
+        ConfigPlayerLvData dataNext = ConfigPlayerLvDataMgr.GetData(playerId, Mathf.Clamp(displayLevel + 1, 1, maxLevel));
         ConfigPlayerLvData dataMax = ConfigPlayerLvDataMgr.GetData(playerId, maxLevel);
         ConfigPlayerLvData.ItemAddTime itemAddTime = data.GetItemChange();
         ConfigPlayerLvData.ItemAddTime itemAddTime2 = dataNext.GetItemChange();
@@ -678,7 +678,7 @@ public class CharacterWindow : SingletonWindow<CharacterWindow>
             BtnCreate.GetComponent<BoxCollider>().enabled = false;
             BtnCreate.GetComponent<UIButtonColor>().defaultColor = Color.black;
         }
-        ConfigSkillData skillData = ConfigSkillDataMgr.GetByJob_Lv(playerId, background_Level);
+        ConfigSkillData skillData = ConfigSkillDataMgr.GetByJob_Lv(playerId, displayLevel);
         TexSkill.spriteName = skillData.icon;
         LabSkillDesc.text = skillData.desc;
 		for (int i = 0; i < Star.transform.childCount; i++)
