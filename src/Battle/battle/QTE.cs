@@ -83,15 +83,13 @@ public class QTE
 	{
 		if (type != Types.Max)
 		{
-			ref EvtTime evTime = ref m_evtTimes[(int)type];
-			evTime = new EvtTime(start, end);
+			m_evtTimes[(int)type] = new EvtTime(start, end);
 		}
 		else
 		{ 
 			for (int k=0; k<(int)Types.Max; ++k)
 			{
-				ref EvtTime evTime = ref m_evtTimes[k];
-				evTime = new EvtTime(start, end);
+				m_evtTimes[k] = new EvtTime(start, end);
 			}
 		}
 	}

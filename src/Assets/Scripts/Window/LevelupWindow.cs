@@ -96,8 +96,7 @@ public class LevelupWindow : SingletonWindow<LevelupWindow>
             levelup.transform.Find("skill/add").gameObject.SetActive(false);
             levelup.transform.Find("title").gameObject.GetComponent<UILabel>().text = ConfigMultilingualDataMgr.Get(72).value;
 
-            int MaxLv = ConfigPlayerLvDataMgr.GetMaxLv(m_playerId);
-            startLevel = MaxLv;
+            startLevel = ConfigPlayerLvDataMgr.GetMaxLv(m_playerId);
         }
         else
         {
