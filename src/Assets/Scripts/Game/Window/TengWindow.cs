@@ -32,8 +32,8 @@ public class TengWindow :  SingletonWindow<TengWindow> {
 	public void Reflesh(){
 
 		bool isActive = true;
-		Color orange = new Color(0.53f,0.53f,0.53f);
-		Color white = new Color(0.5f,0.34375f,0.23828125f);
+		Color grey = new Color(0.53f,0.53f,0.53f);
+		Color brown = new Color(0.5f,0.34375f,0.23828125f);
 
 		List<ConfigPlayerData> playerLists = ConfigPlayerDataMgr.PlayerLists;
 		int playerCount = GameData.playerCount; 
@@ -42,19 +42,19 @@ public class TengWindow :  SingletonWindow<TengWindow> {
 		for (int i = 0; i < playerLists.Count; i++) {
 			bool hasGot = GameData.HasPlayer(playerLists[i].id);
 
-			Transform hulu8 = hulu.transform.GetChild(i).Find("effect");
-			if(hulu8 == null){
-				hulu8 = Utils.Instantiate(ui_hulushan_effect01,hulu.transform.GetChild(i)).transform;
-				hulu8.localPosition = Vector3.zero;
-				hulu8.localRotation = Quaternion.identity;
-				hulu8.name = "effect";
+			Transform effect = hulu.transform.GetChild(i).Find("effect");
+			if(effect == null){
+				effect = Utils.Instantiate(ui_hulushan_effect01,hulu.transform.GetChild(i)).transform;
+				effect.localPosition = Vector3.zero;
+				effect.localRotation = Quaternion.identity;
+				effect.name = "effect";
 			}
 
-			hulu8.gameObject.SetActive(false);
+			effect.gameObject.SetActive(false);
 
 			if(playerIds == null || playerIds.Count == 0){
 				hulu.transform.GetChild(i).gameObject.GetComponent<UISprite>().color = !hasGot ? Color.black : Color.white;
-				hulu8.gameObject.SetActive(hasGot == isActive);
+				effect.gameObject.SetActive(hasGot == isActive);
 			}else if(playerIds.Contains(i+10001)){
 				hulu.transform.GetChild(i).gameObject.GetComponent<UISprite>().color = new Color (1,1,1,0.01f);
 				TweenAlpha tween = TweenAlpha.Begin(hulu.transform.GetChild(i).gameObject,1,1);
@@ -70,8 +70,8 @@ public class TengWindow :  SingletonWindow<TengWindow> {
 								Transform temp2 = _moveTip[0];
 								_moveTip.RemoveAt(0);
 								temp2.localScale = new Vector3(1.1f, 1.1f, 1.1f);
-								temp2.Find("num").gameObject.GetComponent<UILabel>().color = white;
-								temp2.Find("tip").gameObject.GetComponent<UILabel>().color = white;
+								temp2.Find("num").gameObject.GetComponent<UILabel>().color = brown;
+								temp2.Find("tip").gameObject.GetComponent<UILabel>().color = brown;
 								temp2.Find("icon").gameObject.GetComponent<UISprite>().color = Color.white;
 								TweenAlpha.Begin(temp2.gameObject,0.5f,1);
 							}
@@ -79,18 +79,18 @@ public class TengWindow :  SingletonWindow<TengWindow> {
 					}
 				});
 
-				hulu8.gameObject.SetActive(true);
+				effect.gameObject.SetActive(true);
 			}else{
 				hulu.transform.GetChild(i).gameObject.GetComponent<UISprite>().color = !hasGot ? Color.black : Color.white;
-				hulu8.gameObject.SetActive(false);
+				effect.gameObject.SetActive(false);
 			}
 			
 
 			Transform tipTransform = tip.transform.GetChild(i);
 			bool hasGot2 = playerIds != null && playerIds.Count > 0 ? i < playerCount - playerIds.Count : i < playerCount;
 			tipTransform.localScale = !hasGot2 ? Vector3.one : new Vector3(1.1f, 1.1f, 1.1f);
-			tipTransform.Find("num").gameObject.GetComponent<UILabel>().color = !hasGot2 ? orange : white;
-			tipTransform.Find("tip").gameObject.GetComponent<UILabel>().color = !hasGot2 ? orange : white;
+			tipTransform.Find("num").gameObject.GetComponent<UILabel>().color = !hasGot2 ? grey : brown;
+			tipTransform.Find("tip").gameObject.GetComponent<UILabel>().color = !hasGot2 ? grey : brown;
 			tipTransform.Find("icon").gameObject.GetComponent<UISprite>().color = !hasGot2 ? Color.black : Color.white;
 			tipTransform.GetComponent<UIPanel>().alpha = 1;
 			if(tipTransform.GetComponent<TweenAlpha>()){
