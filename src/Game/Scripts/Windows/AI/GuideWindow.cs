@@ -59,21 +59,21 @@ public class GuideWindow : SingletonWindow<GuideWindow>
         IEnumerator ModifyCursorPos(string cursorPath)
         {
             Vector3 pos = new Vector3(999, 999, 999);
-            bool upgrade = true;
-            while (upgrade)
+            bool moving = true;
+            while (moving)
             {
                 yield return new WaitForSeconds(0.033f);
-                GameObject tempPos = Utils.Find(cursorPath);
+                GameObject target = Utils.Find(cursorPath);
 
-                if (mGo != null && mGo.activeSelf && tempPos != null)
+                if (mGo != null && mGo.activeSelf && target != null)
                 {
-                    mGo.transform.position = tempPos.transform.position;
-                    upgrade = !(tempPos.transform.position == pos);
-                    pos = tempPos.transform.position;
+                    mGo.transform.position = target.transform.position;
+                    moving = !(target.transform.position == pos);
+                    pos = target.transform.position;
                 }
                 else
                 {
-                    upgrade = false;
+                    moving = false;
                     if (mGo != null)
                     {
                         mGo.transform.position = Vector3.zero;
@@ -202,15 +202,15 @@ public class GuideWindow : SingletonWindow<GuideWindow>
                     break;
             }
 
-            UILabel gm = mGo.transform.parent.Find("Msg").GetComponent<UILabel>();
-            gm.gameObject.SetActive(false);
+            UILabel msgLabel = mGo.transform.parent.Find("Msg").GetComponent<UILabel>();
+            msgLabel.gameObject.SetActive(false);
             Transform sp = mGo.transform.parent.Find("Msg/Sprite");
             if (!Utils.IsNullOrWhiteSpace(config.conversation))
             {
                 String msg = config.conversation.Replace("\\n", "\n");
-                gm.gameObject.SetActive(true);
-                gm.gameObject.transform.localPosition = new Vector3(config.msg_tr[0], config.msg_tr[1], 0);
-                gm.text = msg;
+                msgLabel.gameObject.SetActive(true);
+                msgLabel.gameObject.transform.localPosition = new Vector3(config.msg_tr[0], config.msg_tr[1], 0);
+                msgLabel.text = msg;
                 int dirCode = (int)config.msg_tr[2];
                 if (dirCode == 1)
                 {
