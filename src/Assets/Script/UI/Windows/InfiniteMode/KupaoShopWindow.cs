@@ -296,7 +296,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
 
     public void RefleshBless()
     {
-        LabBless.gameObject.SetActive(GameData.globalData.bless_infinite != 0 ? true : false);
+        LabBless.gameObject.SetActive(GameData.globalData.bless_infinite != 0);
 
         if (LabBless.gameObject.activeSelf == true)
         {
@@ -431,18 +431,18 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
             desc.text = m_data.desc;
 
             lb_price.text = string.Format("{0}", m_data.price);
-            lb_count.gameObject.SetActive(m_data.bless == 0 ? (GameData.GetItemNum(m_data.GetItemId()) == 0 ? false : true) : false);
+            lb_count.gameObject.SetActive(m_data.bless == 0 ? (GameData.GetItemNum(m_data.GetItemId()) != 0) : false);
             lb_count.text = string.Format("{0}", GameData.GetItemNum(m_data.GetItemId()));
 
             icon.spriteName = m_data.icon;
 
-            use.gameObject.SetActive(m_data.use_flag == 0 ? false : true);
+            use.gameObject.SetActive(m_data.use_flag != 0);
 
             buy_icon.spriteName = ConfigItemDataMgr.Get(m_data.price_type).icon;
 
             use_flag.gameObject.SetActive(ItemShopDataMgr.InfiniteStartUsingItemDict[m_data.GetItemId()]);
 
-            sp_des.SetActive(m_data.bless == 0 ? false : true);
+            sp_des.SetActive(m_data.bless != 0);
         }
 
         public void OnClickBuy(GameObject go)
@@ -636,7 +636,7 @@ public class KupaoShopWindow : SingletonWindow<KupaoShopWindow>
                 }
 
                 GameData.AddItem(m_data.GetItemId(), m_data.GetItemNum());
-                lb_count.gameObject.SetActive(m_data.bless == 0 ? (GameData.GetItemNum(m_data.GetItemId()) == 0 ? false : true) : false);
+                lb_count.gameObject.SetActive(m_data.bless == 0 ? (GameData.GetItemNum(m_data.GetItemId()) != 0) : false);
                 lb_count.text = string.Format("{0}", GameData.GetItemNum(m_data.GetItemId()));
 
                 ConfigItemData configItem = ConfigItemDataMgr.Get(m_data.GetItemId());
